@@ -1,0 +1,25 @@
+using UnityEngine;
+
+public class AS_Label : MonoBehaviour
+{
+
+	// Use this for initialization
+	void Start ()
+    {
+        // Rises to local y 50 over one second, then OnComplete removes the label.
+        iTween.MoveTo(this.gameObject, iTween.Hash("y", 50.0f, "islocal", true,"time",1.0f, "oncomplete", "OnComplete"));
+	}
+	
+	// Update is called once per frame
+	void Update ()
+	{
+	
+	}
+    /// <summary>
+    /// アニメーションコンプリートで呼ばれます！
+    /// </summary>
+    private void OnComplete()
+    {
+        GameObject.Destroy(this.gameObject);
+    }
+}

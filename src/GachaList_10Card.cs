@@ -1,0 +1,27 @@
+using UnityEngine;
+
+public class GachaList_10Card : MonoBehaviour {
+	[SerializeField]
+	GameObject m_button;
+	public bool If_downTexture = false;
+
+	// Use this for initialization
+	void Start () {
+		// During the tutorial the button is dimmed to half brightness and disabled.
+		bool	flag = EL_Singleton<GachaManager>.GetInstance().IsTutorial();
+		if (flag){
+			m_button.GetComponent<exSprite> ().color = new Color (0.5f, 0.5f, 0.5f, 1);
+			m_button.GetComponent<EX2D_Button> ().ButtonEnable = false;
+		}
+
+		if(If_downTexture) {
+			// GameManager.m_LotteryTextures must already hold at least one texture.
+			m_button.renderer.material.mainTexture = GameManager.m_LotteryTextures[0];
+		}
+			}
+	
+	// Update is called once per frame
+	void Update () {
+	
+	}
+}

@@ -1,0 +1,31 @@
+using UnityEngine;
+
+/// <summary>
+/// Card stats at a level after leveling up.
+/// </summary>
+public class LevelUpInfoData : AbstractData{
+
+	public int lv;
+	public int exp;
+	public int hp;
+	public int attack;
+
+    // メソッド
+    public LevelUpInfoData() {
+	}
+
+    public override void json2Data(JSONObject jsonObject){
+		lv = getJsonIntField(jsonObject,"lv");
+		exp = getJsonIntField(jsonObject,"exp");
+		hp = getJsonIntField(jsonObject,"hp");
+		attack = getJsonIntField(jsonObject,"attack");
+	}
+	
+    public override bool validateData(){
+		return true;
+	}
+	
+	public void printData() {
+		Debug.Log("lv: " + lv + ", exp: " + exp + ", hp: " + hp + ", attack: " + attack);
+	}
+}

@@ -1,0 +1,42 @@
+/// <summary>
+/// JSON用ラッパー
+/// </summary>
+public class RaidSyncQuizModel : RaidModelBase
+{
+	public RaidQuizSyncData data = new RaidQuizSyncData();
+
+	public RaidSyncQuizModel()
+	{
+	}
+
+	public override string Serialize(JSONObject obj)
+	{
+		if (obj == null)
+		{
+			obj = new JSONObject(JSONObject.Type.OBJECT);
+		}
+
+		obj.AddField(PKT_K_RAID_QUIZ_NO, data.id);
+		obj.AddField(PKT_K_RAID_QUIZ_IS_START, data.isStart);
+		// Mirrors the receive branches: start fields when started, the gauge otherwise.
+		if (data.isStart)
+		{
+			obj.AddField(PKT_K_RAID_QUIZ_IS_ANSWER, data.isAnswered);
+			obj.AddField(PKT_K_RAID_QUIZ_COLLECT_NUM, data.answerNum);
+
+			JSONObject memberObj = new JSONObject();
+			// Each long member is cast to int.
+			foreach (int i in data.memberList)
+			{
+				memberObj.AddField(i);
+			}
+			obj.AddField(PKT_K_RAID_QUIZ_MEMBER_LIST, memberObj);
+		}
+		else
+		{
+			obj.AddField(PKT_K_RAID_QUIZ_GAUGE, data.gauge);
+		}
+
+		return base.Serialize(obj);
+	}
+}
