@@ -3,6 +3,169 @@ using System.Text;
 using System.Collections;
 using System.Collections.Generic;
 
+//データクラスの基底 (JSONの値読み出し)
+public class AbstractData
+{
+	public virtual void json2Data(JSONObject jsonObject)
+	{
+	}
+
+	public virtual bool validateData()
+	{
+		return true;
+	}
+
+	//値が無い・nullの場合はnullを返す
+	private static JSONObject getField(JSONObject jsonObject, string name)
+	{
+		if (jsonObject == null || !jsonObject.HasField(name)) {
+			return null;
+		}
+		JSONObject field = jsonObject.GetField(name);
+		if (field == null || field.type == JSONObject.Type.NULL) {
+			return null;
+		}
+		return field;
+	}
+
+	//数値は文字列でも届く (大きな数は表記から読む)
+	private static double getNumber(JSONObject field, double defaultValue)
+	{
+		double value;
+		if (field.type == JSONObject.Type.NUMBER) {
+			return double.TryParse(field.print(), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out value) ? value : field.n;
+		}
+		if (field.type == JSONObject.Type.STRING && double.TryParse(field.str, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out value)) {
+			return value;
+		}
+		return defaultValue;
+	}
+
+	protected int getJsonIntField(JSONObject jsonObject, string name)
+	{
+		JSONObject field = getField(jsonObject, name);
+		return (field == null) ? 0 : (int)getNumber(field, 0);
+	}
+
+	protected long getJsonLongField(JSONObject jsonObject, string name)
+	{
+		JSONObject field = getField(jsonObject, name);
+		return (field == null) ? 0 : (long)getNumber(field, 0);
+	}
+
+	protected float getJsonFloatField(JSONObject jsonObject, string name)
+	{
+		JSONObject field = getField(jsonObject, name);
+		return (field == null) ? 0f : (float)getNumber(field, 0);
+	}
+
+	//文字列以外は表記のまま返す
+	protected string getJsonStrField(JSONObject jsonObject, string name)
+	{
+		JSONObject field = getField(jsonObject, name);
+		if (field == null) {
+			return string.Empty;
+		}
+		return (field.type == JSONObject.Type.STRING) ? field.str : field.print();
+	}
+
+	//true/false、0以外の数値、"true"/"1"を真とする
+	protected bool getJsonBoolField(JSONObject jsonObject, string name)
+	{
+		JSONObject field = getField(jsonObject, name);
+		if (field == null) {
+			return false;
+		}
+		if (field.type == JSONObject.Type.BOOL) {
+			return field.b;
+		}
+		if (field.type == JSONObject.Type.STRING && "true".Equals(field.str, StringComparison.OrdinalIgnoreCase)) {
+			return true;
+		}
+		return getNumber(field, 0) != 0;
+	}
+
+	//"yyyy-MM-dd HH:mm:ss"、{"date":"yyyy-MM-dd HH:mm:ss.ffffff",...}、またはUNIX秒。読めない場合はnull
+	protected DateTime? getJsonDateTime(JSONObject jsonObject, string name)
+	{
+		JSONObject field = getField(jsonObject, name);
+		if (field != null && field.type == JSONObject.Type.OBJECT) {
+			field = getField(field, "date");
+		}
+		if (field == null) {
+			return null;
+		}
+		if (field.type == JSONObject.Type.NUMBER) {
+			return new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).AddSeconds(getNumber(field, 0)).ToLocalTime();
+		}
+		DateTime value;
+		if (field.type == JSONObject.Type.STRING && DateTime.TryParse(field.str, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out value)) {
+			return value;
+		}
+		return null;
+	}
+
+	//アプリのバージョン名を数値に ("1.4.5" → 145)
+	public int getVersionName2Int()
+	{
+		string digits = string.Empty;
+		foreach (char c in NetworkNative.getNativeVersionName() ?? string.Empty) {
+			if (char.IsDigit(c)) {
+				digits += c;
+			}
+		}
+		int version;
+		return int.TryParse(digits, out version) ? version : 0;
+	}
+
+	//\uXXXX をその文字に戻す
+	public static string convertJSONUnicode2UTF8WithoutEncoding(string text)
+	{
+		if (string.IsNullOrEmpty(text) || text.IndexOf("\\u") < 0) {
+			return text;
+		}
+		StringBuilder sb = new StringBuilder(text.Length);
+		for (int i = 0; i < text.Length; i++) {
+			int code;
+			if (text[i] == '\\' && i + 5 < text.Length && text[i + 1] == 'u'
+				&& int.TryParse(text.Substring(i + 2, 4), System.Globalization.NumberStyles.HexNumber, null, out code)) {
+				sb.Append((char)code);
+				i += 5;
+			} else {
+				sb.Append(text[i]);
+			}
+		}
+		return sb.ToString();
+	}
+
+	//\uXXXX を戻し、UTF-8として正しい文字列にする (不正なサロゲートは置き換える)
+	public static string convertJSONUnicode2UTF8(string text)
+	{
+		string decoded = convertJSONUnicode2UTF8WithoutEncoding(text);
+		if (string.IsNullOrEmpty(decoded)) {
+			return decoded;
+		}
+		return Encoding.UTF8.GetString(Encoding.UTF8.GetBytes(decoded));
+	}
+
+	//ASCII以外の文字を \uXXXX にする (convertJSONUnicode2UTF8の逆)
+	public static string EncodeUTF8ToUnicode(string text)
+	{
+		if (string.IsNullOrEmpty(text)) {
+			return text;
+		}
+		StringBuilder sb = new StringBuilder(text.Length);
+		foreach (char c in text) {
+			if (c < 0x80) {
+				sb.Append(c);
+			} else {
+				sb.Append("\\u").Append(((int)c).ToString("x4"));
+			}
+		}
+		return sb.ToString();
+	}
+}
+
 //汎用データクラス
 [System.Serializable]
 public class QuizData : AbstractData

@@ -85,7 +85,7 @@ public class Agreement : MonoBehaviour {
 		
 		isAgreement = !isAgreement;
 		obj_ageement_check.SetActive(isAgreement);
-		EL_Singleton<SoundManager>.GetInstance().Play(isAgreement?SoundManager.SE.SE_012:SoundManager.SE.SE_013);
+		EL_Singleton<SoundManager>.GetInstance().Play(isAgreement?SoundManager.SE.Recovery:SoundManager.SE.Shield);
 	}
 
 	//-- ---------------------------------- --

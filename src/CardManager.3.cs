@@ -410,7 +410,7 @@ public partial class CardManager : EL_Singleton<CardManager> {
 	public void CardList_Init(bool IsInitMake = true)
 	{
 		EL_Singleton<GameManager>.GetInstance().DestroyTopMenu();
-		Debug.Log("Mode:" + CARD_MODE);
+		Debug.Log("Mode:" + m_cardMode);
 		
 		Debug.Log("|-----CardList_Init-----|");
 		
@@ -490,7 +490,7 @@ public partial class CardManager : EL_Singleton<CardManager> {
 						if(info_num <= getCardsCount())
 						{
 							c_cards.setup(info_num);
-							if(CARD_MODE != (int)CardMode.SET)
+							if(m_cardMode != (int)CardMode.SET)
 							{
 								// Outside deck mode, the deck table and EvolSet are filled here
 								// from the cards on the first two pages only.
@@ -521,7 +521,7 @@ public partial class CardManager : EL_Singleton<CardManager> {
 			}
 			Resources.UnloadUnusedAssets();
 			
-			if(CARD_MODE == (int)CardMode.SELL && SELL_SOUND)
+			if(m_cardMode == (int)CardMode.SELL && SELL_SOUND)
 			{
 				SELL_SOUND = false;
 				this.CardManager_SEPlay((int)CARD_SOUND_ENUM.eSoundNGconfirm);
@@ -548,7 +548,7 @@ public partial class CardManager : EL_Singleton<CardManager> {
 			this.PagerArrowR.renderer.enabled = false;
 			
 			// ドロップボックス.
-			if(CARD_MODE == (int)CardMode.EVOL)
+			if(m_cardMode == (int)CardMode.EVOL)
 			{
 				// ソート変更.
 				if(this.getSortButton())
@@ -566,7 +566,7 @@ public partial class CardManager : EL_Singleton<CardManager> {
 				this.DropBoxInit();
 			}
 			
-			if(CARD_MODE == (int)CardMode.SET)
+			if(m_cardMode == (int)CardMode.SET)
 			{
 				// デッキのバックアップ.
 				this.BackupDeckSet();

@@ -17,7 +17,7 @@ public partial class CardManager : EL_Singleton<CardManager>
 		DropBoxContainerObj = Instantiate(DropBoxContainer)as GameObject;
 		DropBoxContainerObj.transform.transform.position = new Vector3(this.gameObject.transform.position.x , this.gameObject.transform.position.y + 170.0f, this.gameObject.transform.position.z);
 		DropBoxContainerObj.transform.parent = DropBoxObj.transform;
-				if(CARD_MODE == 1){
+				if(m_cardMode == 1){
 					DropBoxArrowL = Instantiate(Resources.Load("Prefabs/Card/_Parts/ArrowL"))as GameObject;
 					DropBoxArrowL.transform.parent = DropBoxObj.transform;
 					DropBoxArrowL.transform.position = new Vector3(-225.0f , DropBoxContainerObj.transform.position.y + LAYER_2, LAYER_4);
@@ -32,7 +32,7 @@ public partial class CardManager : EL_Singleton<CardManager>
 					DropBoxArrowR.renderer.enabled = (m_curDeckNo + 1 < currentDeckLimit) ? true:false;
 				}
 				//
-			DropBoxBackObj = Instantiate(Resources.Load("Prefabs/Card/_Parts/dropboxback" + CARD_MODE))as GameObject;
+			DropBoxBackObj = Instantiate(Resources.Load("Prefabs/Card/_Parts/dropboxback" + m_cardMode))as GameObject;
 			DropBoxBackObj.transform.transform.position = new Vector3(this.gameObject.transform.position.x + 2.0f , this.gameObject.transform.position.y + 272.0f, LAYER_0 );
 			DropBoxBackObj.transform.parent = DropBoxContainerObj.transform;
 			//
@@ -197,7 +197,7 @@ public partial class CardManager : EL_Singleton<CardManager>
 			      	m_touchLock = true;
 			      	setListPage(ListPage - 1);//set
 			  		IsListMove = true;//on start listmove
-			  		if(CARD_MODE == 2){
+			  		if(m_cardMode == 2){
 			  			if(EL_Singleton<CardTutorial>.GetInstance().getCardTutorialMode() == 2001 || EL_Singleton<CardTutorial>.GetInstance().getCardTutorialMode() == 2003){
 			  				if(ListPage != 0){
 			  					EL_Singleton<CardTutorial>.GetInstance().setActiveFinger(false);
@@ -216,7 +216,7 @@ public partial class CardManager : EL_Singleton<CardManager>
 					setListPage(ListPage + 1);//set
 					IsListMove = true;//on start listmove
 					movePageNext(0);
-					if(CARD_MODE == 2){
+					if(m_cardMode == 2){
 						if(EL_Singleton<CardTutorial>.GetInstance().getCardTutorialMode() == 2001 ||  EL_Singleton<CardTutorial>.GetInstance().getCardTutorialMode() == 2003){
 								EL_Singleton<CardTutorial>.GetInstance().setActiveFinger(false);
 						}
@@ -453,7 +453,7 @@ public partial class CardManager : EL_Singleton<CardManager>
 	public void cardStatusViewInit(int in_id){
 		
 		// CARD_MODE 0 has no detail view.
-		if(CARD_MODE == 0){//other modescan't run this program
+		if(m_cardMode == 0){//other modescan't run this program
 			return;
 		}
 		//

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using UnityEngine;
-using jsondw;
 
 public partial class CardManager : EL_Singleton<CardManager>
 {
@@ -97,7 +96,7 @@ public partial class CardManager : EL_Singleton<CardManager>
 		subDropBoxContainerObj.transform.position = new Vector3(gameObject.transform.position.x + 650, gameObject.transform.position.y + 170, gameObject.transform.position.z);
 		subDropBoxContainerObj.transform.parent = DropBoxObj.transform;
 
-		subDropBoxBackObj = (GameObject)Instantiate(Resources.Load("Prefabs/Card/_Parts/dropboxback" + CARD_MODE));
+		subDropBoxBackObj = (GameObject)Instantiate(Resources.Load("Prefabs/Card/_Parts/dropboxback" + m_cardMode));
 		subDropBoxBackObj.transform.parent = subDropBoxContainerObj.transform;
 		subDropBoxBackObj.transform.position = new Vector3( gameObject.transform.position.x + 650, gameObject.transform.position.y + 272, LAYER_0 );
 

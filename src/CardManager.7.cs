@@ -1,4 +1,3 @@
-using Utage;
 using UnityEngine;
 using System.Collections;
 using System;

@@ -176,6 +176,7 @@ public partial class CardManager : EL_Singleton<CardManager>
 		LOAD_DECK = 0,
 		LOAD_MIX,
 		LOAD_EVOL,
+		ICON,
 	}
 
 	//売却画面スロット数

@@ -2,7 +2,6 @@ using System.Collections;
 using System;
 
 using UnityEngine;
-using Min;
 
 //* CardManagerのクラス */
 public partial class CardManager : EL_Singleton<CardManager>
@@ -13,6 +12,8 @@ public partial class CardManager : EL_Singleton<CardManager>
 	public const int CARD_MODE_MIX = 2;
 	public const int CARD_MODE_EVOL = 3;
 	public const int CARD_MODE_SELL = 4;
+	public enum CARD_MODE { MENULIST = CARD_MODE_MENULIST, PURGE = CARD_MODE_SETDECK, MIX = CARD_MODE_MIX, EVOL = CARD_MODE_EVOL, SELL = CARD_MODE_SELL }
+	public enum CARD_TYPE { DOMINON = 0, JEWEL = 1, MYSTERY = 2 }
 
 	/* 合成限界枚数 */
 	private const int MIX_CARD_LIMIT = 9;
@@ -57,7 +58,7 @@ public partial class CardManager : EL_Singleton<CardManager>
 
 	private bool IsForMenuAction = false;
 
-	private int CARD_MODE;
+	private int m_cardMode;
 
 	public GameObject CardBack;
 
@@ -948,12 +949,12 @@ public partial class CardManager : EL_Singleton<CardManager>
 
 	private void SetMode(int in_mode)
 	{
-		CARD_MODE = in_mode;
+		m_cardMode = in_mode;
 	}
 
 	public int GetMode()
 	{
-		return CARD_MODE;
+		return m_cardMode;
 	}
 
 

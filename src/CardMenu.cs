@@ -247,7 +247,7 @@ public class CardMenu : MonoBehaviour
 		else
 		{
 			//チュートリアル状態を取得
-			ALO.TUTORIALID tutorialId = EL_Singleton<PlayersStatus>.GetInstance().GetTutorialId();
+			ALO.TUTORIALID tutorialId = (ALO.TUTORIALID)EL_Singleton<PlayersStatus>.GetInstance().GetTutorialId();
 			
 			//カードチュートリアル(INボタンチュートリアル)
 			if ((int)tutorialId >= (int)ALO.TUTORIALID.CARD_MENU_VIEW_IN)
@@ -275,7 +275,7 @@ public class CardMenu : MonoBehaviour
 		else
 		{
 			//チュートリアル状態を取得
-			ALO.TUTORIALID tutorialId = EL_Singleton<PlayersStatus>.GetInstance().GetTutorialId();
+			ALO.TUTORIALID tutorialId = (ALO.TUTORIALID)EL_Singleton<PlayersStatus>.GetInstance().GetTutorialId();
 			
 			//カードチュートリアル(強化ボタンチュートリアル)
 			if ((int)tutorialId >= (int)ALO.TUTORIALID.CARD_MENU_VIEW_POWERUP_BTN)
@@ -338,7 +338,7 @@ public class CardMenu : MonoBehaviour
 		else
 		{
 			//チュートリアル状態を取得
-			ALO.TUTORIALID tutorialId = EL_Singleton<PlayersStatus>.GetInstance().GetTutorialId();
+			ALO.TUTORIALID tutorialId = (ALO.TUTORIALID)EL_Singleton<PlayersStatus>.GetInstance().GetTutorialId();
 
 			//カードチュートリアル(強化結果戻るボタン以降)
 			if ((int)tutorialId >= (int)ALO.TUTORIALID.CARD_MENU_VIEW_POWERUP_RESULT_BACKBTN)

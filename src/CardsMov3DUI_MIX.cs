@@ -502,7 +502,7 @@ public class CardsMov3DUI_MIX : MonoBehaviour {
 				// old.
 				int SkillLevelDelta = this.newAwakeSkillLevel - this.oldAwakeSkillLevel;
 
-				EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.Dialog.OK, GameString.GetString("CARD_AWAKE_DIALOG_TITLE"),
+				EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, GameString.GetString("CARD_AWAKE_DIALOG_TITLE"),
 				                                                        string.Format(GameString.GetString("CARD_AWAKE_DIALOG_DESCRIPTION"), SkillLevelDelta));
 
 				EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);

@@ -73,7 +73,7 @@ public class Cards_Move : MonoBehaviour
         int index = GetCardIndex();
         // GetCardIndex already applied MixParamPurge, so the texture key has it applied a second
         // time, unlike the other lookups.
-        Texture2D cardBitmap = EL_Singleton<CardManager>.GetInstance().GetTexture2D(EL_Singleton<CardManager>.GetInstance().MixParamPurge(index));
+        Texture2D cardBitmap = EL_Singleton<CardManager>.GetInstance().GetTexture2D(EL_Singleton<CardManager>.GetInstance().MixParamPurge(index), 0);
         CardChara.renderer.material.mainTexture = cardBitmap;
     }
 

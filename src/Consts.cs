@@ -143,6 +143,9 @@ public class Consts : MonoBehaviour {
         CLEARD = 4
     }
 
+    // エリアID (AreaManager.BootAreaEffect)
+    public static class MAP_ID { public const int MORNING = 2, EVENING = 3, DAY = 4, NIGHT = 5; }
+
     public enum STAGE_ICON_TYPE
     {
         NORMAL = 0,        // 通常
@@ -295,7 +298,10 @@ public class Consts : MonoBehaviour {
         /// past the last step. Inserting a member anywhere above shifts both values and the step
         /// numbers in the comments.
         /// </summary>
-        COMPLETE = EX_1_07_OPEN
+        COMPLETE = EX_1_07_OPEN,
+        // Names that callers from another version use, at the steps that mean the same here.
+        NEWPLAYER_OPEN = HELPER_SELECT, RESULT = CARD_OPEN, BASIC_REWARD = CARD_OPEN, FIRST_DECK_SETTING = CARD_2, FIRST_DECK_SETTING_END = CARD_DECK,
+        FRIEND_TUTORIAL = FRIEND_OPEN, END = CARD_EVOL_2, EVENT_GLASS = EVENT_BOSS, FIRST_DONE = COMPLETE
      }
 
     public enum RARITY : int

@@ -20,6 +20,29 @@ public class DialogManager : EL_Singleton<DialogManager>
 	public const int TYPE_RANDOM_PRESENT =4;
 	public const int RESULT_NO	=0;
 	public const int RESULT_YES	=1;
+	// Names that callers from other versions use for the same types and results.
+	public const int NETWORK_ERROR_TYPE_RETRY = TYPE_YESNO;
+	public const int NETWORK_ERROR_TYPE_NO_RETRY = TYPE_OK;
+	public const int HAVE_RETRY = TYPE_YESNO;
+	public const int ONLY_RETRY = TYPE_OK;
+	public const int SINGLE = TYPE_OK;
+	public const int TYPE_ONE_BUTTON = TYPE_OK;
+	public const int OK_CANCEL = TYPE_YESNO;
+	public const int RETRY_STATUS_CANCEL = RESULT_NO;
+	public const int RETRY_STATUS_RETRY = RESULT_YES;
+	public const int RESULT_CANCEL = RESULT_NO;
+	public const int DIALOG_RESULT_OK = RESULT_YES;
+	public static class TYPE { public const int OK = TYPE_OK, YESNO = TYPE_YESNO, YES_NO = TYPE_YESNO, AUTOMATIC_LOGIN = TYPE_YESNO; }
+	public static class Type { public const int OK = TYPE_OK, YESNO = TYPE_YESNO; }
+	public static class DialogType { public const int ONE_BUTTON = TYPE_OK, TYPE_YES_ONLY = TYPE_OK; }
+	public static class DIALOG_TYPE { public const int OK = TYPE_OK, OK_CANCEL = TYPE_YESNO, General_1B = TYPE_OK, General_2B = TYPE_YESNO, Communication_State_B = TYPE_YESNO; }
+	public static class DIALOGTYPE { public const int ERROR = TYPE_YESNO, RETRY = TYPE_YESNO, WARNNING_YESNO = TYPE_YESNO; }
+	public static class DIALOG_STYLE { public const int YESNO = TYPE_YESNO; }
+	public static class CommonDialog { public const int OK = TYPE_OK, YES_NO = TYPE_YESNO, NO = RESULT_NO, YES = RESULT_YES; }
+	public static class NetworkErrorType { public const int RETRY_CANCEL = TYPE_YESNO; }
+	public static class PARAM_TYPE { public const int LOGIN_QUIZ = TYPE_YESNO, MONEYTREE = TYPE_YESNO; }
+	public static class SINCE { public const int MESSAGE = TYPE_OK; }
+	public static class Result { public const int NO = RESULT_NO, YES = RESULT_YES; }
 	//----------------------------------------
 	// Use this for initialization
 	protected override void Initialize(){

@@ -59,6 +59,8 @@ public class FriendManager : EL_Singleton<FriendManager>
 		FOLLOW = 7,
 		
 		FOLLOW_DELETE = 8,
+		
+		READY = NONE,	// idle, no request pending
 	}
 	
 	public class FriendInfo

@@ -133,7 +133,7 @@ public class GachaEventCrystal : MonoBehaviour {
 
 		// Only the yellow temple uses a different suffix for the circle texture than for the floor
 		// and wall textures.
-		if (m_gachaMatrix.getTempleType() == GachaMatrix.TempleType.RED) {
+		if (m_gachaMatrix.getTempleType() == GachaMatrix.TempleType.ATTR_FIRE) {
 			texName = "_red";
 			texName2 = "_red";
 		} else if (m_gachaMatrix.getTempleType() == GachaMatrix.TempleType.YELLOW) {

@@ -122,12 +122,12 @@ public class GachaResult : MonoBehaviour
         m_ButtonAnswerSkill.ButtonEnable = (gCardData.cardData.answerSkillData != null);
 
         // 「もう一回出来るよ」初期表示
-        obj_onemore_mate.SetActive(GachaManager.GetInstance().GetExecGachaId() == (int)Consts.GACHA_ID.FRIEND);
-        obj_onemore_crystal.SetActive(GachaManager.GetInstance().GetExecGachaId() == (int)Consts.GACHA_ID.CRYSTAL);
-        obj_onemore_event.SetActive(GachaManager.GetInstance().GetExecGachaId() == (int)Consts.GACHA_ID.EVENT);
+        obj_onemore_mate.SetActive(GachaManager.GetInstance().GetExecGachaId() == Consts.GACHA_ID.FRIEND);
+        obj_onemore_crystal.SetActive(GachaManager.GetInstance().GetExecGachaId() == Consts.GACHA_ID.CRYSTAL);
+        obj_onemore_event.SetActive(GachaManager.GetInstance().GetExecGachaId() == Consts.GACHA_ID.EVENT);
 
         // ガチャボックスは制限がキツイので分岐を入れる(表示だけ無効にするようにする)
-        if ( GachaManager.GetInstance().GetExecGachaId() == (int)Consts.GACHA_ID.BOX ) {
+        if ( GachaManager.GetInstance().GetExecGachaId() == Consts.GACHA_ID.BOX ) {
 
             GachaBoxData p_data = GameManager.GetInstance().GetBoxGachaData();
 
@@ -150,7 +150,7 @@ public class GachaResult : MonoBehaviour
             obj_onemore_ticket_lock.gameObject.SetActive(false);
         }
 
-        obj_onemore_premium_mate.SetActive(GachaManager.GetInstance().GetExecGachaId() == (int)Consts.GACHA_ID.PREMIUM_FRIEND);
+        obj_onemore_premium_mate.SetActive(GachaManager.GetInstance().GetExecGachaId() == Consts.GACHA_ID.PREMIUM_FRIEND);
 
         // 進化マーク表示
         obj_evolution_mark.SetActive(gCardData.cardData.isEvolutionCard());
@@ -313,7 +313,7 @@ public class GachaResult : MonoBehaviour
             }
 
             // ボックスガチャの場合はワンモア表示を更新する
-            if ( GachaManager.GetInstance().GetExecGachaId() == (int)Consts.GACHA_ID.BOX ) {
+            if ( GachaManager.GetInstance().GetExecGachaId() == Consts.GACHA_ID.BOX ) {
                 GachaBoxData p_data = GameManager.GetInstance().GetBoxGachaData();
 
                 // 引けるボックスがなくビンゴに成っていないボックスがひけない
@@ -351,7 +351,7 @@ public class GachaResult : MonoBehaviour
             return;
         }
 
-        if (GachaManager.GetInstance().GetExecGachaId() == (int)Consts.GACHA_ID.BOX) {
+        if (GachaManager.GetInstance().GetExecGachaId() == Consts.GACHA_ID.BOX) {
             GameManager.GetInstance().ChangeScene(GameManager.SceneState.GACHA_MAIN);	// ガチャトップへ戻る
         } else {
             GachaManager.GetInstance().ChangeScene(GachaManager.SCENE.MENU, false);		// ガチャメニューシーンに遷移

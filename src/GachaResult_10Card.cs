@@ -45,7 +45,7 @@ public class GachaResult_10Card : MonoBehaviour
     /// </summary>
     public void initialize()
     {
-        if (GachaManager.GetInstance().GetExecGachaId() == (int)Consts.GACHA_ID.EVENT_10)
+        if (GachaManager.GetInstance().GetExecGachaId() == Consts.GACHA_ID.EVENT_10)
         {
             // 10連召喚ワンモア表示
             m_tuhaoOneMoreObject.SetActive(true);

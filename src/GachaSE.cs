@@ -35,7 +35,7 @@ public class GachaSE : MonoBehaviour {
 	public void CallSE_crystal(int index) {
 		// The sound is chosen by offset from CRYSTAL_GACHA, so the crystal sounds must be
 		// consecutive in the enum.
-		SoundManager.GetInstance().Play((SoundManager.SE)(SoundManager.SE.CRYSTAL_GACHA + index),-1);
+		SoundManager.GetInstance().Play((SoundManager.SE)(SoundManager.SE.GachaOpen + index),-1);
 	}
 
 	/// <summary>
@@ -45,6 +45,6 @@ public class GachaSE : MonoBehaviour {
 	public void CallSE_10Len(int index) {
 		// The sound is chosen by offset from GACHA_10, so the 10-draw sounds must be consecutive
 		// in the enum.
-		SoundManager.GetInstance().Play((SoundManager.SE)(SoundManager.SE.GACHA_10 + index),-1);
+		SoundManager.GetInstance().Play((SoundManager.SE)(SoundManager.SE.Gacha10Len_Thunder + index),-1);
 	}
 }

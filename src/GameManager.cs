@@ -5,7 +5,6 @@ using System.Collections;
 using System.Collections.Generic;
 using Game;
 using Game.Story;
-using SD_Diagnostics;
 
 #pragma warning disable 168
 
@@ -162,7 +161,7 @@ public class GameManager : EL_Singleton<GameManager>
 		randomPresentData = _randomPresentData;
 	}
 
-	private PresentMenu nowPresentMenu = PresentMenu.ALL;
+	private PresentMenu nowPresentMenu = null;
 
 	public PresentMenu GetNowPresentMenu()
 	{
@@ -2938,7 +2937,7 @@ public class GameManager : EL_Singleton<GameManager>
 		case SceneState.BATTLE:
 			// 画面切り替え時とスタートボタン押下時に	ダウングレードが行われていないかチェック
 			var ret = Game.Device.Injustice.Check();
-			if( ret != Game.Error.Code.Complete)
+			if( ret != Game.Error.Code.NONE)
 			{
 				SetGotoOutGame(true);
 				EL_Singleton<DialogManager>.GetInstance().InvokeCommonErrorDialog(
@@ -5268,7 +5267,7 @@ public class GameManager : EL_Singleton<GameManager>
 			UserDeckData currentUserDeckData = (UserDeckData)userDeckDataList[i];
 			// Pairs each card's current turn with that same card's current skill timing, using 0
 			// when it has no skill.
-			ret += currentUserDeckData.currentSPTurn.ToString() + ":" + ((currentUserDeckData.spSkillData != null) ? currentUserDeckData.spSkillData.timing : 0).ToString() + "|";
+			ret += currentUserDeckData.currentSPTurn.ToString() + ":" + ((currentUserDeckData.spSkillData != null) ? (int)currentUserDeckData.spSkillData.timing : 0).ToString() + "|";
 		}
 		return ret;
 	}

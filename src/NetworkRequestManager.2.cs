@@ -2,9 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using System;
-using Communication;
 
-using TPacket; // ?Z?L???
 using IteratorTasks;
 
 public partial class NetworkRequestManager
@@ -71,7 +69,7 @@ public partial class NetworkRequestManager
         // earlier caller never hears back on success.
         userDeckChangeDelegate = _userDeckChangeDelegate;
 
-        Communication.UserDeckChangeAction userDeckChangeAction = new UserDeckChangeAction();
+        UserDeckChangeAction userDeckChangeAction = new UserDeckChangeAction();
         userDeckChangeAction.userDeckChangeErrorDelegate = _userDeckChangeErrorDelegate;
 
         // ?J?[?h???X?g?\??
@@ -164,7 +162,7 @@ public partial class NetworkRequestManager
         // An empty list throws here, before the action is created.
         userCardIdListStr = userCardIdListStr.Substring(0, userCardIdListStr.Length - 1);
 
-        Communication.CardNewTagUpdateAction cardNewTagUpdateAction = new CardNewTagUpdateAction();
+        CardNewTagUpdateAction cardNewTagUpdateAction = new CardNewTagUpdateAction();
 
         ArrayList postDataList = new ArrayList();
         postDataList.Add(new PostData("usercardid", userCardIdListStr));
@@ -216,7 +214,7 @@ public partial class NetworkRequestManager
         requestPictBookCardListStatus = NETWORKREQUESTSTATUS_RUNNING;
         pictBookCardListDelegate = _delegate;
         
-        Communication.PictBookCardListAction pictBookCardListAction = new PictBookCardListAction();
+        PictBookCardListAction pictBookCardListAction = new PictBookCardListAction();
 
         pictBookCardListAction.request2Server();    // ?????N?G?X?g
 
@@ -260,7 +258,7 @@ public partial class NetworkRequestManager
         requestPictBookRewardStatus = NETWORKREQUESTSTATUS_RUNNING;
         pictBookRewardDelegate = _delegate;
 
-        Communication.PictBookRewardAction pictBookRewardAction = new PictBookRewardAction();
+        PictBookRewardAction pictBookRewardAction = new PictBookRewardAction();
 
         pictBookRewardAction.request2Server();    // ?????N?G?X?g
 
@@ -305,7 +303,7 @@ public partial class NetworkRequestManager
         requestGachaDataListStatus = NETWORKREQUESTSTATUS_RUNNING;
         gachaDataListDelegate = _gachaDataListDelegate;
 
-        Communication.GachaListAction gachaListAction = new GachaListAction();
+        GachaListAction gachaListAction = new GachaListAction();
 
         gachaListAction.request2Server();    // ?????N?G?X?g
 
@@ -354,7 +352,7 @@ public partial class NetworkRequestManager
         requestGachaExeStatus = NETWORKREQUESTSTATUS_RUNNING;
         gachaExeDelegate = _gachaExeDelegate;
 
-        Communication.GachaExeAction gachaExeAction = new GachaExeAction();
+        GachaExeAction gachaExeAction = new GachaExeAction();
         
         // POST?????[?h
         ArrayList postDataList = new ArrayList();
@@ -417,7 +415,7 @@ public partial class NetworkRequestManager
         requestPresentDataListStatus = NETWORKREQUESTSTATUS_RUNNING;
         presentDataListDelegate = _presentDataListDelegate;
 
-        Communication.PresentListAction presentListAction = new PresentListAction();
+        PresentListAction presentListAction = new PresentListAction();
 
         // POST?????[?h
         ArrayList postDataList = new ArrayList();
@@ -467,7 +465,7 @@ public partial class NetworkRequestManager
         requestPresentAcceptDataListStatus = NETWORKREQUESTSTATUS_RUNNING;
         presentAcceptDelegate = _presentAcceptDelegate;
 
-        Communication.PresentAcceptAction presentAcceptAction = new PresentAcceptAction();
+        PresentAcceptAction presentAcceptAction = new PresentAcceptAction();
 
         // POST?????[?h
         ArrayList postDataList = new ArrayList();
@@ -532,7 +530,7 @@ public partial class NetworkRequestManager
         requestUserCardDataListStatus = NETWORKREQUESTSTATUS_RUNNING;
         userCardListDelegate = _userCardListDelegate;
 
-        Communication.UserCardListAction userCardListAction = new UserCardListAction();
+        UserCardListAction userCardListAction = new UserCardListAction();
 
         // POST?????[?h(??s??/???[???????????A)
         ArrayList postDataList = new ArrayList();
@@ -728,7 +726,7 @@ public partial class NetworkRequestManager
         ArrayList postDataList = new ArrayList();
         postDataList.Add(new PostData("usercardid", userCardIdListStr));
 
-        Communication.CardSellAction cardSellAction = new CardSellAction();
+        CardSellAction cardSellAction = new CardSellAction();
 
         cardSellAction.cardSellErrorDelegate = _cardSellErrorDelegate;
 
@@ -797,7 +795,7 @@ public partial class NetworkRequestManager
 		// The base card is sent apart from the material list and is not part of it.
 		postDataList.Add(new PostData("baseusercardid", baseUserCardId));
 		
-		Communication.CardCompoAction cardCompoAction = new CardCompoAction();
+		CardCompoAction cardCompoAction = new CardCompoAction();
 
 		cardCompoAction.cardCompoErrorDelegate = _cardCompoErrorDelegate;
 
@@ -866,7 +864,7 @@ public partial class NetworkRequestManager
         postDataList.Add(new PostData("usercardid", userCardIdListStr));
         postDataList.Add(new PostData("baseusercardid", baseUserCardId));
 
-        Communication.CardEvolveAction cardEvolveAction = new CardEvolveAction();
+        CardEvolveAction cardEvolveAction = new CardEvolveAction();
 
         cardEvolveAction.cardEvolveErrorDelegate = _cardEvolveErrorDelegate;
 
@@ -932,7 +930,7 @@ public partial class NetworkRequestManager
         // An empty id list throws here.
         friendIdListStr = friendIdListStr.Substring(0, friendIdListStr.Length - 1);
 
-        Communication.FollowUserAction followUserAction = new FollowUserAction();
+        FollowUserAction followUserAction = new FollowUserAction();
 
         // POST?????[?h
         ArrayList postDataList = new ArrayList();
@@ -993,7 +991,7 @@ public partial class NetworkRequestManager
         // An empty id list throws here.
         friendIdListStr = friendIdListStr.Substring(0, friendIdListStr.Length - 1);
 
-        Communication.DeleteFollowUserAction deleteFollowUserAction = new DeleteFollowUserAction();
+        DeleteFollowUserAction deleteFollowUserAction = new DeleteFollowUserAction();
 
         // POST?????[?h
         ArrayList postDataList = new ArrayList();
@@ -1042,7 +1040,7 @@ public partial class NetworkRequestManager
         requestListFollowingStatus = NETWORKREQUESTSTATUS_RUNNING;
         listFollowingDelegate = _listFollowingDelegate;
 
-        Communication.ListFollowingAction listFollowingAction = new ListFollowingAction();
+        ListFollowingAction listFollowingAction = new ListFollowingAction();
         // This must be set before request2Server, because the action reads it when it builds the
         // request.
         listFollowingAction.pageNo = pageNo;

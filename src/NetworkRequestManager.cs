@@ -2,7 +2,6 @@
 using UnityEngine;
 using System;
 using System.Collections;
-using UMiniGameAnalytics;
 
 public partial class NetworkRequestManager
 {

@@ -3,7 +3,6 @@ using System.IO.Compression;
 using UnityEngine;
 
 using Ionic.Zlib;
-using TcpClientImplementation;
 
 	/// <summary>
 	/// サーバーとのパケット中継で使用する

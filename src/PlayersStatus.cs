@@ -414,7 +414,7 @@ public class PlayersStatus : EL_Singleton<PlayersStatus>
 			// The user settings are read as 0 = off, matching NOTIFACTIONFULL_ENABLE and
 			// NOTIFGRIMORE_ENABLE, whose default is 0, so these reminders stay off until the user
 			// enables them.
-			if (notification.type == UserStatusData.LOCAL_NOTIFICATION_TYPE.ACTION_FULL && notifActionFullEnable == 0) {
+			if (notification.type == UserStatusData.LOCAL_NOTIFICATION_TYPE.ACTIONFULL && notifActionFullEnable == 0) {
 				Debug.Log("Action Full LocalNotification is disabled.");
 				continue;
 			}
@@ -2759,4 +2759,9 @@ public class PlayersStatus : EL_Singleton<PlayersStatus>
 	    ON = 0,
 	    OFF = 1,
 	}
+
+	// Stored BGM/SE value: CONFIG_ON (1) is the muting setting (BGM_ENABLE.OFF, SE_ENABLE.OFF).
+	public enum CONFIG_LATEST { CONFIG_OFF = 0, CONFIG_ON = 1 }
+	// The isAndroid flag of the purchase check.
+	public enum PURCHASE_OS_PARAM { ANDROID = 1 }
 }

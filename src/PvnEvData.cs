@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using GameDBTables;
 
 /// <summary>
 /// Event banner entry for the player, with an optional personal score block.

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using GameDBTables;
 
 /// <summary>
 /// One row of an event leaderboard; rows sort by rankOrder in ascending order.

@@ -1,5 +1,4 @@
 using UnityEngine;
-using GameDBTables;
 
 /// <summary>
 /// Event summary shown in ranking screens.

@@ -1,9 +1,6 @@
 using UnityEngine;
 using System.Reflection;
 
-using DataBase;
-using RequestData;
-using LunchDataCache;
 
 [System.Serializable]
 public class QuestData : AbstractData

@@ -1,9 +1,5 @@
 using UnityEngine;
 
-using RequestData;
-using DataBase;
-using UIUtils;
-using LunchDataCache;
 
 /// <summary>
 /// Event dungeon quest, which has a subtitle and takes its step id from "qdi".

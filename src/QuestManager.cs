@@ -87,6 +87,8 @@ public class QuestManager : EL_Singleton<QuestManager>
     
     public const int STATE_RETIRE = 19;
     public const int STATE_TALK_BOSS_AFTER = 20;
+    // Names that callers from another version use for these states; the stand-by states (-1) are never entered here.
+    public static class State { public const int Battle_Boss = STATE_BOSS, Quest_Event = STATE_EVENT_BOSS_BATTLE, ON_DH_STAND_BY_BATTLE = -1, ON_RAID_STAND_BY_BATTLE = -1; }
     
     /***************** トレジャーステート ******************/
     public const int TRESURE_INIT = 0;
@@ -167,6 +169,7 @@ public class QuestManager : EL_Singleton<QuestManager>
         Win = 0,
         Lose = 1,
     }
+    public static class RESULT_TYPE { public const QuestResult WIN = QuestResult.Win; }
     public enum LoseType
     {
         None = 0,
@@ -2363,7 +2366,7 @@ public class QuestManager : EL_Singleton<QuestManager>
 
         EL_Singleton<GameManager>.GetInstance().SetGotoOutGame(true);
         // PvN retires go back to the guild screen and all other modes go to the home screen.
-        EL_Singleton<GameManager>.GetInstance().ChangeScene(EL_Singleton<GameManager>.GetInstance().GetQuestMode() == GameManager.QUEST_MODE.PVN ? GameManager.SceneState.GUILD_MAIN : GameManager.SceneState.HOME);
+        EL_Singleton<GameManager>.GetInstance().ChangeScene(EL_Singleton<GameManager>.GetInstance().GetQuestMode() == GameManager.QUEST_MODE.PVN ? GameManager.SceneState.GUILD_MAIN : GameManager.SceneState.WORLD);
         EL_Singleton<PlayersStatus>.GetInstance().SetUserStatusData(_user, true);
     }
 

@@ -1,7 +1,5 @@
 using UnityEngine;
 
-using DataBase;
-using RequestData;
 
 /// <summary>
 /// One step of a quest: a reward or encounter type, its value, an optional quiz and, for battles,

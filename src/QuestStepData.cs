@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using DataBase;
 
 /// <summary>
 /// Parses the JSON array of steps for a quest, one QuestStep per element.

@@ -1434,7 +1434,7 @@ public class QuizManager : EL_Singleton<QuizManager>
                     raidQuizTime -= Time.deltaTime;
                 }
 
-                if ((m_question != null) && (m_question.GetCorrectState() != Quiz.CorrectState.Play))
+                if ((m_question != null) && (m_question.GetCorrectState() != Quiz.CorrectState.Unsettled))
                 {
                     if (EL_Singleton<GameManager>.GetInstance().IsDefender())
                     {
@@ -3078,7 +3078,7 @@ public class QuizManager : EL_Singleton<QuizManager>
             
 		    switch(EL_Singleton<GameManager>.GetInstance().GetQuestMode())
 	        {
-	            case GameManager.QUEST_MODE.AREA:
+	            case GameManager.QUEST_MODE.NORMAL:
 					int stage_id = 0;
 					if(GameManager.GetInstance().GetCurrentStageData() != null)
 					{
@@ -4813,7 +4813,7 @@ public class QuizManager : EL_Singleton<QuizManager>
             // The question text is revealed one character per frame.
             textDraw = Mathf.Min(QuestionText.Length, textDraw + 1.0f);
 
-            if (m_raidQuizInfo.quiz.GetCorrectState() != Quiz.CorrectState.Play)
+            if (m_raidQuizInfo.quiz.GetCorrectState() != Quiz.CorrectState.Unsettled)
             {
                 if (m_raidQuizInfo.quiz.GetCorrectState() == Quiz.CorrectState.Correct)
                 {
@@ -5457,7 +5457,7 @@ public class QuizManager : EL_Singleton<QuizManager>
     #region ジャンルレベル付け
     public void Randowm_GenreLevel (QuizData.Genre genre) {
 		
-		if(GameManager.GetInstance().GetQuestMode() == GameManager.QUEST_MODE.AREA) {
+		if(GameManager.GetInstance().GetQuestMode() == GameManager.QUEST_MODE.NORMAL) {
 			// BOSS
 			int stage_id = 0;
 			if(GameManager.GetInstance().GetCurrentStageData() != null)

@@ -39,6 +39,13 @@ public class RaidBattleQueue : MonoBehaviour
 		/** 最大数 */
 		Max,
 	}
+	// CommandData.type values under the names QuizManager uses; the member quiz notices come after Max.
+	public static class Command
+	{
+		public const int Attack = (int)CommandType.PartyAttack, EnemyAttack = (int)CommandType.EnemyAttack, Shout = (int)CommandType.Shout,
+			CoopAttack = (int)CommandType.CoopAttack, PartyDie = (int)CommandType.Died, Continue = (int)CommandType.Continue,
+			Logout = (int)CommandType.Logout, Login = (int)CommandType.Login, MemberAnswer = (int)CommandType.Max, MemberCutIn = (int)CommandType.Max + 1;
+	}
 	/// <summary>
 	/// データ保管クラス
 	/// </summary>

@@ -1,9 +1,6 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using BattleModeServerRequest;
-using IOTCommon;
-using IO_TYPE;
 
 /// <summary>
 /// Screen-space layer for a shared boss battle. Init must run before the enemy setters do anything,

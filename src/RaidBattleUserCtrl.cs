@@ -2,9 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using System.Collections;
-using IOTCommon;
-using IO_TYPE;
-using BattleModeServerRequest;
 
 /// <summary>
 /// Drives one party member's model through a queue of commands. Only the IDLE state dequeues, so

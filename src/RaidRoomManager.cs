@@ -210,7 +210,7 @@ public class RaidRoomManager : EL_Singleton<RaidRoomManager>
                 isLeader = true;
             }
             RaidMemberListItem script = item.GetComponent<RaidMemberListItem>();
-            script.SetData(memberDataList[i], isLeader, posIndex);
+            script.SetData(memberDataList[i], isLeader, posIndex, null, null);
             newMemberList.Add(script);
 
             // リーダーかどうか

@@ -1,7 +1,6 @@
 using System;
 using System.Text;
 using UnityEngine;
-using ZYFONT;
 
 /// <summary>
 /// Retire confirmation: the player must answer YES to two dialogs in turn before the battle is

@@ -358,7 +358,7 @@ public class ShopManager : EL_Singleton<ShopManager> ,IPurchase
 
 		NetworkRequestManager.GetInstance().requestCheckPurchase(
 			GetPurchaseIdString(),
-			EL_Singleton<PlayersStatus>.GetInstance().GetConfigStatus_STOPPER() == (int)PlayersStatus.STOPPER_STATUS.ON ? (int)PlayersStatus.STOPPER_STATUS.ON : (int)PlayersStatus.STOPPER_STATUS.OFF,
+			EL_Singleton<PlayersStatus>.GetInstance().GetConfigStatus_STOPPER() == (int)PlayersStatus.STOPPER_ENABLE.ON ? (int)PlayersStatus.STOPPER_ENABLE.ON : (int)PlayersStatus.STOPPER_ENABLE.OFF,
 			(int)PlayersStatus.PURCHASE_OS_PARAM.ANDROID,
 			this.CheckPurchase_CompleteDelegate);
 	}

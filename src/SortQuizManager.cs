@@ -241,7 +241,7 @@ public class SortQuizManager : EL_Singleton<SortQuizManager>
 						state = STATE_RETIRE;	
 						EL_Singleton<QuestManager>.GetInstance()
 							.DestroyTreasureBox();	
-						EL_Singleton<GameManager>.GetInstance().ChangeScene(EL_Singleton<GameManager>.GetInstance().GetQuestMode() == GameManager.QUEST_MODE.PVN? GameManager.SceneState.PVN_MAIN :GameManager.SceneState.QUEST_MAIN);	
+						EL_Singleton<GameManager>.GetInstance().ChangeScene(EL_Singleton<GameManager>.GetInstance().GetQuestMode() == GameManager.QUEST_MODE.PVN? GameManager.SceneState.GUILD_MAIN :GameManager.SceneState.AREA);	
 						return;
                     } else if(ret == 0) {
 						state = state_bk;		
@@ -530,7 +530,7 @@ public class SortQuizManager : EL_Singleton<SortQuizManager>
         // Only this path flags a return to the out-game screens. The PvN callback below goes to
         // the guild scene instead.
         EL_Singleton<GameManager>.GetInstance().SetGotoOutGame(true);
-        EL_Singleton<GameManager>.GetInstance().ChangeScene(EL_Singleton<GameManager>.GetInstance().GetQuestMode() == GameManager.QUEST_MODE.PVN? GameManager.SceneState.PVN_MAIN :GameManager.SceneState.QUEST_MAIN);
+        EL_Singleton<GameManager>.GetInstance().ChangeScene(EL_Singleton<GameManager>.GetInstance().GetQuestMode() == GameManager.QUEST_MODE.PVN? GameManager.SceneState.GUILD_MAIN :GameManager.SceneState.AREA);
     }
 
     void DelegatePvnRetire(int result, RewardData _data, UserStatusData _usd,

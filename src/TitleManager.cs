@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
 using System.Collections;
-using ProtocolBuffer;
 
 public class TitleManager : EL_Singleton<TitleManager> {
 

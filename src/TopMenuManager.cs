@@ -1,5 +1,4 @@
 using UnityEngine;
-using TcpProtocol.MasterData;
 
 public class TopMenuManager : EL_Singleton<TopMenuManager>
 {

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using CommonLogic;
 
 /*=======================================
  VIP特典関連 Action class

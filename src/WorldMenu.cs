@@ -249,8 +249,8 @@ public class WorldMenu : MonoBehaviour
         {
             // Topメニュー表示中はバナー消失
             TopMenu.MENU_MODE topMenuMode = EL_Singleton<TopMenu>.GetInstance().GetMenuMode();
-            renderer_banner_cloth.enabled = topMenuMode == TopMenu.MENU_MODE.NONE && m_rankResult == null; // ギルドランキングでバナー禁止
-            renderer_banner_frame.enabled = topMenuMode == TopMenu.MENU_MODE.NONE && m_rankResult == null;
+            renderer_banner_cloth.enabled = topMenuMode == TopMenu.MENU_MODE.DISABLE && m_rankResult == null; // ギルドランキングでバナー禁止
+            renderer_banner_frame.enabled = topMenuMode == TopMenu.MENU_MODE.DISABLE && m_rankResult == null;
 
             bool isShopPage = EL_Singleton<ShopManager>.GetInstance() != null;
             // These states and an open shop hide the banner even when the checks above would show
@@ -381,7 +381,7 @@ public class WorldMenu : MonoBehaviour
                 if (areaState == Consts.PROGRESS.NEW)
                 {
                     // Only the in-memory area data is changed from NEW to OPEN.
-                    _area_data.state = (int)Consts.PROGRESS.OPEN;
+                    _area_data.state = (int)Consts.PROGRESS.NORMAL;
                 }
 
                 // シーン遷移Start

@@ -29,7 +29,7 @@ namespace Game.World
 
             public override bool check()
             {
-                return EL_Singleton<PlayersStatus>.GetInstance().GetTutorialId() >= 16;
+                return (int)EL_Singleton<PlayersStatus>.GetInstance().GetTutorialId() >= 16;
             }
 
             public override void exec(UnityEngine.GameObject parent)

@@ -1,0 +1,5 @@
+//ダイアログで押されたボタン (DialogManager.RESULT_*)
+public enum ButtonId
+{
+	Yes = DialogManager.RESULT_YES,
+}
