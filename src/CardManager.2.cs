@@ -609,7 +609,7 @@ public partial class CardManager : EL_Singleton<CardManager>
     }
 
 //==================================================================
-    private void DelegateMix(int result, ComposedCardData composed, ArrayList userCardDataList, ArrayList levelUpInfoDataArray)
+    private void DelegateMix(int result, ComposedCardData composed, ArrayList userCardDataList, ArrayList levelUpInfoDataArray, bool isAwakeSkillUp, int oldAwakeSkillLevel, int newAwakeSkillLevel)
 //==================================================================
     {
         Debug.Log("RESULT:" + result);

@@ -86,7 +86,7 @@ public partial class CardManager : EL_Singleton<CardManager>
 
 	private int CardsLimit = 999;
 
-	private int CardsCount = 999;
+	private int CardsCount = 0;
 
 	//* カードリストのページ先頭番号(ページング制御をするための数。) */
 	private int ListPage = 0;

@@ -193,6 +193,43 @@ public partial class NetworkRequestManager : EL_Singleton<NetworkRequestManager>
 	private Action<int, DefenceHistoryInfoData, List<DefenceHistoryData>> m_delegateDefenceHistory;
 	private Action<int, DefenceMemberInfoData, List<DefenceMemberData>> m_delegateDefenceMember;
 	private DelegateLogSend m_delegateLogSend;
+
+	private Action<int> registerUserDelegate;
+	private UserStatusDelegate userStatusDelegate;
+	private CheckAssociateByDeviceIdDelegate checkAssociateByDeviceIdDelegate;
+	private CheckAssociateByWeiboIdDelegate checkAssociateByWeiboIdDelegate;
+	private AssociateDeviceIdAndWeiboIdDelegate associateDeviceIdAndWeiboIdDelegate;
+	private Action<int, int, int, ArrayList, ArrayList, int> stampGetDelegate;
+	private Action<int, string> vipLoginBonusDelegate;
+	private Action<int, int> dailyCrystalDelegate;
+	private Action<int> moneyTreeButtonDelegate;
+	private Action<int, int> moneyTreeDelegate;
+	private Action<int, List<SerialData>> serialListDelegate;
+	private Action<int> inputSerialDelegate;
+	private Action<int, int, List<LoginQuizRewardData>> loginQuizRewardDelegate;
+	private Action<int, LoginQuizData> loginQuizDataDelegate;
+	private Action<int, LoginQuizResultData> loginQuizResultDelegate;
+	private ListEventDelegate listEventDelegate;
+	private ListEventDungeonDelegate listEventDungeonDelegate;
+	private BattleLogSendDelegate battleLogSendDelegate;
+	private PvnLogSendDelegate pvnLogSendDelegate;
+	private Action<int, UserStatusData, PvnUserResultData, ArrayList, PvnEvResultData> pvnLoseSendDelegate;
+	private Action<int, ArrayList> additionalQuizDelegate;
+	private GoodGenreQuizDelegate goodGenreQuizDelegate;
+	private Action<int, GuildInfoData> guildInfoDelegate;
+	private Action<int, bool, int, List<PvnEventHistoryData>> pvnEventHistoryDelegate;
+	private Action<int, string, ArrayList, UserStatusData> pvnMatchingDelegate;
+	private Action<int, bool, PvnEventRankInfoData, PvnEventRankData, List<PvnEventRankData>> pvnEventRankingDelegate;
+	private FriendDetailDelegate friendDetailDelegate;
+	private Action<int, ArrayList, FriendTotalNumData> listFollowerDelegate;
+	private Action<int, int, ArrayList> friendCandidateDelegate;
+	private Action<int, int> sendGreetingDelegate;
+	private Action<int> userCommentUpdateDelegate;
+	private SendMessageDelegate sendMessageDelegate;
+	private Action<int, ArrayList, int> listMessageDelegate;
+	private Action<int, ArrayList, int> listMessageSendFriendDelegate;
+	private Action<int> defenceSendDamageDelegate;
+	private Action<int, DefenceRecvDamageData> defenceRecvDamageDelegate;
 	#endregion
 
 	#region Actions kept while their reply is awaited
@@ -224,6 +261,9 @@ public partial class NetworkRequestManager : EL_Singleton<NetworkRequestManager>
 	// Card images of the current batch: how many were asked and how many arrived.
 	private int totalUserCardCount;
 	private int cardCount;
+	// Images loaded one after another (requestImagesByPathSuccessively), until cancelled.
+	private Coroutine successiveImageCoroutine;
+	private RequestImageAction successiveImageAction;
 
 	/// <summary>
 	/// The status code for a failed request task.

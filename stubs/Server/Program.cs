@@ -59,6 +59,7 @@ public sealed class StubServer : IDisposable
 
     void Handle(HttpListenerContext ctx)
     {
+        if (ctx.Request.IsWebSocketRequest) { RaidRelay.Accept(ctx).Wait(); return; }
         var req = ctx.Request;
         var res = ctx.Response;
         string body;
@@ -83,7 +84,7 @@ public sealed class StubServer : IDisposable
                 }
                 else
                 {
-                    bytes = Encoding.UTF8.GetBytes(File.ReadAllText(file).Replace("{host}", Url));
+                    bytes = Encoding.UTF8.GetBytes(File.ReadAllText(file).Replace("{host}", Url).Replace("{hostAddr}", Url.Substring("http://".Length)));
                     res.ContentType = file.EndsWith(".json") ? "application/json" : "text/plain";
                 }
             }

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+//ScrollList の1行
+public class ScrollListItem : MonoBehaviour
+{
+}
