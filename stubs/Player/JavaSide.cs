@@ -86,6 +86,16 @@ public static class JavaSide
             case "getDefaultUserAgent": return UserAgent;
             case "GetMessageFromGCM": return "";
             case "IsNewVersionAppExists": return false;
+            case "getSoundResume": return 0;
+            case "Md5Sum": return Md5(Convert.ToString(args.Length > 0 ? args[0] : ""));
+            case "getAPKListFromDevice":
+            case "GetInstallReferrer": return "";
+            case "androidLog":
+                Log(method, args);
+                return null;
+            case "applicationQuit":
+                Application.Quit();
+                return null;
             case "RequestPurchase":
             case "RestorePurchasedItem":
                 Log(method, args, " -> unpaid");

@@ -3,7 +3,6 @@ using System;
 using System.Collections;
 using System.Globalization;
 using System.Text;
-using System.Text.Json;
 
 public class JSONObject
 {
@@ -26,67 +25,87 @@ public class JSONObject
 	public JSONObject(string json)
 	{
 		if (string.IsNullOrEmpty(json)) return;
+		int at = 0;
 		try
 		{
-			var r = new Utf8JsonReader(Encoding.UTF8.GetBytes(json));
-			if (!r.Read()) return;
-			Fill(ref r, this);
-			if (r.Read()) throw new JsonException("extra text after the value");
+			Parse(json, ref at, this);
+			Skip(json, ref at);
+			if (at < json.Length) throw new FormatException("extra text after the value at " + at);
 		}
-		catch (JsonException e)
+		catch (FormatException e)
 		{
 			type = Type.NULL; list.Clear(); keys.Clear(); str = null; n = 0; i = 0; useInt = false; b = false;
 			UnityEngine.Debug.LogWarning("improper JSON formatting: " + e.Message);
 		}
 	}
 
-	static void Fill(ref Utf8JsonReader r, JSONObject o)
+	static void Skip(string s, ref int at) { while (at < s.Length && char.IsWhiteSpace(s[at])) at++; }
+
+	static FormatException Bad(string s, int at) { return new FormatException("unexpected " + (at < s.Length ? "'" + s[at] + "'" : "end") + " at " + at); }
+
+	// Parses one value. As the old parser, an empty element of an array or object ("[,1]") reads as a NULL value.
+	static void Parse(string s, ref int at, JSONObject o)
 	{
-		switch (r.TokenType)
+		Skip(s, ref at);
+		if (at >= s.Length) throw Bad(s, at);
+		char c = s[at];
+		if (c == '{' || c == '[')
 		{
-			case JsonTokenType.StartObject:
-				o.type = Type.OBJECT;
-				while (r.Read() && r.TokenType != JsonTokenType.EndObject)
+			bool obj = c == '{';
+			char end = obj ? '}' : ']';
+			o.type = obj ? Type.OBJECT : Type.ARRAY;
+			at++;
+			Skip(s, ref at);
+			if (at < s.Length && s[at] == end) { at++; return; }
+			while (true)
+			{
+				Skip(s, ref at);
+				if (obj)
 				{
-					string key = Text(ref r);
-					r.Read();
-					var c = new JSONObject();
-					Fill(ref r, c);
-					o.keys.Add(key);
-					o.list.Add(c);
+					if (at >= s.Length || s[at] != '"') throw Bad(s, at);
+					o.keys.Add(Text(s, ref at));
+					Skip(s, ref at);
+					if (at >= s.Length || s[at] != ':') throw Bad(s, at);
+					at++;
 				}
-				break;
-			case JsonTokenType.StartArray:
-				o.type = Type.ARRAY;
-				while (r.Read() && r.TokenType != JsonTokenType.EndArray)
-				{
-					var c = new JSONObject();
-					Fill(ref r, c);
-					o.list.Add(c);
-				}
-				break;
-			case JsonTokenType.String: o.type = Type.STRING; o.str = Text(ref r); break;
-			case JsonTokenType.Number:
-				o.type = Type.NUMBER;
-				if (r.TryGetInt64(out long l)) { o.i = l; o.useInt = true; o.n = l; }
-				else o.n = (float)r.GetDouble();
-				break;
-			case JsonTokenType.True: o.type = Type.BOOL; o.b = true; break;
-			case JsonTokenType.False: o.type = Type.BOOL; o.b = false; break;
+				var child = new JSONObject();
+				Skip(s, ref at);
+				if (at < s.Length && (s[at] == ',' || s[at] == end)) { } else Parse(s, ref at, child);
+				o.list.Add(child);
+				Skip(s, ref at);
+				if (at < s.Length && s[at] == ',') { at++; continue; }
+				if (at < s.Length && s[at] == end) { at++; return; }
+				throw Bad(s, at);
+			}
 		}
+		if (c == '"') { o.type = Type.STRING; o.str = Text(s, ref at); return; }
+		int start = at;
+		while (at < s.Length && "+-.0123456789eE".IndexOf(s[at]) >= 0) at++;
+		if (at > start)
+		{
+			string num = s.Substring(start, at - start);
+			o.type = Type.NUMBER;
+			if (long.TryParse(num, NumberStyles.AllowLeadingSign, CultureInfo.InvariantCulture, out long l)) { o.i = l; o.useInt = true; o.n = l; }
+			else if (double.TryParse(num, NumberStyles.Float, CultureInfo.InvariantCulture, out double d)) o.n = (float)d;
+			else throw Bad(s, start);
+			return;
+		}
+		if (string.CompareOrdinal(s, at, "true", 0, 4) == 0) { o.type = Type.BOOL; o.b = true; at += 4; return; }
+		if (string.CompareOrdinal(s, at, "false", 0, 5) == 0) { o.type = Type.BOOL; o.b = false; at += 5; return; }
+		if (string.CompareOrdinal(s, at, "null", 0, 4) == 0) { at += 4; return; }
+		throw Bad(s, at);
 	}
 
-	// The text of a string token with its escapes decoded, except \uXXXX, which stays as its 6 characters.
-	static string Text(ref Utf8JsonReader r)
+	// A string token with its escapes decoded, except \uXXXX, which stays as its 6 characters.
+	static string Text(string s, ref int at)
 	{
-		string s = Encoding.UTF8.GetString(r.ValueSpan);
-		if (!r.ValueIsEscaped) return s;
-		var sb = new StringBuilder(s.Length);
-		for (int k = 0; k < s.Length; k++)
+		var sb = new StringBuilder();
+		for (at++; at < s.Length; at++)
 		{
-			char c = s[k];
-			if (c != '\\' || k + 1 >= s.Length) { sb.Append(c); continue; }
-			char e = s[++k];
+			char c = s[at];
+			if (c == '"') { at++; return sb.ToString(); }
+			if (c != '\\' || at + 1 >= s.Length) { sb.Append(c); continue; }
+			char e = s[++at];
 			switch (e)
 			{
 				case 'n': sb.Append('\n'); break;
@@ -98,7 +117,7 @@ public class JSONObject
 				default: sb.Append(e); break;
 			}
 		}
-		return sb.ToString();
+		throw Bad(s, at);
 	}
 
 	static JSONObject Num(long v) { return new JSONObject(Type.NUMBER) { n = v, i = v, useInt = true }; }

@@ -24,6 +24,7 @@ namespace UnityEngine
                 Console.Out.WriteLine(mark + text);
                 Console.Out.Flush();
             }
+            Engine.OnLog?.Invoke(mark + text);
             Application.Logged(text, stackTrace ?? "", type);
         }
     }

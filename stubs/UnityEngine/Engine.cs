@@ -16,6 +16,8 @@ namespace UnityEngine
         public static bool QuitRequested;
         public static Action<string> LoadLevelHandler;
         public static Func<string, string, object[], Type, object> JavaHandler;
+        // Every log line as the console shows it (tests read the run through it).
+        public static Action<string> OnLog;
         public static string DataPath = Path.Combine(Directory.GetCurrentDirectory(), "src");
         public static string PersistentDataPath = Path.Combine(Path.GetTempPath(), "player-data", "files");
         public static string TemporaryCachePath = Path.Combine(Path.GetTempPath(), "player-data", "cache");

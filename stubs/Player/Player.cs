@@ -6,7 +6,7 @@ using System.Reflection;
 using System.Threading;
 using UnityEngine;
 
-public static class Program
+public static class Player
 {
     // The objects resident in each scene (jobs.md §1.1); each holds the game component of its name.
     static readonly string[] SplashScene = { "SplashManager" };
@@ -14,6 +14,7 @@ public static class Program
     {
         "GameManager", "PlayersStatus", "SoundManager", "BattleDataManager", "AsyncManager", "AchievementManager",
         "UmengAnalytics", "WebSocketManager", "FaderManager", "WorkManager", "NetworkRequestManager",
+        "DialogManager", "EX2D_GUIController", "GooglePlayGameService",
     };
 
     static readonly Assembly game = Assembly.Load("Game");
@@ -28,13 +29,8 @@ public static class Program
             else if (args[i] == "--data") data = args[i + 1];
             else { Console.Error.WriteLine("usage: Player [--server http://127.0.0.1:PORT] [--data DIR]"); return 2; }
         }
-        Engine.DataPath = Path.GetFullPath(data ?? FindData());
-        if (server != null) SetServer(server);
-        JavaSide.Install();
-        Engine.LoadLevelHandler = LoadScene;
-        LoadScene("Splash");
+        Start(server, data);
         new Thread(ReadCommands) { IsBackground = true }.Start();
-        Engine.Paced = true;
         while (!Engine.QuitRequested)
         {
             while (!Engine.QuitRequested && commands.TryDequeue(out string line))
@@ -42,10 +38,27 @@ public static class Program
                 try { Execute(line); }
                 catch (Exception e) { UnityEngine.Debug.LogException(e); }
             }
-            JavaSide.RunPending();
-            Engine.Frame();
+            Step();
         }
         return 0;
+    }
+
+    // Sets up the host and loads the first scene; the caller then runs frames (Step) and commands (Execute).
+    public static void Start(string server, string data)
+    {
+        Engine.DataPath = Path.GetFullPath(data ?? FindData());
+        if (server != null) SetServer(server);
+        JavaSide.Install();
+        Engine.LoadLevelHandler = LoadScene;
+        Engine.Paced = true;
+        LoadScene("Splash");
+    }
+
+    // One frame, after what the Java side sent back.
+    public static void Step()
+    {
+        JavaSide.RunPending();
+        Engine.Frame();
     }
 
     // The data folder: src/ of the repository the exe was built from.
@@ -85,7 +98,7 @@ public static class Program
         while ((line = Console.In.ReadLine()) != null) if (line.Trim().Length > 0) commands.Enqueue(line.Trim());
     }
 
-    static void Execute(string line)
+    public static void Execute(string line)
     {
         UnityEngine.Debug.Log("> " + line);
         string[] p = line.Split(new[] { ' ' }, 4, StringSplitOptions.RemoveEmptyEntries);
@@ -101,7 +114,7 @@ public static class Program
                 Press(p[1], p[2], p[3]);
                 break;
             case "wait" when p.Length == 2 && float.TryParse(p[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float s):
-                for (int n = (int)Math.Round(s * 30); n > 0 && !Engine.QuitRequested; n--) { JavaSide.RunPending(); Engine.Frame(); }
+                for (int n = (int)Math.Round(s * 30); n > 0 && !Engine.QuitRequested; n--) Step();
                 break;
             case "quit":
                 Application.Quit();
@@ -113,16 +126,21 @@ public static class Program
     }
 
     // A tap on the button named BUTTON under OBJECT, which the prefab wires to METHOD on OBJECT.
-    static void Press(string objectName, string method, string button)
+    static void Press(string objectName, string method, string buttonName)
     {
         GameObject target = GameObject.Find(objectName);
         if (target == null) { UnityEngine.Debug.LogError("press: no object " + objectName); return; }
         Transform found = null;
-        foreach (Transform t in target.GetComponentsInChildren<Transform>(true)) if (t.name == button) { found = t; break; }
-        found ??= target.transform.FindChild(button);
-        if (found == null) { UnityEngine.Debug.LogError("press: no button " + button + " under " + objectName); return; }
+        foreach (Transform t in target.GetComponentsInChildren<Transform>(true)) if (t.name == buttonName) { found = t; break; }
+        found ??= target.transform.FindChild(buttonName);
+        if (found == null) { UnityEngine.Debug.LogError("press: no button " + buttonName + " under " + objectName); return; }
         Type buttonType = game.GetType("EX2D_Button");
-        object arg = buttonType != null ? found.GetComponent(buttonType) : null;
-        target.SendMessage(method, arg ?? found.gameObject);
+        Component button = buttonType != null ? found.GetComponent(buttonType) : null;
+        if (button != null && (!((Behaviour)button).enabled || !(bool)buttonType.GetField("ButtonEnable").GetValue(button)))
+        {
+            UnityEngine.Debug.LogWarning("press: button " + buttonName + " is disabled");
+            return;
+        }
+        target.SendMessage(method, (object)button ?? found.gameObject);
     }
 }

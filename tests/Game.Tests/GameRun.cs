@@ -1,0 +1,65 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using UnityEngine;
+using Xunit;
+
+[CollectionDefinition("Engine", DisableParallelization = true)]
+public class EngineCollection { }
+
+// Runs the game as the Player does (scene Splash, then Main), against an in-process server stand-in, and keeps its log.
+public sealed class GameRun : IDisposable
+{
+	public readonly List<string> Log = new List<string>();
+	public readonly StubServer Server;
+	readonly string home = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+
+	public GameRun(bool serverUp = true)
+	{
+		Engine.Reset();
+		Engine.PersistentDataPath = Path.Combine(home, "files");
+		Engine.TemporaryCachePath = Path.Combine(home, "cache");
+		Engine.OnLog = line => { lock (Log) Log.Add(line); };
+		int port = FreePort();
+		if (serverUp) Server = StubServer.Start(port, StubServer.DefaultDataDir());
+		Player.Start("http://127.0.0.1:" + port, null);
+	}
+
+	static int FreePort()
+	{
+		var l = new TcpListener(IPAddress.Loopback, 0);
+		l.Start();
+		int port = ((IPEndPoint)l.LocalEndpoint).Port;
+		l.Stop();
+		return port;
+	}
+
+	// Typed commands, as on the Player's standard input.
+	public void Type(params string[] lines) { foreach (string line in lines) Player.Execute(line); }
+
+	// Runs frames until the condition holds; false if it didn't within the game time given.
+	public bool RunUntil(Func<bool> condition, float seconds)
+	{
+		for (int n = (int)(seconds / Time.deltaTime); n > 0; n--)
+		{
+			if (condition()) return true;
+			Player.Step();
+		}
+		return condition();
+	}
+
+	public bool Saw(string text) { lock (Log) return Log.Any(l => l.Contains(text)); }
+
+	public string[] Lines(string prefix) { lock (Log) return Log.Where(l => l.StartsWith(prefix)).ToArray(); }
+
+	public void Dispose()
+	{
+		Server?.Dispose();
+		Engine.OnLog = null;
+		Engine.Reset();
+		try { Directory.Delete(home, true); } catch (IOException) { }
+	}
+}
