@@ -64,7 +64,7 @@ public class AbstractData
 	{
 		JSONObject field = getField(jsonObject, name);
 		if (field == null) {
-			return string.Empty;
+			return null;
 		}
 		return (field.type == JSONObject.Type.STRING) ? field.str : field.print();
 	}

@@ -14,20 +14,21 @@ public sealed class StubServer : IDisposable
     static readonly byte[] BlankPng = MakeBlankPng();
 
     readonly HttpListener listener = new HttpListener();
-    readonly string dataDir;
+    // The folders answers come from, first match wins: a test's own answers may stand before the default data/.
+    readonly string[] dataDirs;
 
     public string Url { get; }
 
-    StubServer(int port, string dataDir)
+    StubServer(int port, string[] dataDirs)
     {
-        this.dataDir = Path.GetFullPath(dataDir);
+        this.dataDirs = Array.ConvertAll(dataDirs, Path.GetFullPath);
         Url = "http://127.0.0.1:" + port;
         listener.Prefixes.Add(Url + "/");
     }
 
-    public static StubServer Start(int port, string dataDir)
+    public static StubServer Start(int port, params string[] dataDirs)
     {
-        var server = new StubServer(port, dataDir);
+        var server = new StubServer(port, dataDirs);
         server.listener.Start();
         Task.Run(server.Serve);
         return server;
@@ -106,12 +107,13 @@ public sealed class StubServer : IDisposable
     {
         string query2 = Uri.UnescapeDataString(query.TrimStart('?')).Replace('&', '_');
         string[] tries = { query2.Length > 0 ? path + "/" + query2 + ".json" : null, path + ".json", path };
-        foreach (string t in tries)
-        {
-            if (t == null) continue;
-            string full = Path.Combine(dataDir, t);
-            if (File.Exists(full)) return full;
-        }
+        foreach (string dataDir in dataDirs)
+            foreach (string t in tries)
+            {
+                if (t == null) continue;
+                string full = Path.Combine(dataDir, t);
+                if (File.Exists(full)) return full;
+            }
         return null;
     }
 
@@ -152,12 +154,12 @@ public static class Program
     {
         if (args.Length < 1 || !int.TryParse(args[0], out int port))
         {
-            Console.Error.WriteLine("usage: Server PORT [DATA_DIR]");
+            Console.Error.WriteLine("usage: Server PORT [DATA_DIR...]");
             return 2;
         }
-        string dataDir = args.Length > 1 ? args[1] : StubServer.DefaultDataDir();
-        using var server = StubServer.Start(port, dataDir);
-        Console.WriteLine("Serving " + Path.GetFullPath(dataDir) + " at " + server.Url);
+        string[] dataDirs = args.Length > 1 ? args[1..] : new[] { StubServer.DefaultDataDir() };
+        using var server = StubServer.Start(port, dataDirs);
+        Console.WriteLine("Serving " + string.Join(", ", dataDirs) + " at " + server.Url);
         Thread.Sleep(Timeout.Infinite);
         return 0;
     }

@@ -17,16 +17,19 @@ public sealed class GameRun : IDisposable
 	public readonly StubServer Server;
 	readonly string home = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
 
-	public GameRun(bool serverUp = true)
+	// answers: folders under tests/Game.Tests/data whose files the server answers before its own data/.
+	public GameRun(bool serverUp = true, params string[] answers)
 	{
 		Engine.Reset();
 		Engine.PersistentDataPath = Path.Combine(home, "files");
 		Engine.TemporaryCachePath = Path.Combine(home, "cache");
 		Engine.OnLog = line => { lock (Log) Log.Add(line); };
 		int port = FreePort();
-		if (serverUp) Server = StubServer.Start(port, StubServer.DefaultDataDir());
+		if (serverUp) Server = StubServer.Start(port, answers.Select(a => Path.Combine(TestData, a)).Append(StubServer.DefaultDataDir()).ToArray());
 		Player.Start("http://127.0.0.1:" + port, null);
 	}
+
+	static readonly string TestData = Path.Combine(Path.GetDirectoryName(typeof(GameRun).Assembly.Location), "..", "..", "..", "data");
 
 	static int FreePort()
 	{

@@ -52,6 +52,10 @@ public class PluginsTests
 	[Fact]
 	public void MalformedJsonGivesNull()
 	{
+		// An empty element reads as null, as the old parser did (GameManager's story deck table has "[,51,...]").
+		JSONObject gap = new JSONObject("{\"QUID\":[,51,53]}");
+		Assert.Equal(3, gap.GetField("QUID").list.Count);
+		Assert.Equal(51f, ((JSONObject)gap.GetField("QUID").list[1]).n);
 		foreach (string bad in new[] { "{\"a\":", "[1,2]x", "", "not json" })
 		{
 			JSONObject j = new JSONObject(bad);
