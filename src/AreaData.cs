@@ -1,6 +1,7 @@
 using UnityEngine;
 
 //エリアデータ
+[System.Serializable]
 public class AreaData : AbstractData
 {
 	public int id;

@@ -183,10 +183,6 @@ public class Card : Character
 		iTween.Complete(cardObject);
 		cardObject.transform.localPosition = new Vector3(0f, IDLE_Y, 0f);
 		ball.line.gameObject.SetActive(false);
-		if (state == State.Active)
-		{
-			state = State.Idle;
-		}
 	}
 
 	public void InitAttack(float percent)

@@ -56,9 +56,40 @@ public class Cards : MonoBehaviour
 		index = 0;
 	}
 
+	//カード部品と同じく、オブジェクト名は表示中のカード番号
 	public void setup(int index)
 	{
 		this.index = index;
+		gameObject.name = index.ToString();
+	}
+
+	//タップ: いまのモードのドロップボックスへ落としたのと同じ (デッキは空いている最初の枠 NOSET_n へ)
+	void OnCardsHit(EX2D_Button button)
+	{
+		CardManager manager = EL_Singleton<CardManager>.GetInstance();
+		if (index == 0 || manager.isTouchLocked() || manager.GetIsSubmitBack()) {
+			return;
+		}
+		string name = index.ToString();
+		switch (manager.GetMode()) {
+		case CardManager.CARD_MODE_SETDECK:
+			for (int i = 0; i < 5; i++) {
+				if (GameObject.Find("NOSET_" + i) != null) {
+					manager.DropBoxDeckCardSet(transform.position, name, i + 1);
+					break;
+				}
+			}
+			break;
+		case CardManager.CARD_MODE_MIX:
+			manager.DropBoxMixCardSet(transform.position, name);
+			break;
+		case CardManager.CARD_MODE_EVOL:
+			manager.DropBoxEvolCardSet(name);
+			break;
+		case CardManager.CARD_MODE_SELL:
+			manager.DropBoxSellCardSet(transform.position, name);
+			break;
+		}
 	}
 
 	public int getIndex()

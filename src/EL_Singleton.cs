@@ -17,7 +17,9 @@ public class EL_Singleton<T> : MonoBehaviour where T : EL_Singleton<T>
 	{
 		if (instance == null)
 		{
-			instance = (T)FindObjectOfType(typeof(T));
+			// A destroyed instance stays registered until another is found: it compares equal to null, yet its fields can be read (ResultManager reads the PvN quest's result).
+			T found = (T)FindObjectOfType(typeof(T));
+			if (found != null || (object)instance == null) instance = found;
 		}
 		return instance;
 	}

@@ -124,7 +124,8 @@ public class EnemyManager : EL_Singleton<EnemyManager>
 
 	public bool IsFinish()
 	{
-		return GetAliveEnemy().Count == 0;
+		// A raid boss at 0 HP waits for its death sequence (QuizManager's RaidEnemyDie states), which ends the raid.
+		return GetAliveEnemy().Count == 0 && !EL_Singleton<GameManager>.GetInstance().IsDefender();
 	}
 
 	public int GetEventEnemyHp()

@@ -91,10 +91,17 @@ public class FaderManager : EL_Singleton<FaderManager>
 		if (connectNeco != null) connectNeco.SetActive(true);
 	}
 
-	// A new fade of a type replaces the one running, callback included.
+	// A new fade of a type replaces the one running, callback included. A fade to where the fader already is completes at once.
 	private void Run(TYPE type, float target, float time, Color color, Action onComplete)
 	{
 		Fader f = faders[(int)type];
+		if (f.alpha == target) {
+			f.target = target;
+			f.fading = false;
+			f.onComplete = null;
+			if (onComplete != null) onComplete();
+			return;
+		}
 		f.target = target;
 		f.speed = time > 0f ? 1f / time : float.MaxValue;
 		f.color = color;

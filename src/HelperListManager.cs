@@ -6,7 +6,7 @@ public class HelperListManager : ScrollList
 	public delegate void OnHelperPressedDelegate(HelperData helperData);
 
 	[SerializeField]
-	private ScrollListItem listItemPrefab;
+	private HelperListItem listItemPrefab;
 	[SerializeField]
 	private Camera overlayCamera;
 

@@ -52,7 +52,7 @@ public class LoginQuizController : EL_Singleton<LoginQuizController>
 		m_wizController.Initialize();
 	}
 
-	//答えのボタン: 押された位置の答えが選ばれる
+	//答えのボタン: 押されたボタンの答えが選ばれる (OnDecide のタップ位置の当たり判定はボタンが押された時点で済んでいる)
 	private void OnPressedAnswer(EX2D_Button button)
 	{
 		if (m_isDecided)
@@ -62,7 +62,7 @@ public class LoginQuizController : EL_Singleton<LoginQuizController>
 		LoginQuizAnswer answer = button.GetComponent<LoginQuizAnswer>();
 		if (answer != null)
 		{
-			answer.OnDecide(button.transform.position);
+			answer.gameObject.SendMessage("OnSelected");
 		}
 	}
 

@@ -8,7 +8,7 @@ public class RoomList : ScrollList {
 	public delegate void OnHelperPressedDelegate(RaidRoomListData.RoomListInfo roomListInfo);
 
 	[SerializeField]
-	private ScrollListItem listItemPrefab;
+	private RaidRoomListItem listItemPrefab;
 	[SerializeField]
 	private Camera overlayCamera;
 

@@ -132,11 +132,16 @@ public class Utils
 	//子孫から名前で探す (無ければnull)
 	public static Transform TransformFind(Transform parent, string name)
 	{
+		return TransformFindDeep(parent, name) ?? parent.Find(name);
+	}
+
+	static Transform TransformFindDeep(Transform parent, string name)
+	{
 		foreach (Transform child in parent) {
 			if (child.name == name) {
 				return child;
 			}
-			Transform found = TransformFind(child, name);
+			Transform found = TransformFindDeep(child, name);
 			if (found != null) {
 				return found;
 			}

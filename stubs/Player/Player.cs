@@ -14,7 +14,7 @@ public static class Player
     {
         "GameManager", "PlayersStatus", "SoundManager", "BattleDataManager", "AsyncManager", "AchievementManager",
         "UmengAnalytics", "WebSocketManager", "FaderManager", "WorkManager", "NetworkRequestManager",
-        "DialogManager", "EX2D_GUIController", "GooglePlayGameService",
+        "DialogManager", "EX2D_GUIController", "GooglePlayGameService", "Initialize_Android_Imgpath",
     };
 
     static readonly Assembly game = Assembly.Load("Game");
@@ -125,10 +125,20 @@ public static class Player
         }
     }
 
+    // "NAME#N": the N-th active object named NAME (list items share a name); else GameObject.Find.
+    static GameObject FindNth(string name)
+    {
+        int hash = name.LastIndexOf('#');
+        if (hash <= 0 || !int.TryParse(name.Substring(hash + 1), out int n)) return GameObject.Find(name);
+        foreach (Transform t in (Transform[])UnityEngine.Object.FindSceneObjectsOfType(typeof(Transform)))
+            if (t.name == name.Substring(0, hash) && --n == 0) return t.gameObject;
+        return null;
+    }
+
     // A tap on the button named BUTTON under OBJECT, which the prefab wires to METHOD on OBJECT.
     static void Press(string objectName, string method, string buttonName)
     {
-        GameObject target = GameObject.Find(objectName);
+        GameObject target = FindNth(objectName);
         if (target == null) { UnityEngine.Debug.LogError("press: no object " + objectName); return; }
         Transform found = null;
         foreach (Transform t in target.GetComponentsInChildren<Transform>(true)) if (t.name == buttonName) { found = t; break; }

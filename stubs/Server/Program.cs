@@ -18,6 +18,8 @@ public sealed class StubServer : IDisposable
     readonly string[] dataDirs;
 
     public string Url { get; }
+    // What the client sent, one log line a request, in order.
+    public readonly System.Collections.Concurrent.ConcurrentQueue<string> Requests = new System.Collections.Concurrent.ConcurrentQueue<string>();
 
     StubServer(int port, string[] dataDirs)
     {
@@ -98,7 +100,9 @@ public sealed class StubServer : IDisposable
             Console.WriteLine(e);
         }
         if (body.Length > 300) body = body.Substring(0, 300) + "...";
-        Console.WriteLine(req.HttpMethod + " " + req.Url.PathAndQuery + " " + res.StatusCode + (body.Length > 0 ? " " + body : ""));
+        string line = req.HttpMethod + " " + req.Url.PathAndQuery + " " + res.StatusCode + (body.Length > 0 ? " " + body : "");
+        Requests.Enqueue(line);
+        Console.WriteLine(line);
         res.Close();
     }
 

@@ -349,6 +349,16 @@ namespace UnityEngine
             root.transform.localRotation = rotation ?? src.transform.rotation;
             foreach (var pair in map)
                 if (pair.Key is Component from && !(from is Transform)) CopyFields(from, (Component)pair.Value, map);
+            // A placeholder held deep in another prefab (a list's item prefab) is a prefab of its own: its copy's depths
+            // count from its root, and what the depth limit left blank is filled now.
+            int rootDepth = src.depth;
+            if (rootDepth > 0)
+                foreach (GameObject node in Tree(root, false))
+                    if (node.placeholder)
+                    {
+                        node.depth -= rootDepth;
+                        foreach (Component c in node.components.ToArray()) if (!(c is Transform)) FillFields(c, node.depth);
+                    }
             List<GameObject> tree = Tree(root, false);
             foreach (GameObject node in tree) Register(node);
             foreach (GameObject node in tree)
@@ -424,7 +434,7 @@ namespace UnityEngine
 
         internal static bool CanAdd(Type t) => typeof(Component).IsAssignableFrom(t) && !t.IsAbstract && !t.IsInterface && t != typeof(Transform);
 
-        static Type Concrete(Type t)
+        internal static Type Concrete(Type t)
         {
             if (!t.IsAbstract && !t.IsInterface) return t;
             return t.Assembly.GetTypes().Where(x => t.IsAssignableFrom(x) && !x.IsAbstract && !x.IsInterface).OrderBy(x => x.Name).FirstOrDefault();
@@ -437,8 +447,12 @@ namespace UnityEngine
             for (Type t = c.GetType(); !IsEngine(t) && t.Assembly != typeof(Object).Assembly; t = t.BaseType)
                 foreach (FieldInfo f in t.GetFields(Declared))
                 {
-                    if (!Serialized(f) || f.GetValue(c) != null) continue;
+                    if (!Serialized(f)) continue;
                     Type ft = f.FieldType;
+                    // An array the code allocates itself (new GameObject[5]) gets its null elements filled the same way.
+                    if (f.GetValue(c) is Array have && ft.IsArray && typeof(Object).IsAssignableFrom(ft.GetElementType()) && depth < 4)
+                        for (int i = 0; i < have.Length; i++) if (have.GetValue(i) == null) have.SetValue(Blank(c.gameObject, ft.GetElementType(), f.Name + i, depth), i);
+                    if (f.GetValue(c) != null) continue;
                     Type et = ft.IsArray && ft.GetArrayRank() == 1 ? ft.GetElementType()
                         : ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) ? ft.GetGenericArguments()[0] : null;
                     object v = null;
@@ -446,13 +460,16 @@ namespace UnityEngine
                     else if (et != null && !typeof(Object).IsAssignableFrom(et)) v = ft.IsArray ? Array.CreateInstance(et, 0) : Activator.CreateInstance(ft);
                     else if (et == null && ft.IsClass && ft.IsSerializable && !ft.IsAbstract && ft.Namespace?.StartsWith("System") != true && !typeof(Object).IsAssignableFrom(ft)
                         && !typeof(Delegate).IsAssignableFrom(ft) && ft.GetConstructor(Type.EmptyTypes) != null) v = Activator.CreateInstance(ft);
-                    else if (depth >= 3) continue;
+                    // An asset (atlas, material, texture) makes no child, so the depth limit doesn't hold it back.
+                    else if (typeof(Object).IsAssignableFrom(ft) && ft != typeof(GameObject) && ft != typeof(Object) && !typeof(Component).IsAssignableFrom(ft)) v = BlankAsset(ft, f.Name);
+                    else if (depth >= 4) continue;
                     else if (typeof(Object).IsAssignableFrom(ft)) v = Blank(c.gameObject, ft, f.Name, depth);
                     else if (et != null)
                     {
                         IList l = (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(et));
-                        for (int i = 0; i < 8; i++) l.Add(Blank(c.gameObject, et, f.Name + i, depth));
-                        if (ft.IsArray) { Array a = Array.CreateInstance(et, 8); l.CopyTo(a, 0); v = a; } else v = l;
+                        // 10 elements: the most a fixed-size use in the code indexes (the 10-card gacha's).
+                        for (int i = 0; i < 10; i++) l.Add(Blank(c.gameObject, et, f.Name + i, depth));
+                        if (ft.IsArray) { Array a = Array.CreateInstance(et, 10); l.CopyTo(a, 0); v = a; } else v = l;
                     }
                     if (v != null) f.SetValue(c, v);
                 }
@@ -460,7 +477,8 @@ namespace UnityEngine
 
         static Object Blank(GameObject owner, Type type, string name, int depth)
         {
-            if (type == typeof(GameObject)) return NewChild(owner, name, depth + 1);
+            // A field of type Object that a prefab fills refers to a prefab: a GameObject.
+            if (type == typeof(GameObject) || type == typeof(Object)) return NewChild(owner, name, depth + 1);
             if (typeof(Component).IsAssignableFrom(type))
             {
                 Type ct = Concrete(type);

@@ -69,6 +69,8 @@ namespace UnityEngine
         {
             Component c = GetExisting(type);
             if (c != null) return c;
+            // Asked by an abstract base, the placeholder holds that base's concrete component.
+            if (placeholder && type.IsAbstract) type = Engine.Concrete(type) ?? type;
             return placeholder && Engine.CanAdd(type) ? AddComponent(type) : null;
         }
 

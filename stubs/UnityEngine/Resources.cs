@@ -85,6 +85,24 @@ namespace UnityEngine
             if (Prefabs().TryGetValue(path, out string[] names))
                 foreach (string n in names)
                 {
+                    // "Field[N]" after a component: the prefab's array holds N elements (blank ones are made 10 long).
+                    int b = n.IndexOf('[');
+                    if (b > 0 && int.TryParse(n.Substring(b + 1).TrimEnd(']'), out int len))
+                    {
+                        Component owner = go.GetComponents<Component>()[^1];
+                        System.Reflection.FieldInfo f = null;
+                        for (Type ot = owner.GetType(); f == null && ot != null; ot = ot.BaseType)
+                            f = ot.GetField(n.Substring(0, b), System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly);
+                        if (f?.GetValue(owner) is Array arr && arr.Length > len)
+                        {
+                            Array cut = Array.CreateInstance(arr.GetType().GetElementType(), len);
+                            Array.Copy(arr, cut, len);
+                            for (int i = len; i < arr.Length; i++)
+                                if (arr.GetValue(i) is GameObject eg) eg.transform.parent = null; else if (arr.GetValue(i) is Component ec) ec.transform.parent = null;
+                            f.SetValue(owner, cut);
+                        }
+                        continue;
+                    }
                     Type t = Engine.FindType(n);
                     if (t != null) go.AddComponent(t);
                     else Debug.LogWarning("prefabs.txt: no type " + n + " for " + path);

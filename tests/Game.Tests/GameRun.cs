@@ -23,6 +23,11 @@ public sealed class GameRun : IDisposable
 		Engine.Reset();
 		Engine.PersistentDataPath = Path.Combine(home, "files");
 		Engine.TemporaryCachePath = Path.Combine(home, "cache");
+		// As in a new process: the image cache's path is read once, when its class loads.
+		ImageCache.IMAGECACHE_PATH = Application.temporaryCachePath;
+		// As in a new process: Game.SaveData's memory cache starts empty (a started quest leaves HAS_SAVEDATA=1 in it).
+		foreach (var f in typeof(GameManager).Assembly.GetType("Game.SaveData").GetFields(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic))
+			if (f.GetValue(null) is System.Collections.IDictionary d) d.Clear();
 		Engine.OnLog = line => { lock (Log) Log.Add(line); };
 		int port = FreePort();
 		if (serverUp) Server = StubServer.Start(port, answers.Select(a => Path.Combine(TestData, a)).Append(StubServer.DefaultDataDir()).ToArray());

@@ -1,0 +1,82 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// Issue 15: the tournament (GUILD_MAIN → matching → PvN step deck → QUEST_MODE.PVN battle → PvN result), the event ranking.
+[Collection("Engine")]
+public class TournamentTests
+{
+	static GameRun ToGuild(params string[] answers)
+	{
+		var run = new GameRun(true, answers);
+		Assert.True(run.RunUntil(() => run.Saw("ChangeState(State.STANDBY)"), 30));
+		run.Type("press TitleMain(Clone) OnButtonPressed m_ButtonNext");
+		Assert.True(run.RunUntil(() => run.Saw("text_title: NOTIFY_NEWS"), 30));
+		run.Type("press Notification(Clone) OnPressedClose obj_button");
+		Assert.True(run.RunUntil(() => run.Saw("WorldManager.SetAreaData:"), 20));
+		run.RunUntil(() => false, 1);
+		run.Type("press BottomMenu(Clone) OnMenuPressed Tournament");
+		Assert.True(run.RunUntil(() => run.Saw("m_battlePointText: "), 15));
+		run.RunUntil(() => false, 1);
+		return run;
+	}
+
+	static string[] Sent(GameRun run, string path) => run.Server.Requests.Where(r => r.Split(' ')[1].StartsWith(path)).ToArray();
+
+	static QuizManager.State Quiz => EL_Singleton<QuizManager>.Instance != null ? EL_Singleton<QuizManager>.Instance.state : QuizManager.State.Wait;
+
+	// The player picks the first genre and taps the right answer, until the battle log is sent.
+	static void PlayToResult(GameRun run, string log)
+	{
+		for (int turn = 0; turn < 40 && Sent(run, log).Length == 0; turn++)
+		{
+			if (!run.RunUntil(() => Quiz == QuizManager.State.GenreSelect || GameObject.Find("PvnResult(Clone)") != null || Sent(run, log).Length > 0, 30)) break;
+			if (Sent(run, log).Length > 0) break;
+			run.RunUntil(() => false, 1);
+			if (GameObject.Find("PvnResult(Clone)") != null)	// the report between battles: a tap closes it
+			{
+				run.Type("press PvnResult(Clone) OnPushClose PvnResult(Clone)");
+				continue;
+			}
+			run.Type("press BattleUI(Clone) OnGenrePressed Genre1");
+			if (!run.RunUntil(() => Quiz == QuizManager.State.Quiz && GameObject.Find("Quiz_Answers4(Clone)") != null, 5)) { System.Console.WriteLine("DBGTMP state " + Quiz); continue; }
+			run.RunUntil(() => false, 1);
+			int right = GameObject.Find("Quiz_Answers4(Clone)").GetComponent<Quiz.Answers4>().correctNumber;
+			run.Type("press Quiz_Answers4(Clone) OnAnswerPressed Answer" + (right + 1));
+			run.RunUntil(() => Quiz != QuizManager.State.Quiz, 10);
+		}
+	}
+
+	[Fact]
+	public void AMatchIsFoundAndPlayedToItsResult()
+	{
+		using var run = ToGuild();
+		try { //DBGTMP
+		Assert.StartsWith("POST /guild/info?a=1 ", Sent(run, "/guild/info").Single());
+		Assert.True(run.Saw("m_masterNameText: Master Grey") && run.Saw("m_rankText: Novice") && run.Saw("m_battlePointText: 0 / 100"));
+
+		run.Type("press GuildMain(Clone) OnPressedBattle m_battleButton");
+		Assert.True(run.RunUntil(() => run.Saw("State.CHANGE_SCENE_INVOKE[BEGIN]:GUILD_MAIN->QUEST"), 20));
+		Assert.Single(Sent(run, "/pvn/getmatching"));
+		Assert.EndsWith("&qsi=9001", Sent(run, "/quest/getpvnstepdeck").Single());
+		Assert.Equal(GameManager.QUEST_MODE.PVN, EL_Singleton<GameManager>.Instance.GetQuestMode());
+		Assert.True(run.Saw("Rival Ann 0") && run.Saw("Rival Bob 0"));
+
+		PlayToResult(run, "/battlelog/pvn");
+		Assert.Single(Sent(run, "/battlelog/pvn"));
+		Assert.True(run.Saw("post data:{\"questfinished\":true,") && run.Saw("\"qr\":\"1,1,1|1,1,1\""));	// sent encrypted
+		Assert.True(run.RunUntil(() => run.Saw("State.CHANGE_SCENE_INVOKE[BEGIN]:QUEST->RESULT"), 20));
+		Assert.True(run.Saw("title: PVN_RESULT_INTERRIM") && run.Saw("title: PVN_RESULT_FINAL"));
+		run.RunUntil(() => false, 8);
+		run.Type("press ResultMain(Clone) OnOKPressed button_ok");
+		Assert.True(run.RunUntil(() => run.Saw("orderText: 1"), 10));
+		Assert.True(run.Saw("scoreText: 5 / 20") && run.Saw("rankText: Novice > Novice (30)"));
+		run.Type("press PvnResultFinal(Clone) OnPushClose PvnResultFinal(Clone)");
+		Assert.True(run.RunUntil(() => run.Saw("m_rankText: 2 (+1)"), 10));	// the event's points and order (evResult)
+		Assert.True(run.Saw("m_titleText: Trial Festival") && run.Saw("m_pointText: 20") && run.Saw("m_totalPointText: 60"));
+		run.RunUntil(() => false, 2);
+		run.Type("press GuildEventResult(Clone) OnPressedOK button_ok");
+		Assert.True(run.RunUntil(() => run.Saw("State.CHANGE_SCENE_INVOKE[BEGIN]:RESULT->GUILD_MAIN"), 20));
+		} finally { System.IO.File.WriteAllLines("/tmp/i15/test.log", run.Log.ToArray()); } //DBGTMP
+	}
+}
