@@ -171,6 +171,8 @@ public class RaidTests
 		run.Type("press Notification(Clone) OnPressedClose obj_button");
 		Assert.True(run.RunUntil(() => Scene == GameManager.SceneState.WORLD && run.Saw("State.CHANGE_SCENE_INVOKE[END]"), 20));
 		run.RunUntil(() => false, 2);
+		// The default user's status has def 0: the world shows no event area, so no way into the raid.
+		Assert.Null(GameObject.Find("WorldEventArea(Clone)"));
 		EL_Singleton<GameManager>.GetInstance().ChangeScene(GameManager.SceneState.EVENT_DEFENCE);
 		Assert.True(run.RunUntil(() => GameObject.Find("DefencePortal(Clone)") != null, 10));
 		run.RunUntil(() => false, 2);

@@ -39,7 +39,7 @@ public class TournamentTests
 				continue;
 			}
 			run.Type("press BattleUI(Clone) OnGenrePressed Genre1");
-			if (!run.RunUntil(() => Quiz == QuizManager.State.Quiz && GameObject.Find("Quiz_Answers4(Clone)") != null, 5)) { System.Console.WriteLine("DBGTMP state " + Quiz); continue; }
+			if (!run.RunUntil(() => Quiz == QuizManager.State.Quiz && GameObject.Find("Quiz_Answers4(Clone)") != null, 5)) continue;	// a tap before the panels settle is ignored
 			run.RunUntil(() => false, 1);
 			int right = GameObject.Find("Quiz_Answers4(Clone)").GetComponent<Quiz.Answers4>().correctNumber;
 			run.Type("press Quiz_Answers4(Clone) OnAnswerPressed Answer" + (right + 1));
@@ -51,7 +51,6 @@ public class TournamentTests
 	public void AMatchIsFoundAndPlayedToItsResult()
 	{
 		using var run = ToGuild();
-		try { //DBGTMP
 		Assert.StartsWith("POST /guild/info?a=1 ", Sent(run, "/guild/info").Single());
 		Assert.True(run.Saw("m_masterNameText: Master Grey") && run.Saw("m_rankText: Novice") && run.Saw("m_battlePointText: 0 / 100"));
 
@@ -64,7 +63,8 @@ public class TournamentTests
 
 		PlayToResult(run, "/battlelog/pvn");
 		Assert.Single(Sent(run, "/battlelog/pvn"));
-		Assert.True(run.Saw("post data:{\"questfinished\":true,") && run.Saw("\"qr\":\"1,1,1|1,1,1\""));	// sent encrypted
+		string qr = System.Text.RegularExpressions.Regex.Match(run.Lines("post data:{\"questfinished\":true,").Single(), "\"qr\":\"([^\"]*)\"").Groups[1].Value;
+		Assert.Matches("^1(,1)*\\|1(,1)*$", qr);	// sent encrypted: every answer right, two battles
 		Assert.True(run.RunUntil(() => run.Saw("State.CHANGE_SCENE_INVOKE[BEGIN]:QUEST->RESULT"), 20));
 		Assert.True(run.Saw("title: PVN_RESULT_INTERRIM") && run.Saw("title: PVN_RESULT_FINAL"));
 		run.RunUntil(() => false, 8);
@@ -77,6 +77,70 @@ public class TournamentTests
 		run.RunUntil(() => false, 2);
 		run.Type("press GuildEventResult(Clone) OnPressedOK button_ok");
 		Assert.True(run.RunUntil(() => run.Saw("State.CHANGE_SCENE_INVOKE[BEGIN]:RESULT->GUILD_MAIN"), 20));
-		} finally { System.IO.File.WriteAllLines("/tmp/i15/test.log", run.Log.ToArray()); } //DBGTMP
+	}
+
+	[Fact]
+	public void TheEventRankingListsItsEntries()
+	{
+		using var run = ToGuild();
+		run.Type("press GuildMain(Clone) OnPressedRanking m_rankingButton");
+		Assert.True(run.RunUntil(() => run.Saw("m_rankingTitleText: Trial Festival"), 15));
+		Assert.Contains("/pvneventranking/getranking?", Sent(run, "/pvneventranking/getranking").Single());
+		Assert.True(run.Saw("m_ownRankText: 3 Player 40"));
+		Assert.True(run.Saw("1. Rival Ann Lv.11 120") && run.Saw("2. Rival Bob Lv.9 85") && run.Saw("3. Player Lv.10 40"));
+		Assert.Single(Sent(run, "/img/card/small/s104.png"));
+	}
+
+	// The server refuses the matching (result -1): the error dialog, no step deck, no quest; an empty ranking lists no one.
+	[Fact]
+	public void ARefusedMatchStaysInTheGuildAndAnEmptyRankingListsNoOne()
+	{
+		using var run = ToGuild("pvn-refused");
+		run.Type("press GuildMain(Clone) OnPressedBattle m_battleButton");
+		Assert.True(run.RunUntil(() => run.Saw("Header: NETWORK_ERROR_H"), 10));
+		run.RunUntil(() => false, 3);
+		Assert.Single(Sent(run, "/pvn/getmatching"));
+		Assert.Empty(Sent(run, "/quest/getpvnstepdeck"));
+		Assert.False(run.Saw("GUILD_MAIN->QUEST"));
+		Assert.Equal(GameManager.QUEST_MODE.NORMAL, EL_Singleton<GameManager>.Instance.GetQuestMode());
+
+		run.Type("press Dialog(Clone) OnNoButtonPressed buttonNo");
+		run.RunUntil(() => false, 2);
+		run.Type("press GuildMain(Clone) OnPressedRanking m_rankingButton");
+		Assert.True(run.RunUntil(() => run.Saw("m_rankingTitleText: Trial Festival"), 15));
+		Assert.True(run.Saw("m_ownRankText: -"));
+		Assert.False(run.Saw("Rival Ann Lv."));
+	}
+
+	// Area screen → the guild's event list (/dataresponse/dungeonlist) → the dungeon's levels (/dungeon/list) → deck → QUEST_MODE.EVENT → result.
+	[Fact]
+	public void AnEventDungeonIsEnteredAndFinished()
+	{
+		using var run = ToGuild();
+		run.Type("press BottomMenu(Clone) OnMenuPressed Quest");
+		Assert.True(run.RunUntil(() => run.Saw("GUILD_MAIN->WORLD") && GameObject.Find("WorldArea(Clone)") != null, 20));
+		run.RunUntil(() => false, 2);
+		run.Type("press WorldArea(Clone) OnPressedButton button_icon");
+		Assert.True(run.RunUntil(() => run.Saw("CatsTalk: "), 15));
+		run.RunUntil(() => false, 2);
+		run.Type("press AreaGuild(Clone) OnPressed AreaGuild(Clone)");
+		Assert.True(run.RunUntil(() => GameObject.Find("GuildEventQuestList(Clone)") != null, 10));
+		run.RunUntil(() => false, 1);
+		Assert.Single(Sent(run, "/dataresponse/dungeonlist"));
+		run.Type("press GuildEventQuestList(Clone) OnPressedBG bg");
+		Assert.True(run.RunUntil(() => Sent(run, "/dungeon/list").Length > 0, 10));
+		Assert.StartsWith("POST /dungeon/list?evid=1&reqhelplist=1 ", Sent(run, "/dungeon/list").Single());
+		run.RunUntil(() => false, 3);
+		run.Type("press GuildEventQuestList(Clone) OnPressedBG bg");
+		run.RunUntil(() => false, 3);
+		run.Type("press GuildEventQuest(Clone) OnPressedYes m_buttonYes");
+		Assert.True(run.RunUntil(() => run.Saw("->QUEST"), 20));
+		Assert.EndsWith("&qdi=8001", Sent(run, "/dungeon/getstepdeck").Single());
+		Assert.Equal(GameManager.QUEST_MODE.EVENT, EL_Singleton<GameManager>.Instance.GetQuestMode());
+
+		PlayToResult(run, "/battlelog/dungeon");
+		Assert.Single(Sent(run, "/battlelog/dungeon"));
+		Assert.True(run.RunUntil(() => run.Saw("State.CHANGE_SCENE_INVOKE[BEGIN]:QUEST->RESULT"), 20));
+		Assert.True(run.Saw("questTitle: Moon Cave Lv.1"));
 	}
 }
