@@ -22,11 +22,7 @@ public class BattleTests
 	static GameRun ToBattle(params string[] answers)
 	{
 		var run = new GameRun(true, answers);
-		Assert.True(run.RunUntil(() => run.Saw("ChangeState(State.STANDBY)"), 30));
-		run.Type("press TitleMain(Clone) OnButtonPressed m_ButtonNext");
-		Assert.True(run.RunUntil(() => run.Saw("text_title: NOTIFY_NEWS"), 30));
-		run.Type("press Notification(Clone) OnPressedClose obj_button");
-		Assert.True(run.RunUntil(() => run.Saw("WorldManager.SetAreaData:"), 20));
+		run.ToWorld();
 		run.RunUntil(() => false, 1);
 		run.Type("press WorldArea(Clone) OnPressedButton button_icon");
 		Assert.True(run.RunUntil(() => run.Saw("CatsTalk: "), 15));

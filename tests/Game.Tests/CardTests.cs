@@ -9,14 +9,7 @@ public class CardTests
 {
 	const string List = "GameManager/GuiManager/EditCardManager(Clone)/CardMenuListContainer(Clone)/CardListCards/CardListCards(Clone)/";
 
-	static void ToWorld(GameRun run)
-	{
-		Assert.True(run.RunUntil(() => run.Saw("ChangeState(State.STANDBY)"), 40));
-		run.Type("press TitleMain(Clone) OnButtonPressed m_ButtonNext");
-		Assert.True(run.RunUntil(() => run.Saw("text_title: NOTIFY_NEWS"), 40));
-		run.Type("press Notification(Clone) OnPressedClose obj_button");
-		Assert.True(run.RunUntil(() => run.Saw("WorldManager.SetAreaData:"), 30));
-	}
+	static void ToWorld(GameRun run) => run.ToWorld();
 
 	// The bottom menu's Card button (re)opens the card screen's menu; then one of its modes shows the list.
 	static int OpenMode(GameRun run, string mode)

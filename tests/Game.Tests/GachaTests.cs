@@ -6,14 +6,7 @@ using Xunit;
 [Collection("Engine")]
 public class GachaTests
 {
-	static void ToWorld(GameRun run)
-	{
-		Assert.True(run.RunUntil(() => run.Saw("ChangeState(State.STANDBY)"), 40));
-		run.Type("press TitleMain(Clone) OnButtonPressed m_ButtonNext");
-		Assert.True(run.RunUntil(() => run.Saw("text_title: NOTIFY_NEWS"), 40));
-		run.Type("press Notification(Clone) OnPressedClose obj_button");
-		Assert.True(run.RunUntil(() => run.Saw("WorldManager.SetAreaData:"), 30));
-	}
+	static void ToWorld(GameRun run) => run.ToWorld();
 
 	static void ToGachaMenu(GameRun run)
 	{

@@ -45,6 +45,16 @@ public sealed class GameRun : IDisposable
 		return port;
 	}
 
+	// From the Player's start through the title (sign-in, START, the news window) to the world screen.
+	public void ToWorld()
+	{
+		Assert.True(RunUntil(() => Saw("ChangeState(State.STANDBY)"), 40));
+		Type("press TitleMain(Clone) OnButtonPressed m_ButtonNext");
+		Assert.True(RunUntil(() => Saw("text_title: NOTIFY_NEWS"), 40));
+		Type("press Notification(Clone) OnPressedClose obj_button");
+		Assert.True(RunUntil(() => Saw("WorldManager.SetAreaData:"), 30));
+	}
+
 	// Typed commands, as on the Player's standard input.
 	public void Type(params string[] lines) { foreach (string line in lines) Player.Execute(line); }
 

@@ -9,11 +9,7 @@ public class TournamentTests
 	static GameRun ToGuild(params string[] answers)
 	{
 		var run = new GameRun(true, answers);
-		Assert.True(run.RunUntil(() => run.Saw("ChangeState(State.STANDBY)"), 30));
-		run.Type("press TitleMain(Clone) OnButtonPressed m_ButtonNext");
-		Assert.True(run.RunUntil(() => run.Saw("text_title: NOTIFY_NEWS"), 30));
-		run.Type("press Notification(Clone) OnPressedClose obj_button");
-		Assert.True(run.RunUntil(() => run.Saw("WorldManager.SetAreaData:"), 20));
+		run.ToWorld();
 		run.RunUntil(() => false, 1);
 		run.Type("press BottomMenu(Clone) OnMenuPressed Tournament");
 		Assert.True(run.RunUntil(() => run.Saw("m_battlePointText: "), 15));

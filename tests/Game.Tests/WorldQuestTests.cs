@@ -10,11 +10,7 @@ public class WorldQuestTests
 	static GameRun ToWorld(params string[] answers)
 	{
 		var run = new GameRun(true, answers);
-		Assert.True(run.RunUntil(() => run.Saw("ChangeState(State.STANDBY)"), 30));
-		run.Type("press TitleMain(Clone) OnButtonPressed m_ButtonNext");
-		Assert.True(run.RunUntil(() => run.Saw("text_title: NOTIFY_NEWS"), 30));
-		run.Type("press Notification(Clone) OnPressedClose obj_button");
-		Assert.True(run.RunUntil(() => run.Saw("WorldManager.SetAreaData:"), 20));
+		run.ToWorld();
 		run.RunUntil(() => false, 1);
 		return run;
 	}
