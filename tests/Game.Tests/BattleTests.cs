@@ -24,16 +24,8 @@ public class BattleTests
 		var run = new GameRun(true, answers);
 		run.ToWorld();
 		run.RunUntil(() => false, 1);
-		run.Type("press WorldArea(Clone) OnPressedButton button_icon");
-		Assert.True(run.RunUntil(() => run.Saw("CatsTalk: "), 15));
-		run.RunUntil(() => false, 1);
-		run.Type("press AreaStage(Clone) OnStagePressed AreaStage(Clone)");
-		Assert.True(run.RunUntil(() => run.Saw("InvokeStage_Impl end"), 10));
-		run.RunUntil(() => false, 2);
-		run.Type("press StageQuest(Clone) OnQuestPressed StageQuest(Clone)");
-		Assert.True(run.RunUntil(() => run.Saw("nameText: Helper"), 5));
-		run.RunUntil(() => false, 1);
-		run.Type("press Item0 OnPressed Item0", "press Stage(Clone) OnPressedYes ButtonYes");
+		WorldQuestTests.ToHelperChosen(run);
+		run.Type("press Stage(Clone) OnPressedYes ButtonYes");
 		Assert.True(run.RunUntil(() => run.Saw("State.CHANGE_SCENE_INVOKE[BEGIN]:QUEST->BATTLE"), 30));
 		return run;
 	}

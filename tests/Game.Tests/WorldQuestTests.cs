@@ -16,7 +16,7 @@ public class WorldQuestTests
 	}
 
 	// World → first area → first stage → first quest → the one helper, until the quest's "go" button can be pressed.
-	static void ToHelperChosen(GameRun run)
+	internal static void ToHelperChosen(GameRun run)
 	{
 		run.Type("press WorldArea(Clone) OnPressedButton button_icon");
 		Assert.True(run.RunUntil(() => run.Saw("CatsTalk: "), 15));
