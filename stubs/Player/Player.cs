@@ -27,7 +27,8 @@ public static class Player
         {
             if (args[i] == "--server") server = args[i + 1];
             else if (args[i] == "--data") data = args[i + 1];
-            else { Console.Error.WriteLine("usage: Player [--server http://127.0.0.1:PORT] [--data DIR]"); return 2; }
+            else if (args[i] == "--home") Home(args[i + 1]);
+            else { Console.Error.WriteLine("usage: Player [--server http://127.0.0.1:PORT] [--data DIR] [--home DIR]"); return 2; }
         }
         Start(server, data);
         new Thread(ReadCommands) { IsBackground = true }.Start();
@@ -52,6 +53,13 @@ public static class Player
         Engine.LoadLevelHandler = LoadScene;
         Engine.Paced = true;
         LoadScene("Splash");
+    }
+
+    // The phone's own storage (saved settings, image cache): a second Player on this machine needs its own.
+    static void Home(string dir)
+    {
+        Engine.PersistentDataPath = Path.Combine(Path.GetFullPath(dir), "files");
+        Engine.TemporaryCachePath = Path.Combine(Path.GetFullPath(dir), "cache");
     }
 
     // One frame, after what the Java side sent back.

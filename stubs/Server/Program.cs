@@ -154,16 +154,24 @@ public sealed class StubServer : IDisposable
 
 public static class Program
 {
+    // PORT [DATA_DIR...], then "+ PORT [DATA_DIR...]" for each further phone's user: its own answers, the same raid relay.
     public static int Main(string[] args)
     {
-        if (args.Length < 1 || !int.TryParse(args[0], out int port))
+        var servers = new System.Collections.Generic.List<StubServer>();
+        for (int i = 0; i <= args.Length; i++)
         {
-            Console.Error.WriteLine("usage: Server PORT [DATA_DIR...]");
-            return 2;
+            int end = Array.IndexOf(args, "+", i);
+            if (end < 0) end = args.Length;
+            if (end == i || !int.TryParse(args[i], out int port))
+            {
+                Console.Error.WriteLine("usage: Server PORT [DATA_DIR...] [+ PORT [DATA_DIR...]]...");
+                return 2;
+            }
+            string[] dataDirs = end > i + 1 ? args[(i + 1)..end] : new[] { StubServer.DefaultDataDir() };
+            servers.Add(StubServer.Start(port, dataDirs));
+            Console.WriteLine("Serving " + string.Join(", ", dataDirs) + " at " + servers[^1].Url);
+            i = end;
         }
-        string[] dataDirs = args.Length > 1 ? args[1..] : new[] { StubServer.DefaultDataDir() };
-        using var server = StubServer.Start(port, dataDirs);
-        Console.WriteLine("Serving " + string.Join(", ", dataDirs) + " at " + server.Url);
         Thread.Sleep(Timeout.Infinite);
         return 0;
     }

@@ -34,9 +34,9 @@ public sealed class GameRun : IDisposable
 		Player.Start("http://127.0.0.1:" + port, null);
 	}
 
-	static readonly string TestData = Path.Combine(Path.GetDirectoryName(typeof(GameRun).Assembly.Location), "..", "..", "..", "data");
+	internal static readonly string TestData = Path.Combine(Path.GetDirectoryName(typeof(GameRun).Assembly.Location), "..", "..", "..", "data");
 
-	static int FreePort()
+	internal static int FreePort()
 	{
 		var l = new TcpListener(IPAddress.Loopback, 0);
 		l.Start();

@@ -1,9 +1,8 @@
 using System;
-using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
 using System.Linq;
-using System.Net.WebSockets;
-using System.Text;
-using System.Threading;
 using UnityEngine;
 using Xunit;
 
@@ -12,137 +11,101 @@ public class RaidTests
 {
 	static GameManager.SceneState Scene => EL_Singleton<GameManager>.GetInstance().GetCurrentScene();
 
-	// The other member of the room, played by a plain socket client on the server stand-in's relay.
-	sealed class Ally : IDisposable
+	// The other member of the room: a second Player process, the other phone, signed in as user 1002 on a second
+	// port of the same server stand-in (its own answers, the same raid relay).
+	sealed class OtherPhone : IDisposable
 	{
-		public const long Id = 1002;
-		readonly ClientWebSocket ws = new ClientWebSocket();
-		public readonly ConcurrentQueue<string> Got = new ConcurrentQueue<string>();
-		int seq;
+		public readonly StubServer Server;
+		readonly Process player;
+		readonly List<string> log = new List<string>();
+		readonly string home = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
 
-		public Ally(string url, int room, int db, long loginTime)
+		public OtherPhone(params string[] answers)
 		{
-			ws.ConnectAsync(new Uri(url), CancellationToken.None).Wait();
-			Send(new JSONObject(JSONObject.Type.OBJECT), PACKET_TYPE.REGISTER, 0, room, db, loginTime.ToString());
-			new Thread(() =>
-			{
-				var buffer = new byte[8192];
-				try
-				{
-					while (true)
-					{
-						var r = ws.ReceiveAsync(new ArraySegment<byte>(buffer), CancellationToken.None).Result;
-						if (r.MessageType == WebSocketMessageType.Close) return;
-						Got.Enqueue(Encoding.UTF8.GetString(buffer, 0, r.Count));
-					}
-				}
-				catch (Exception) { }
-			}) { IsBackground = true }.Start();
+			Server = StubServer.Start(GameRun.FreePort(), answers.Select(a => Path.Combine(GameRun.TestData, a)).Append(StubServer.DefaultDataDir()).ToArray());
+			var start = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true, UseShellExecute = false };
+			foreach (string arg in new[] { typeof(Player).Assembly.Location, "--server", Server.Url, "--home", home }) start.ArgumentList.Add(arg);
+			player = Process.Start(start);
+			player.OutputDataReceived += (_, e) => { if (e.Data != null) lock (log) log.Add(e.Data); };
+			player.BeginOutputReadLine();
 		}
 
-		public void Send(JSONObject p, PACKET_TYPE type, PACKET_TYPE_DETAIL detail, int room, int db, string loginTime = null, long to = 1001)
+		public void Type(string line) { player.StandardInput.WriteLine(line); player.StandardInput.Flush(); }
+
+		public bool Saw(string text) { lock (log) return log.Any(l => l.Contains(text)); }
+
+		public void Dispose()
 		{
-			p.AddField("g", room);
-			p.AddField("db", db);
-			p.AddField("f", Id.ToString());
-			p.AddField("t", type == PACKET_TYPE.REGISTER ? "" : to.ToString());
-			p.AddField("s", ++seq);
-			p.AddField("p", 0);
-			p.AddField("c", (int)type);
-			p.AddField("d", (int)detail);
-			if (loginTime != null) p.AddField("ut", loginTime);
-			ws.SendAsync(new ArraySegment<byte>(Encoding.UTF8.GetBytes(p.ToString())), WebSocketMessageType.Text, true, CancellationToken.None).Wait();
+			try { player.Kill(); player.WaitForExit(); } catch (Exception) { }
+			Server.Dispose();
+			try { Directory.Delete(home, true); } catch (IOException) { }
 		}
-
-		public bool Saw(PACKET_TYPE_DETAIL detail) => Got.Any(m => System.Text.RegularExpressions.Regex.IsMatch(m, "\"d\": *" + (int)detail + "\\b"));
-
-		public void Dispose() { try { ws.Abort(); } catch (Exception) { } ws.Dispose(); }
 	}
 
-	// From the start to the raid portal, through the world's event area (the user's status has def 1).
-	static void ToPortal(GameRun run)
-	{
-		Assert.True(run.RunUntil(() => run.Saw("ChangeState(State.STANDBY)"), 20));
-		run.Type("press TitleMain(Clone) OnButtonPressed m_ButtonNext");
-		Assert.True(run.RunUntil(() => run.Saw("text_title: NOTIFY_NEWS"), 15));
-		run.Type("press Notification(Clone) OnPressedClose obj_button");
-		Assert.True(run.RunUntil(() => GameObject.Find("WorldEventArea(Clone)") != null, 20));
-		run.Type("press WorldEventArea(Clone) OnPressedButton m_icon");
-		Assert.True(run.RunUntil(() => GameObject.Find("RaidPortal(Clone)") != null && run.Saw("titleText: Gate Golem"), 15));
-		run.Type("press RaidPortal(Clone) OnStartButton m_startButton");
-		run.RunUntil(() => false, 1);
-		run.Type("press raidLevelButton(Clone) OnClick raidLevelButton(Clone)");
-		run.RunUntil(() => false, 1);
-		run.Type("press raidLevel OnPressedYes ButtonYes");
-		Assert.True(run.RunUntil(() => GameObject.Find("RaidRoomList(Clone)") != null, 10));
-	}
+	// From the start to the raid portal's room list, through the world's event area (the user's status has def 1).
+	static void ToPortal(GameRun run) => ToPortal(run, line => run.Type(line), run.Saw);
 
-	// A member's answer with one hit of the given damage (RaidMemberAnswerModel's keys).
-	static JSONObject Answer(int damage)
+	// The same taps on a phone that runs on its own, while the game here keeps running.
+	static void ToPortal(GameRun run, Action<string> type, Func<string, bool> saw)
 	{
-		var answer = new JSONObject(JSONObject.Type.OBJECT);
-		answer.AddField("r_an", 0);
-		var hit = new JSONObject(JSONObject.Type.OBJECT);
-		hit.AddField("t", 1); hit.AddField("a", 0); hit.AddField("d", damage); hit.AddField("s", 0);
-		var hits = new JSONObject(JSONObject.Type.ARRAY);
-		hits.Add(hit);
-		answer.AddField("ad", hits);
-		return answer;
+		Assert.True(run.RunUntil(() => saw("ChangeState(State.STANDBY)"), 20));
+		type("press TitleMain(Clone) OnButtonPressed m_ButtonNext");
+		Assert.True(run.RunUntil(() => saw("text_title: NOTIFY_NEWS"), 15));
+		type("press Notification(Clone) OnPressedClose obj_button");
+		Assert.True(run.RunUntil(() => saw("WorldManager.SetAreaData:"), 20));
+		run.RunUntil(() => false, 2);
+		type("press WorldEventArea(Clone) OnPressedButton m_icon");
+		Assert.True(run.RunUntil(() => saw("titleText: Gate Golem"), 15));
+		run.RunUntil(() => false, 2);
+		type("press RaidPortal(Clone) OnStartButton m_startButton");
+		run.RunUntil(() => false, 1);
+		type("press raidLevelButton(Clone) OnClick raidLevelButton(Clone)");
+		run.RunUntil(() => false, 1);
+		type("press raidLevel OnPressedYes ButtonYes");
+		Assert.True(run.RunUntil(() => saw("entryLabelText:"), 10));
+		run.RunUntil(() => false, 2);
 	}
 
 	[Fact]
-	public void TwoMembersRaidThroughTheSocket()
+	public void TwoPlayersRaidInOneRoom()
 	{
 		using var run = new GameRun(true, "raid");
-		Ally ally = null;
-		try
-		{
-			ToPortal(run);
-			run.Type("press RaidRoomList(Clone) OnMakeRoomButton m_makeRoomButton");
-			Assert.True(run.RunUntil(() => run.Saw("packetTypeDetail : SERVER_INIT"), 10));
-			ally = new Ally(run.Server.Url.Replace("http:", "ws:") + "/raid", 1, 11, 2000);
-			Assert.True(run.RunUntil(() => ally.Saw(PACKET_TYPE_DETAIL.MEMBER_LOGIN_STATUS_LOCAL), 10));
-			run.RunUntil(() => false, 3);
-			run.Type("press RaidRoom(Clone) OnStartButton startButton");
-			Assert.True(run.RunUntil(() => ally.Saw(PACKET_TYPE_DETAIL.START_BATTLE), 15));
-			Assert.True(run.RunUntil(() => run.Saw("m_turnText: PlayerRAID_BATTLE_TURN"), 20));
-			run.RunUntil(() => false, 3);
-			run.Type("press BattleUI(Clone) OnGenrePressed m_genrePanel0");
-			Assert.True(run.RunUntil(() => GameObject.Find("Quiz_Answers4(Clone)") != null, 15));
-			run.RunUntil(() => false, 3);
-			run.Type("press Quiz_Answers4(Clone) OnAnswerPressed Answer1");
-			Assert.True(run.RunUntil(() => ally.Saw(PACKET_TYPE_DETAIL.MEMBER_ANSWER), 15));
-			ally.Send(Answer(150), PACKET_TYPE.QUIZ_NETWORK, PACKET_TYPE_DETAIL.MEMBER_ANSWER, 1, 11);
-			Assert.True(run.RunUntil(() => run.Saw("m_turnText: AllyRAID_BATTLE_TURN"), 20));
-			run.Type("press RaidEmoCtrl(Clone) OnEmo Button1");
-			Assert.True(run.RunUntil(() => ally.Saw(PACKET_TYPE_DETAIL.GROUP_SHOUT), 5));
-			var shout = new JSONObject(JSONObject.Type.OBJECT);
-			shout.AddField("st", 2);
-			ally.Send(shout, PACKET_TYPE.QUIZ_NETWORK, PACKET_TYPE_DETAIL.GROUP_SHOUT, 1, 11);
-			var genre = new JSONObject(JSONObject.Type.OBJECT);
-			genre.AddField("r_gn", 1);
-			ally.Send(genre, PACKET_TYPE.QUIZ_NETWORK, PACKET_TYPE_DETAIL.GENRE_SELECT, 1, 11);
-			Assert.True(run.RunUntil(() => run.Lines("GenreText:").Length == 2, 15));
-			run.RunUntil(() => false, 3);
-			run.Type("press Quiz_Answers4(Clone) OnAnswerPressed Answer1");
-			Assert.True(run.RunUntil(() => ally.Got.Count(m => m.Contains("\"d\":19")) == 2, 15));
-			ally.Send(Answer(100), PACKET_TYPE.QUIZ_NETWORK, PACKET_TYPE_DETAIL.MEMBER_ANSWER, 1, 11);
-			// The boss falls: the game tells the ally it finished, waits for the ally's finish, then closes the room.
-			Assert.True(run.RunUntil(() => ally.Saw(PACKET_TYPE_DETAIL.BATTLE_FINISH), 20));
-			ally.Send(new JSONObject(JSONObject.Type.OBJECT), PACKET_TYPE.QUIZ_NETWORK, PACKET_TYPE_DETAIL.BATTLE_FINISH, 1, 11);
-			Assert.True(run.RunUntil(() => ally.Saw(PACKET_TYPE_DETAIL.ROOM_CLOSE), 15));
-			Assert.True(run.RunUntil(() => Scene == GameManager.SceneState.RESULT && run.Saw("questTitle: Gate Golem"), 20));
-
-			// Each saw the other's answer and attack, and shout, through the relay.
-			Assert.Contains(ally.Got, m => m.Contains("\"d\":19") && m.Contains("\"ad\":[{"));
-			Assert.True(ally.Saw(PACKET_TYPE_DETAIL.GENRE_SELECT) && ally.Saw(PACKET_TYPE_DETAIL.GROUP_SHOUT));
-			Assert.True(run.Saw("DamageFont(Clone): 150") && run.Saw("m_shoutText: EV_RAID_SHOUT_02"));
-			Assert.Equal(2, run.Lines("GenreText:").Length);
-			Assert.Contains(run.Server.Requests, r => r.StartsWith("POST /coopraidbattle/start"));
-			Assert.Contains(run.Server.Requests, r => r.StartsWith("POST /battlelog/ 200"));
-			Assert.True(run.Saw("\"crr\":1"));
-		}
-		finally { ally?.Dispose(); }
+		using var ally = new OtherPhone("raid-ally", "raid");
+		ToPortal(run);
+		run.Type("press RaidRoomList(Clone) OnMakeRoomButton m_makeRoomButton");
+		Assert.True(run.RunUntil(() => run.Saw("packetTypeDetail : SERVER_INIT"), 10));
+		ToPortal(run, ally.Type, ally.Saw);
+		ally.Type("press Item0 OnPressed Item0");
+		Assert.True(run.RunUntil(() => run.Saw("packetTypeDetail : MEMBER_LOGIN_STATUS"), 15));
+		run.RunUntil(() => false, 3);
+		run.Type("press RaidRoom(Clone) OnStartButton startButton");
+		Assert.True(run.RunUntil(() => run.Saw("m_turnText: PlayerRAID_BATTLE_TURN") && ally.Saw("m_turnText: PlayerRAID_BATTLE_TURN"), 30));
+		run.RunUntil(() => false, 3);
+		// The room master's turn: its genre, then each answers the same quiz.
+		run.Type("press BattleUI(Clone) OnGenrePressed m_genrePanel0");
+		Assert.True(run.RunUntil(() => run.Saw("num: 1") && ally.Saw("num: 1"), 15));
+		run.RunUntil(() => false, 3);
+		run.Type("press Quiz_Answers4(Clone) OnAnswerPressed Answer1");
+		ally.Type("press Quiz_Answers4(Clone) OnAnswerPressed Answer1");
+		Assert.True(run.RunUntil(() => run.Saw("m_turnText: AllyRAID_BATTLE_TURN") && ally.Saw("m_turnText: AllyRAID_BATTLE_TURN"), 30));
+		// Each saw its own attack and the other's (the ally's cards are weaker).
+		Assert.True(run.Saw("DamageFont(Clone): 487") && run.Saw("DamageFont(Clone): 304"));
+		Assert.True(ally.Saw("DamageFont(Clone): 304") && ally.Saw("DamageFont(Clone): 487"));
+		// The ally's turn: its shout and its genre reach the master; the boss falls to the second answers.
+		run.RunUntil(() => false, 3);
+		ally.Type("press RaidEmoCtrl(Clone) OnEmo Button1");
+		ally.Type("press BattleUI(Clone) OnGenrePressed m_genrePanel0");
+		Assert.True(run.RunUntil(() => run.Saw("num: 2") && ally.Saw("num: 2"), 15));
+		Assert.True(run.Saw("packetTypeDetail : GENRE_SELECT") && run.Saw("m_shoutText: EV_RAID_SHOUT_"));
+		run.RunUntil(() => false, 3);
+		run.Type("press Quiz_Answers4(Clone) OnAnswerPressed Answer1");
+		ally.Type("press Quiz_Answers4(Clone) OnAnswerPressed Answer1");
+		Assert.True(run.RunUntil(() => Scene == GameManager.SceneState.RESULT && run.Saw("questTitle: Gate Golem") && ally.Saw("questTitle: Gate Golem"), 40));
+		Assert.True(ally.Saw("packetTypeDetail : ROOM_CLOSE"));
+		Assert.Contains(run.Server.Requests, r => r.StartsWith("POST /coopraidbattle/start"));
+		Assert.Contains(ally.Server.Requests, r => r.StartsWith("POST /coopraidbattle/enterroom 200"));
+		Assert.Contains(run.Server.Requests, r => r.StartsWith("POST /battlelog/ 200"));
+		Assert.Contains(ally.Server.Requests, r => r.StartsWith("POST /battlelog/ 200"));
 	}
 
 	[Fact]
