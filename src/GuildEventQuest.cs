@@ -154,32 +154,11 @@ public class GuildEventQuest : MonoBehaviour
 			return;
 		}
 
-		//StageManager のクエスト開始と同じ準備。イベントダンジョンは助っ人なし
-		PlayersStatus players = EL_Singleton<PlayersStatus>.GetInstance();
-		players.SetUserStatusData(userStatusData, true);
-		players.SetupLastExpData();
-		players.saversIndex = -1;
-		players.quizLog.Clear();
-		players.ResetPvnMySaveData();
-
-		GameManager gameManager = EL_Singleton<GameManager>.GetInstance();
+		//イベントダンジョンは助っ人なし
 		QuestData quest = (QuestData)m_list[m_selected];
-		gameManager.SetMainDeckNo(m_deck.currentDeckNo);
-		gameManager.SetCurrentQuestStepData(data);
-		gameManager.currentHelper = null;
-		gameManager.currentHelperJSONObject = null;
-		gameManager.currentHelpUserStatusData = null;
-		gameManager.currentHelpUserStatusJSONObject = null;
-		gameManager.SetUserDeckDataList(userDeckDataList);
-		gameManager.SetCurrentQuizDataList(quizDataList);
-		quest.stageTitle = gameManager.GetCurrentStageData().name;
-		gameManager.SetCurrentQuestData(quest);
-		gameManager.SetQuestMode(GameManager.QUEST_MODE.EVENT);
-		gameManager.SetGotoInGame(true);
-
-		players.ClearBuffData();
-		players.SaveMultiDeckData();
-		players.SaveAllPlayerStatus(false);
+		quest.stageTitle = EL_Singleton<GameManager>.GetInstance().GetCurrentStageData().name;
+		EL_Singleton<GameManager>.GetInstance().SetMainDeckNo(m_deck.currentDeckNo);
+		GuildManager.PrepareQuestWithoutHelper(userStatusData, data, userDeckDataList, quizDataList, quest, GameManager.QUEST_MODE.EVENT);
 
 		Close(m_selected);
 	}

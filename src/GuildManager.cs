@@ -343,6 +343,33 @@ public class GuildManager : EL_Singleton<GuildManager>
 		NetworkRequestManager.GetInstance().requestPvnStep(gameManager.GetPvnData().questDataForPvn, AbstractNetworkAction.userId, gameManager.GetMainDeckNo(), OnPvnStepComplete);
 	}
 
+	//StageManager のクエスト開始と同じ準備 (助っ人なし): PvN とイベントダンジョンが使う
+	public static void PrepareQuestWithoutHelper(UserStatusData userStatusData, QuestStepData data, ArrayList userDeckDataList, ArrayList quizDataList, QuestData quest, GameManager.QUEST_MODE mode)
+	{
+		PlayersStatus players = EL_Singleton<PlayersStatus>.GetInstance();
+		players.SetUserStatusData(userStatusData, true);
+		players.SetupLastExpData();
+		players.saversIndex = -1;
+		players.quizLog.Clear();
+		players.ResetPvnMySaveData();
+
+		GameManager gameManager = EL_Singleton<GameManager>.GetInstance();
+		gameManager.SetCurrentQuestStepData(data);
+		gameManager.currentHelper = null;
+		gameManager.currentHelperJSONObject = null;
+		gameManager.currentHelpUserStatusData = null;
+		gameManager.currentHelpUserStatusJSONObject = null;
+		gameManager.SetUserDeckDataList(userDeckDataList);
+		gameManager.SetCurrentQuizDataList(quizDataList);
+		gameManager.SetCurrentQuestData(quest);
+		gameManager.SetQuestMode(mode);
+		gameManager.SetGotoInGame(true);
+
+		players.ClearBuffData();
+		players.SaveMultiDeckData();
+		players.SaveAllPlayerStatus(false);
+	}
+
 	private void OnPvnStepComplete(int resultu, QuestStepData data, UserCardData helperLeaderCard, ArrayList userDeckDataList, ArrayList quizDataList,
 		UserStatusData userStatusData, UserStatusData helpUserStatusData, bool isHelperFollow, bool isHelperFollower, List<DefenceQuestMemberData> questMember)
 	{
@@ -361,31 +388,11 @@ public class GuildManager : EL_Singleton<GuildManager>
 			return;
 		}
 
-		//StageManager のクエスト開始と同じ準備。PvNは助っ人なし
-		PlayersStatus players = EL_Singleton<PlayersStatus>.GetInstance();
-		players.SetUserStatusData(userStatusData, true);
-		players.SetupLastExpData();
-		players.saversIndex = -1;
-		players.quizLog.Clear();
-		players.ResetPvnMySaveData();
-
+		//PvNは助っ人なし
 		GameManager gameManager = EL_Singleton<GameManager>.GetInstance();
 		PvnData pvn = gameManager.GetPvnData();
-		gameManager.SetCurrentQuestStepData(data);
-		gameManager.currentHelper = null;
-		gameManager.currentHelperJSONObject = null;
-		gameManager.currentHelpUserStatusData = null;
-		gameManager.currentHelpUserStatusJSONObject = null;
-		gameManager.SetUserDeckDataList(userDeckDataList);
-		gameManager.SetCurrentQuizDataList(quizDataList);
 		pvn.questDataForPvn.stageTitle = pvn.title;
-		gameManager.SetCurrentQuestData(pvn.questDataForPvn);
-		gameManager.SetQuestMode(GameManager.QUEST_MODE.PVN);
-		gameManager.SetGotoInGame(true);
-
-		players.ClearBuffData();
-		players.SaveMultiDeckData();
-		players.SaveAllPlayerStatus(false);
+		PrepareQuestWithoutHelper(userStatusData, data, userDeckDataList, quizDataList, pvn.questDataForPvn, GameManager.QUEST_MODE.PVN);
 
 		gameManager.ChangeScene(GameManager.SceneState.QUEST);
 		EL_Singleton<SoundManager>.GetInstance().StopBGM();

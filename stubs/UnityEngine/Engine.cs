@@ -81,7 +81,7 @@ namespace UnityEngine
             objects.Clear(); coroutines.Clear(); invokes.Clear(); destroyQueue.Clear();
             pendingLevel = null; deferred = null; inFrame = false; QuitRequested = false; Paced = false; pacedFrames = -1;
             LoadLevelHandler = null; JavaHandler = null;
-            Time.Reset(); PlayerPrefs.Forget(); Resources.Forget(); Application.Forget();
+            Time.Reset(); Random.Reset(); PlayerPrefs.Forget(); Resources.Forget(); Application.Forget();
         }
 
         // A GameObject in the scene, which the Player builds: a placeholder (missing components and children are made on demand).
@@ -441,7 +441,7 @@ namespace UnityEngine
         }
 
         // A component added to a placeholder gets what a prefab's serialized data would give its null fields: blank
-        // UnityEngine.Objects (children to a depth of 3), "" for strings, empty arrays and lists, [Serializable] instances.
+        // UnityEngine.Objects (children to a depth of 4: a deck selector's card icons), "" for strings, empty arrays and lists, [Serializable] instances.
         internal static void FillFields(Component c, int depth)
         {
             for (Type t = c.GetType(); !IsEngine(t) && t.Assembly != typeof(Object).Assembly; t = t.BaseType)
@@ -450,7 +450,7 @@ namespace UnityEngine
                     if (!Serialized(f)) continue;
                     Type ft = f.FieldType;
                     // An array the code allocates itself (new GameObject[5]) gets its null elements filled the same way.
-                    if (f.GetValue(c) is Array have && ft.IsArray && typeof(Object).IsAssignableFrom(ft.GetElementType()) && depth < 4)
+                    if (f.GetValue(c) is Array have && ft.IsArray && typeof(Object).IsAssignableFrom(ft.GetElementType()) && depth < 5)
                         for (int i = 0; i < have.Length; i++) if (have.GetValue(i) == null) have.SetValue(Blank(c.gameObject, ft.GetElementType(), f.Name + i, depth), i);
                     if (f.GetValue(c) != null) continue;
                     Type et = ft.IsArray && ft.GetArrayRank() == 1 ? ft.GetElementType()
@@ -462,7 +462,7 @@ namespace UnityEngine
                         && !typeof(Delegate).IsAssignableFrom(ft) && ft.GetConstructor(Type.EmptyTypes) != null) v = Activator.CreateInstance(ft);
                     // An asset (atlas, material, texture) makes no child, so the depth limit doesn't hold it back.
                     else if (typeof(Object).IsAssignableFrom(ft) && ft != typeof(GameObject) && ft != typeof(Object) && !typeof(Component).IsAssignableFrom(ft)) v = BlankAsset(ft, f.Name);
-                    else if (depth >= 4) continue;
+                    else if (depth >= 5) continue;
                     else if (typeof(Object).IsAssignableFrom(ft)) v = Blank(c.gameObject, ft, f.Name, depth);
                     else if (et != null)
                     {

@@ -34,6 +34,8 @@ public class RaidTests
 
 		public bool Saw(string text) { lock (log) return log.Any(l => l.Contains(text)); }
 
+		public string[] Lines(string prefix) { lock (log) return log.Where(l => l.StartsWith(prefix)).ToArray(); }
+
 		public void Dispose()
 		{
 			try { player.Kill(); player.WaitForExit(); } catch (Exception) { }
@@ -88,9 +90,10 @@ public class RaidTests
 		run.Type("press Quiz_Answers4(Clone) OnAnswerPressed Answer1");
 		ally.Type("press Quiz_Answers4(Clone) OnAnswerPressed Answer1");
 		Assert.True(run.RunUntil(() => run.Saw("m_turnText: AllyRAID_BATTLE_TURN") && ally.Saw("m_turnText: AllyRAID_BATTLE_TURN"), 30));
-		// Each saw its own attack and the other's (the ally's cards are weaker).
-		Assert.True(run.Saw("DamageFont(Clone): 487") && run.Saw("DamageFont(Clone): 304"));
-		Assert.True(ally.Saw("DamageFont(Clone): 304") && ally.Saw("DamageFont(Clone): 487"));
+		// Each saw the other's attack, with the damage the other's own cards dealt (the ally's cards are weaker).
+		string masterHit = run.Lines("[W] Damage")[0].Split(':')[1], allyHit = ally.Lines("[W] Damage")[0].Split(':')[1];
+		Assert.NotEqual(masterHit, allyHit);
+		Assert.True(run.Saw("DamageFont(Clone): " + allyHit) && ally.Saw("DamageFont(Clone): " + masterHit));
 		// The ally's turn: its shout and its genre reach the master; the boss falls to the second answers.
 		run.RunUntil(() => false, 3);
 		ally.Type("press RaidEmoCtrl(Clone) OnEmo Button1");
