@@ -81,7 +81,7 @@ namespace UnityEngine
             objects.Clear(); coroutines.Clear(); invokes.Clear(); destroyQueue.Clear();
             pendingLevel = null; deferred = null; inFrame = false; QuitRequested = false; Paced = false; pacedFrames = -1;
             LoadLevelHandler = null; JavaHandler = null;
-            Time.Reset(); Random.Reset(); PlayerPrefs.Forget(); Resources.Forget(); Application.Forget();
+            Time.Reset(); Random.Reset(); Object.namedAtRunTime.Clear(); PlayerPrefs.Forget(); Resources.Forget(); Application.Forget();
         }
 
         // A GameObject in the scene, which the Player builds: a placeholder (missing components and children are made on demand).
@@ -344,7 +344,7 @@ namespace UnityEngine
             }
             Dictionary<Object, Object> map = new Dictionary<Object, Object>(ReferenceEqualityComparer.Instance);
             GameObject root = CopyTree(src, null, map);
-            root.name = src.name + "(Clone)";
+            root.SetName(src.name + "(Clone)");
             root.transform.localPosition = position ?? src.transform.position;
             root.transform.localRotation = rotation ?? src.transform.rotation;
             foreach (var pair in map)

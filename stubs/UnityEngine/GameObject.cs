@@ -17,7 +17,7 @@ namespace UnityEngine
 
         internal GameObject(string name, bool inScene, bool placeholder)
         {
-            this.name = name;
+            SetName(name);
             this.placeholder = placeholder;
             Transform t = new Transform();
             t.m_go = this;

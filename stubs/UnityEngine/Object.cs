@@ -9,7 +9,11 @@ namespace UnityEngine
         string m_name;
         internal bool destroyed;
 
-        public virtual string name { get { return m_name; } set { m_name = value; } }
+        // A name the game gives an object at run time is no prefab's child: a placeholder makes no child of that name.
+        internal static readonly HashSet<string> namedAtRunTime = new HashSet<string>();
+
+        public virtual string name { get { return m_name; } set { m_name = value; if (this is GameObject) namedAtRunTime.Add(value); } }
+        internal void SetName(string value) => m_name = value;
 
         internal static bool Alive(Object o) => !ReferenceEquals(o, null) && !o.destroyed;
 

@@ -86,7 +86,7 @@ namespace UnityEngine
                 Transform next = t.Child(part);
                 if (next == null)
                 {
-                    if (!t.gameObject.placeholder) return null;
+                    if (!t.gameObject.placeholder || Object.namedAtRunTime.Contains(part)) return null;
                     next = Engine.NewChild(t.gameObject, part, t.gameObject.depth).transform;
                 }
                 t = next;

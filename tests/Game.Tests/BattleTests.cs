@@ -138,4 +138,26 @@ public class BattleTests
 		run.RunUntil(() => false, 2);
 		Assert.False(run.Saw("QUEST->RESULT"));
 	}
+
+	// The enemy strikes the whole deck for more than it has: game over. Continuing, the server spends a crystal and the
+	// deck fights on; at the next game over, giving up leads back to the area, with no result.
+	[Fact]
+	public void AFallenDeckContinuesOnceThenGivesUp()
+	{
+		using var run = ToBattle("battle-lose");
+		Answer(run, false);
+		Assert.True(run.RunUntil(() => GameObject.Find("GameOver(Clone)") != null, 20));
+		run.RunUntil(() => false, 2);
+		run.Type("press GameOver(Clone) OnPushContinue ContinueButton");
+		Assert.True(run.RunUntil(() => GameObject.Find("GameOver(Clone)") == null && QuizManager.GetInstance().state == QuizManager.State.GenreSelect, 20));
+		Assert.Contains(run.Server.Requests, r => r.StartsWith("POST /item/continue 200"));
+		Assert.Equal(4, PlayersStatus.GetInstance().Crystal);
+		Answer(run, false);
+		Assert.True(run.RunUntil(() => GameObject.Find("GameOver(Clone)") != null, 20));
+		run.RunUntil(() => false, 2);
+		run.Type("press GameOver(Clone) OnPushClose CloseButton");
+		Assert.True(run.RunUntil(() => EL_Singleton<GameManager>.GetInstance().GetCurrentScene() == GameManager.SceneState.AREA, 20));
+		Assert.Single(run.Server.Requests, r => r.StartsWith("POST /item/continue"));
+		Assert.False(run.Saw("QUEST->RESULT"));
+	}
 }
