@@ -160,4 +160,24 @@ public class BattleTests
 		Assert.Single(run.Server.Requests, r => r.StartsWith("POST /item/continue"));
 		Assert.False(run.Saw("QUEST->RESULT"));
 	}
+
+	// The app closed in the middle of a battle (it saves where it stood as it quits): the next start skips the title and
+	// resumes the battle as it stood,
+	// the enemy's hit on the deck kept, and the quest is played to its result.
+	[Fact]
+	public void ClosingTheAppMidBattleResumesItAtTheNextStart()
+	{
+		GameRun first = ToBattle();
+		int from = first.Log.Count;
+		Answer(first, false);
+		Assert.True(first.RunUntil(() => first.Log.Skip(from).Any(l => l.StartsWith("damage,301,")), 5));
+		Assert.False(QuestOver(first));
+		string hurt = first.Log.Skip(from).Last(l => l.StartsWith("hpFont: ") && l.Split(' ', '/')[1] != l.Split('/')[1]);
+		first.Type("quit");
+		using GameRun run = first.Restart();
+		Assert.True(run.RunUntil(() => run.Saw("stateSaveData:BATTLE") && run.Saw(hurt) && QuizManager.GetInstance() != null && QuizManager.GetInstance().state == QuizManager.State.GenreSelect, 40));
+		Assert.False(run.Saw("ChangeState(State.STANDBY)"));
+		for (int i = 0; i < 12 && !QuestOver(run); i++) Answer(run, true);
+		Assert.True(run.RunUntil(() => run.Saw("QUEST->RESULT"), 20));
+	}
 }

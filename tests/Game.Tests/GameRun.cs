@@ -15,11 +15,18 @@ public sealed class GameRun : IDisposable
 {
 	public readonly List<string> Log = new List<string>();
 	public readonly StubServer Server;
-	readonly string home = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+	readonly string home;
+	bool restarted;
 
 	// answers: folders under tests/Game.Tests/data whose files the server answers before its own data/.
 	public GameRun(bool serverUp = true, params string[] answers)
+		: this(Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N")),
+			serverUp ? StubServer.Start(FreePort(), answers.Select(a => Path.Combine(TestData, a)).Append(StubServer.DefaultDataDir()).ToArray()) : null) { }
+
+	GameRun(string home, StubServer server)
 	{
+		this.home = home;
+		Server = server;
 		Engine.Reset();
 		Engine.PersistentDataPath = Path.Combine(home, "files");
 		Engine.TemporaryCachePath = Path.Combine(home, "cache");
@@ -29,9 +36,7 @@ public sealed class GameRun : IDisposable
 		foreach (var f in typeof(GameManager).Assembly.GetType("Game.SaveData").GetFields(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic))
 			if (f.GetValue(null) is System.Collections.IDictionary d) d.Clear();
 		Engine.OnLog = line => { lock (Log) Log.Add(line); };
-		int port = FreePort();
-		if (serverUp) Server = StubServer.Start(port, answers.Select(a => Path.Combine(TestData, a)).Append(StubServer.DefaultDataDir()).ToArray());
-		Player.Start("http://127.0.0.1:" + port, null);
+		Player.Start(server?.Url ?? "http://127.0.0.1:" + FreePort(), null);
 	}
 
 	internal static readonly string TestData = Path.Combine(Path.GetDirectoryName(typeof(GameRun).Assembly.Location), "..", "..", "..", "data");
@@ -55,6 +60,14 @@ public sealed class GameRun : IDisposable
 		Assert.True(RunUntil(() => Saw("WorldManager.SetAreaData:"), 30));
 	}
 
+	// The app closed and started again on the same phone, against the same server: what it saved stays.
+	public GameRun Restart()
+	{
+		restarted = true;
+		Dispose();
+		return new GameRun(home, Server);
+	}
+
 	// Typed commands, as on the Player's standard input.
 	public void Type(params string[] lines) { foreach (string line in lines) Player.Execute(line); }
 
@@ -75,9 +88,9 @@ public sealed class GameRun : IDisposable
 
 	public void Dispose()
 	{
-		Server?.Dispose();
+		if (!restarted) Server?.Dispose();
 		Engine.OnLog = null;
 		Engine.Reset();
-		try { Directory.Delete(home, true); } catch (IOException) { }
+		if (!restarted) try { Directory.Delete(home, true); } catch (IOException) { }
 	}
 }
