@@ -9,8 +9,6 @@ public class CardTests
 {
 	const string List = "GameManager/GuiManager/EditCardManager(Clone)/CardMenuListContainer(Clone)/CardListCards/CardListCards(Clone)/";
 
-	static void ToWorld(GameRun run) => run.ToWorld();
-
 	// The bottom menu's Card button (re)opens the card screen's menu; then one of its modes shows the list.
 	static int OpenMode(GameRun run, string mode)
 	{
@@ -40,7 +38,7 @@ public class CardTests
 	public void TheCardScreenListsSortsChangesTheDeckComposesEvolvesAndSells()
 	{
 		using var run = new GameRun(true);
-		ToWorld(run);
+		run.ToWorld();
 
 		// The deck: the newest card goes into the first free slot of deck 1.
 		OpenMode(run, "Deck");
@@ -86,7 +84,7 @@ public class CardTests
 	public void SellingADeckCardIsRefused()
 	{
 		using var run = new GameRun(true, "card-sell-deck");
-		ToWorld(run);
+		run.ToWorld();
 		OpenMode(run, "Sell");
 		// Newest first: the last card is Fire Mage, the leader of deck 1.
 		run.Type("press PagerContainer(Clone) OnSortButton sortButton", "press SortDialog(Clone) onSortNew m_sortNew",
@@ -103,7 +101,7 @@ public class CardTests
 	public void AFailedCardListShowsTheNetworkErrorAndRetries()
 	{
 		using var run = new GameRun(true, "card-list-error");
-		ToWorld(run);
+		run.ToWorld();
 		run.Type("press BottomMenu(Clone) OnMenuPressed Card");
 		Assert.True(run.RunUntil(() => GameObject.Find("CardMenuList(Clone)") != null, 15));
 		run.Type("press CardMenuList(Clone) OnCardMenuButton_CardDeck CMB_CardDeck");

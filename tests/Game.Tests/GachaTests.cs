@@ -6,11 +6,9 @@ using Xunit;
 [Collection("Engine")]
 public class GachaTests
 {
-	static void ToWorld(GameRun run) => run.ToWorld();
-
 	static void ToGachaMenu(GameRun run)
 	{
-		ToWorld(run);
+		run.ToWorld();
 		run.Type("press BottomMenu(Clone) OnMenuPressed Gacha");
 		Assert.True(run.RunUntil(() => GameObject.Find("GachaList_crystal(Clone)") != null, 30));
 		run.RunUntil(() => false, 1);
@@ -104,7 +102,7 @@ public class GachaTests
 	public void EmptyGachaListShowsTheNetworkErrorAndRetries()
 	{
 		using var run = new GameRun(true, "gacha-empty");
-		ToWorld(run);
+		run.ToWorld();
 		run.Type("press BottomMenu(Clone) OnMenuPressed Gacha");
 		Assert.True(run.RunUntil(() => run.Saw("Header: NETWORK_ERROR_H"), 15));
 		Assert.Null(GameObject.Find("GachaMenu(Clone)"));

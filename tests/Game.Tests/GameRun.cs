@@ -50,14 +50,42 @@ public sealed class GameRun : IDisposable
 		return port;
 	}
 
-	// From the Player's start through the title (sign-in, START, the news window) to the world screen.
-	public void ToWorld()
+	// From the Player's start through the title (sign-in, START, the news window) to the world screen. With type and
+	// saw, another phone is driven the same way while this game keeps running.
+	public void ToWorld(Action<string> type = null, Func<string, bool> saw = null)
 	{
-		Assert.True(RunUntil(() => Saw("ChangeState(State.STANDBY)"), 40));
-		Type("press TitleMain(Clone) OnButtonPressed m_ButtonNext");
-		Assert.True(RunUntil(() => Saw("text_title: NOTIFY_NEWS"), 40));
-		Type("press Notification(Clone) OnPressedClose obj_button");
-		Assert.True(RunUntil(() => Saw("WorldManager.SetAreaData:"), 30));
+		type ??= line => Type(line);
+		saw ??= Saw;
+		Assert.True(RunUntil(() => saw("ChangeState(State.STANDBY)"), 40));
+		type("press TitleMain(Clone) OnButtonPressed m_ButtonNext");
+		Assert.True(RunUntil(() => saw("text_title: NOTIFY_NEWS"), 40));
+		type("press Notification(Clone) OnPressedClose obj_button");
+		Assert.True(RunUntil(() => saw("WorldManager.SetAreaData:"), 30));
+	}
+
+	// A new run, on the world screen and settled there; disposed if it doesn't get there.
+	public static GameRun AtWorld(params string[] answers)
+	{
+		var run = new GameRun(true, answers);
+		try
+		{
+			run.ToWorld();
+			run.RunUntil(() => false, 2);
+			return run;
+		}
+		catch
+		{
+			run.Dispose();
+			throw;
+		}
+	}
+
+	// A tap once the button is there and enabled (dialogs enable theirs when opened, the top menu when no request runs).
+	public void Tap(string root, string method, string button)
+	{
+		Assert.True(RunUntil(() => GameObject.Find(root)?.GetComponentsInChildren<Transform>(true).FirstOrDefault(t => t.name == button) is Transform t
+			&& (t.GetComponent<EX2D_Button>() == null || t.GetComponent<EX2D_Button>().ButtonEnable), 5), button);
+		Type("press " + root + " " + method + " " + button);
 	}
 
 	// The app closed and started again on the same phone, against the same server: what it saved stays.

@@ -6,14 +6,6 @@ using Xunit;
 [Collection("Engine")]
 public class LoginQuizTests
 {
-	static GameRun ToWorld(params string[] answers)
-	{
-		var run = new GameRun(true, answers);
-		run.ToWorld();
-		run.RunUntil(() => false, 2);
-		return run;
-	}
-
 	// Whether the player sees the object named NAME under OBJECT.
 	static bool Shown(string obj, string name)
 	{
@@ -50,7 +42,7 @@ public class LoginQuizTests
 	[Fact]
 	public void TwoDaysQuizzesAnsweredRightThenWrongAndTheRewardList()
 	{
-		using (var run = ToWorld())
+		using (var run = GameRun.AtWorld())
 		{
 			PlayQuiz(run, "Answer2", "Answer2:sprMaru(Clone)");
 			Assert.True(run.Saw("m_questionText: Which planet is called the red planet?") && run.Saw("label: Mars"));
@@ -68,7 +60,7 @@ public class LoginQuizTests
 			run.Type("press LoginQuizRewardWindow(Clone) OnPressedClose button_close");
 			Assert.True(run.RunUntil(() => GameObject.Find("LoginQuizRewardManager(Clone)") == null, 2));
 		}
-		using (var run = ToWorld("loginquiz-day2"))
+		using (var run = GameRun.AtWorld("loginquiz-day2"))
 		{
 			PlayQuiz(run, "Answer1", "Answer1:sprBatu(Clone)", "Answer3:sprMaru(Clone)");
 			Assert.True(run.Saw("m_questionText: How many legs has a spider?"));
@@ -80,7 +72,7 @@ public class LoginQuizTests
 	[Fact]
 	public void NoQuizTodayHidesTheQuizButtonButTheEmptyRewardListOpens()
 	{
-		using var run = ToWorld("loginquiz-none");
+		using var run = GameRun.AtWorld("loginquiz-none");
 		Assert.Single(Sent(run, "/loginquiz/get"));
 		Assert.False(Shown("World(Clone)", "m_loginQuizBtn"));
 		OpenRewards(run);
@@ -92,7 +84,7 @@ public class LoginQuizTests
 	[Fact]
 	public void RefusedAnswerAndRewardListShowTheNetworkErrorDialog()
 	{
-		using var run = ToWorld("loginquiz-refused");
+		using var run = GameRun.AtWorld("loginquiz-refused");
 		run.Type("press World(Clone) OnPressLoginQuiz m_loginQuizBtn");
 		Assert.True(run.RunUntil(() => run.Saw("m_questionText: "), 5));
 		run.RunUntil(() => false, 1);

@@ -20,13 +20,10 @@ public class OptionsTests
 		var run = new GameRun(true, answers);
 		try
 		{
-			Assert.True(run.RunUntil(() => run.Saw("ChangeState(State.STANDBY)"), 40));
-			Tap(run, "TitleMain(Clone)", "OnButtonPressed", "m_ButtonNext");
-			Assert.True(run.RunUntil(() => run.Saw("text_title: NOTIFY_NEWS"), 30));
-			Tap(run, "Notification(Clone)", "OnPressedClose", "obj_button");
-			Assert.True(run.RunUntil(() => Scene == GameManager.SceneState.WORLD && run.Saw("WorldManager.SetAreaData:"), 20));
-			Tap(run, "TopMenu(Clone)", "OnMenuList", "Menu");
-			Tap(run, "TopMenu_MenuList(Clone)", "OnOptionButton", "button_option");
+			run.ToWorld();
+			Assert.True(Scene == GameManager.SceneState.WORLD);
+			run.Tap("TopMenu(Clone)", "OnMenuList", "Menu");
+			run.Tap("TopMenu_MenuList(Clone)", "OnOptionButton", "button_option");
 			Assert.True(run.RunUntil(() => GameObject.Find("Config(Clone)") != null, 2));
 			return run;
 		}
@@ -37,17 +34,9 @@ public class OptionsTests
 		}
 	}
 
-	// A tap once the button is there and enabled.
-	static void Tap(GameRun run, string root, string method, string button)
-	{
-		Assert.True(run.RunUntil(() => GameObject.Find(root)?.GetComponentsInChildren<Transform>(true).FirstOrDefault(t => t.name == button) is Transform t
-			&& (t.GetComponent<EX2D_Button>() == null || t.GetComponent<EX2D_Button>().ButtonEnable), 5), button);
-		run.Type("press " + root + " " + method + " " + button);
-	}
-
 	static void Enter(GameRun run, string root, string method, string button, string text)
 	{
-		Tap(run, root, method, button);
+		run.Tap(root, method, button);
 		run.Type("send Keyboard(Clone) OnSubmit " + text, "wait 0.2");
 	}
 
@@ -55,27 +44,27 @@ public class OptionsTests
 	public void OptionsKeepBgmOffSetAgeAndStopperAndOpenTheNews()
 	{
 		using var run = ToOptions();
-		Tap(run, "Config(Clone)", "OnButton_BGMOFF", "ButtonOFF_1");
+		run.Tap("Config(Clone)", "OnButton_BGMOFF", "ButtonOFF_1");
 		Assert.Equal(1, Status.GetConfigStatus_BGM());
 
 		// Stopper ON: the age picker, the age sent, then the stopper flag the server accepts.
-		Tap(run, "Config(Clone)", "OnButton_STOPPERON", "ButtonON_4");
+		run.Tap("Config(Clone)", "OnButton_STOPPERON", "ButtonON_4");
 		Enter(run, "StopperManager(Clone)", "OnPressedYear", "button_year", "1990");
 		Enter(run, "StopperManager(Clone)", "OnPressedMonth", "button_month", "5");
-		Tap(run, "StopperManager(Clone)", "OnPressedOK", "button_ok");
+		run.Tap("StopperManager(Clone)", "OnPressedOK", "button_ok");
 		Assert.True(run.RunUntil(() => run.Saw("Text_no_header: SYS_AGE_SET_AFTER"), 5));
 		Assert.True(Sent(run, "POST /user/setuserage 200 y=1990&m=5"));
-		Tap(run, "Dialog(Clone)", "OnOKButtonPressed", "buttonOK_no_header");
+		run.Tap("Dialog(Clone)", "OnOKButtonPressed", "buttonOK_no_header");
 		Assert.True(run.RunUntil(() => run.Saw("Text: STOPPER_ON"), 5));
 		Assert.True(Sent(run, "POST /parentalpassword/setstopperflag 200 stopperFlag=1"));
 		Assert.Equal(1, Status.GetConfigStatus_STOPPER());
 		Assert.True(run.RunUntil(() => !EL_Singleton<ConfigManager>.GetInstance().ButtonON_4.GetComponent<EX2D_Button>().ButtonEnable, 1));
-		Tap(run, "Dialog(Clone)", "OnOKButtonPressed", "buttonOK");
+		run.Tap("Dialog(Clone)", "OnOKButtonPressed", "buttonOK");
 
 		// The news page from the menu's Information button.
-		Tap(run, "Config(Clone)", "OnButtonPressed_Close", "BackButton");
+		run.Tap("Config(Clone)", "OnButtonPressed_Close", "BackButton");
 		int news = run.Lines("WebView: http://127.0.0.1:").Count(l => l.Contains("/news/show/"));
-		Tap(run, "TopMenu_MenuList(Clone)", "OnInfomationButton", "button_infomation");
+		run.Tap("TopMenu_MenuList(Clone)", "OnInfomationButton", "button_infomation");
 		Assert.True(run.RunUntil(() => run.Lines("WebView: http://127.0.0.1:").Count(l => l.Contains("/news/show/?os=android")) > news, 5));
 
 		// Quitting keeps the settings for the next start.
@@ -90,7 +79,7 @@ public class OptionsTests
 	{
 		using var run = ToOptions("parental-mismatch");
 		Assert.True(Status.UserParentStatus);
-		Tap(run, "Config(Clone)", "OnButton_ANSHINOFF", "ButtonOFF_5");
+		run.Tap("Config(Clone)", "OnButton_ANSHINOFF", "ButtonOFF_5");
 		Assert.True(run.RunUntil(() => GameObject.Find("Keyboard(Clone)") != null, 2));
 		run.Type("send Keyboard(Clone) OnSubmit wrong1");
 		Assert.True(run.RunUntil(() => run.Saw("Header: NETWORK_ERROR_H"), 5));
@@ -103,11 +92,11 @@ public class OptionsTests
 	public void AStopperTheServerRefusesStaysOff()
 	{
 		using var run = ToOptions("stopper-refused");
-		Tap(run, "Config(Clone)", "OnButton_STOPPERON", "ButtonON_4");
+		run.Tap("Config(Clone)", "OnButton_STOPPERON", "ButtonON_4");
 		Enter(run, "StopperManager(Clone)", "OnPressedYear", "button_year", "2012");
 		Enter(run, "StopperManager(Clone)", "OnPressedMonth", "button_month", "3");
-		Tap(run, "StopperManager(Clone)", "OnPressedOK", "button_ok");
-		Tap(run, "Dialog(Clone)", "OnOKButtonPressed", "buttonOK_no_header");
+		run.Tap("StopperManager(Clone)", "OnPressedOK", "button_ok");
+		run.Tap("Dialog(Clone)", "OnOKButtonPressed", "buttonOK_no_header");
 		Assert.True(run.RunUntil(() => run.Saw("Header: NETWORK_ERROR_H"), 5));
 		Assert.True(Sent(run, "stopperFlag=1"));
 		Assert.Equal(0, Status.GetConfigStatus_STOPPER());

@@ -50,11 +50,7 @@ public class RaidTests
 	// The same taps on a phone that runs on its own, while the game here keeps running.
 	static void ToPortal(GameRun run, Action<string> type, Func<string, bool> saw)
 	{
-		Assert.True(run.RunUntil(() => saw("ChangeState(State.STANDBY)"), 20));
-		type("press TitleMain(Clone) OnButtonPressed m_ButtonNext");
-		Assert.True(run.RunUntil(() => saw("text_title: NOTIFY_NEWS"), 15));
-		type("press Notification(Clone) OnPressedClose obj_button");
-		Assert.True(run.RunUntil(() => saw("WorldManager.SetAreaData:"), 20));
+		run.ToWorld(type, saw);
 		run.RunUntil(() => false, 2);
 		type("press WorldEventArea(Clone) OnPressedButton m_icon");
 		Assert.True(run.RunUntil(() => saw("titleText: Gate Golem"), 15));

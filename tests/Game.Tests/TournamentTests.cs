@@ -8,9 +8,7 @@ public class TournamentTests
 {
 	static GameRun ToGuild(params string[] answers)
 	{
-		var run = new GameRun(true, answers);
-		run.ToWorld();
-		run.RunUntil(() => false, 1);
+		var run = GameRun.AtWorld(answers);
 		run.Type("press BottomMenu(Clone) OnMenuPressed Tournament");
 		Assert.True(run.RunUntil(() => run.Saw("m_battlePointText: "), 15));
 		run.RunUntil(() => false, 1);

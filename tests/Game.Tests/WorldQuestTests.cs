@@ -6,15 +6,6 @@ using Xunit;
 [Collection("Engine")]
 public class WorldQuestTests
 {
-	// From the Player's start through the title to the world screen, as T-status gives it.
-	static GameRun ToWorld(params string[] answers)
-	{
-		var run = new GameRun(true, answers);
-		run.ToWorld();
-		run.RunUntil(() => false, 1);
-		return run;
-	}
-
 	// World → first area → first stage → first quest → the one helper, until the quest's "go" button can be pressed.
 	internal static void ToHelperChosen(GameRun run)
 	{
@@ -36,7 +27,7 @@ public class WorldQuestTests
 	[Fact]
 	public void AreasThenStagesThenQuestsThenTheHelperStartTheQuest()
 	{
-		using var run = ToWorld();
+		using var run = GameRun.AtWorld();
 		Assert.True(run.Saw("WorldManager.SetAreaData: [1]Harbor [2]Royal Capital"));
 		Assert.Single(Sent(run, "/img/area/banner/gacha_summer.png"));
 		Assert.NotNull(GameObject.Find("obj_banner_button"));
@@ -60,7 +51,7 @@ public class WorldQuestTests
 	[Fact]
 	public void ShortOfStaminaTheDialogSpendsACrystalAndTheNewStaminaShows()
 	{
-		using var run = ToWorld("quest-stamina-short");
+		using var run = GameRun.AtWorld("quest-stamina-short");
 		ToHelperChosen(run);
 		run.Type("press Stage(Clone) OnPressedYes ButtonYes");
 		Assert.True(run.RunUntil(() => run.Saw("STAGE_ERROR_MP"), 10));
@@ -83,7 +74,7 @@ public class WorldQuestTests
 	[InlineData("quest-no-crystal", true, "STAGE_NO_CRYSTAL")]		// short of stamina, and the server refuses the recovery: the shop is offered
 	public void RefusalsOnTheWayToTheQuest(string answers, bool recovery, string shown)
 	{
-		using var run = ToWorld(answers);
+		using var run = GameRun.AtWorld(answers);
 		ToHelperChosen(run);
 		run.Type("press Stage(Clone) OnPressedYes ButtonYes");
 		if (recovery)
@@ -102,7 +93,7 @@ public class WorldQuestTests
 	[Fact]
 	public void AnAreaWithoutStagesShowsTheNetworkErrorAndStaysOnTheWorld()
 	{
-		using var run = ToWorld("area-no-stages");
+		using var run = GameRun.AtWorld("area-no-stages");
 		int errors = run.Lines("Header: NETWORK_ERROR_H").Length;
 		run.Type("press WorldArea(Clone) OnPressedButton button_icon");
 		Assert.True(run.RunUntil(() => run.Lines("Header: NETWORK_ERROR_H").Length > errors, 10));
