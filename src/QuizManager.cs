@@ -2451,7 +2451,9 @@ public class QuizManager : EL_Singleton<QuizManager>
 
 		if( EL_Singleton<GameManager>.GetInstance().IsTournament() ) 
 		{
-			EL_Singleton<PvnBattleManager>.GetInstance().SetCollect( true, time );
+			// An answer given was recorded by AnswerCollect; the one that ended the battle unanswered is recorded here, as in the log above.
+			if(state == State.GenreSelect || state == State.Quiz || state == State.SpecialSkill || isAnswered == false)
+				EL_Singleton<PvnBattleManager>.GetInstance().SetCollect( true, time );
 			EL_Singleton<PvnBattleManager>.GetInstance().CloseClearWindow();
 			EL_Singleton<PvnBattleManager>.GetInstance().DestroyFlactalWindow();
 		}

@@ -124,6 +124,9 @@ public static class Player
             case "wait" when p.Length == 2 && float.TryParse(p[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float s):
                 for (int n = (int)Math.Round(s * 30); n > 0 && !Engine.QuitRequested; n--) Step();
                 break;
+            case "tap":
+                Input.Tap();
+                break;
             case "quit":
                 Application.Quit();
                 break;
@@ -149,8 +152,13 @@ public static class Player
         GameObject target = FindNth(objectName);
         if (target == null) { UnityEngine.Debug.LogError("press: no object " + objectName); return; }
         Transform found = null;
-        foreach (Transform t in target.GetComponentsInChildren<Transform>(true)) if (t.name == buttonName) { found = t; break; }
-        found ??= target.transform.FindChild(buttonName);
+        // "BUTTON#N": the N-th button of that name under OBJECT (the rows of a list share their buttons' names).
+        int hash = buttonName.LastIndexOf('#');
+        int n = hash > 0 && int.TryParse(buttonName.Substring(hash + 1), out int k) ? k : 0;
+        bool nth = n > 0;
+        if (nth) buttonName = buttonName.Substring(0, hash);
+        foreach (Transform t in target.GetComponentsInChildren<Transform>(true)) if (t.name == buttonName && --n <= 0) { found = t; break; }
+        if (!nth) found ??= target.transform.FindChild(buttonName);
         if (found == null) { UnityEngine.Debug.LogError("press: no button " + buttonName + " under " + objectName); return; }
         Type buttonType = game.GetType("EX2D_Button");
         Component button = buttonType != null ? found.GetComponent(buttonType) : null;

@@ -81,7 +81,7 @@ namespace UnityEngine
             objects.Clear(); coroutines.Clear(); invokes.Clear(); destroyQueue.Clear();
             pendingLevel = null; deferred = null; inFrame = false; QuitRequested = false; Paced = false; pacedFrames = -1;
             LoadLevelHandler = null; JavaHandler = null;
-            Time.Reset(); Random.Reset(); Object.namedAtRunTime.Clear(); PlayerPrefs.Forget(); Resources.Forget(); Application.Forget();
+            Time.Reset(); Input.Reset(); Random.Reset(); Object.namedAtRunTime.Clear(); PlayerPrefs.Forget(); Resources.Forget(); Application.Forget();
         }
 
         // A GameObject in the scene, which the Player builds: a placeholder (missing components and children are made on demand).

@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// A new user (the server answers /register/checkregister with -2) through the prologue: story, nickname, first card, registration.
+// A new user (the server answers /register/checkregister with -2) through the prologue: story, nickname, first card, registration, the tutorial battle.
 [Collection("Engine")]
 public class PrologueTests
 {
@@ -40,7 +40,7 @@ public class PrologueTests
 	}
 
 	[Fact]
-	public void NewUserIsRegisteredWithTheNameAndCardChosenAndReachesWorld()
+	public void NewUserIsRegisteredWithTheNameAndCardChosenAndPlaysTheTutorialBattle()
 	{
 		using var run = new GameRun(true, "unregistered");
 		ToNickName(run);
@@ -56,6 +56,34 @@ public class PrologueTests
 		// The world's first tutorial step for the new user (tutorial 9) is stored on the server.
 		Assert.True(run.RunUntil(() => Sent(run, "/user/updatetutorial").Length > 0, 10));
 		Assert.Equal("POST /user/updatetutorial 200 t=10", Sent(run, "/user/updatetutorial")[0]);
+
+		// The tutorial battle (tutorial 12, stored when the helper is chosen): taps on the screen move its talks on,
+		// and only the genre the finger points at can be chosen.
+		run.RunUntil(() => false, 2);
+		WorldQuestTests.ToHelperChosen(run);
+		run.Type("press Stage(Clone) OnPressedYes ButtonYes");
+		Assert.True(run.RunUntil(() => run.Saw("QUEST->BATTLE"), 30));
+		Assert.Equal("POST /user/updatetutorial 200 t=12", Sent(run, "/user/updatetutorial")[1]);
+		for (int i = 0; i < 120 && !run.Saw("->RESULT"); i++)
+		{
+			GameObject answers = GameObject.Find("Quiz_Answers4(Clone)");
+			Transform genre = GameObject.Find("BattleUI(Clone)")?.GetComponentsInChildren<EX2D_Button>().FirstOrDefault(b => b.name.StartsWith("m_genrePanel") && b.ButtonEnable)?.transform;
+			if (answers != null && QuizManager.GetInstance().state == QuizManager.State.Quiz)
+				run.Type("press Quiz_Answers4(Clone) OnAnswerPressed Answer" + (answers.GetComponent<Quiz.Answers4>().correctNumber + 1));
+			else if (genre != null && QuizManager.GetInstance().state == QuizManager.State.GenreSelect)
+				run.Type("press BattleUI(Clone) OnGenrePressed " + genre.name);
+			else if (QuizManager.GetInstance()?.state == QuizManager.State.SpecialSkillDialog)
+				run.Type("press Dialog(Clone) OnYesButtonPressed buttonYes");
+			else if (QuizManager.GetInstance()?.state == QuizManager.State.GenreSelect)	// the boss: the finger on the first card's skill
+				run.Type("press Card1 OnPushCard CardBody");
+			else
+				run.Type("tap");
+			run.RunUntil(() => false, 1);
+		}
+		Assert.True(run.Saw("QUEST->RESULT"));
+		// The battle's result stores the tutorial's next step.
+		Assert.True(run.RunUntil(() => Sent(run, "/user/updatetutorial").Length == 3, 10));
+		Assert.Equal("POST /user/updatetutorial 200 t=13", Sent(run, "/user/updatetutorial")[2]);
 	}
 
 	[Fact]

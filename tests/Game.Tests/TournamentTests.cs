@@ -59,6 +59,8 @@ public class TournamentTests
 		Assert.Single(Sent(run, "/battlelog/pvn"));
 		string qr = System.Text.RegularExpressions.Regex.Match(run.Lines("post data:{\"questfinished\":true,").Single(), "\"qr\":\"([^\"]*)\"").Groups[1].Value;
 		Assert.Matches("^1(,1)*\\|1(,1)*$", qr);	// sent encrypted: every answer right, two battles
+		// The player's score beside the rivals is the right answers so far: the answer that wins a battle counts once.
+		Assert.Equal(new[] { "rivalText: 0", "rivalText: " + qr.Split('|')[0].Split(',').Length, "rivalText: " + qr.Split(',', '|').Length }, run.Lines("rivalText: ").Select(l => l.Split('\n')[0]));
 		Assert.True(run.RunUntil(() => run.Saw("State.CHANGE_SCENE_INVOKE[BEGIN]:QUEST->RESULT"), 20));
 		Assert.True(run.Saw("title: PVN_RESULT_INTERRIM") && run.Saw("title: PVN_RESULT_FINAL"));
 		run.RunUntil(() => false, 8);
