@@ -94,7 +94,7 @@ public class FriendTests
 		run.Type("wait 1", "press Dialog(Clone) OnOKButtonPressed buttonOK_no_header", "wait 1");
 		Assert.True(run.Saw("text_comment: I love quizzes"));
 		run.Type("press ProfileSelf(Clone) OnPressedInviteCode button_invite", "wait 1", "press FriendInvoke(Clone) OnPressedMail m_ButtonMail");
-		Assert.True(run.Saw("java: sendToSMS(FRIEND_INVITE_SMS)"));
+		Assert.True(run.Saw("java: sendToSMS(FRIEND_INVITE_SMS ABCD1234 "));
 	}
 
 	// The code's own refusal of a banned user (-101, no request), a server refusal (-2: follow list full), an empty list.

@@ -19,7 +19,7 @@ public class GachaTests
 	{
 		int from = run.Log.Count;
 		run.Type("press " + row + " OnPressed m_gacha_button");
-		Assert.True(run.RunUntil(() => run.Log.Skip(from).Contains("Text: GACHA_CONF_CRYSTAL"), 5));
+		Assert.True(run.RunUntil(() => run.Log.Skip(from).Any(l => l.StartsWith("Text: GACHA_CONF_CRYSTAL ")), 5));
 		run.RunUntil(() => false, 1);
 		run.Type("press Dialog(Clone) OnYesButtonPressed buttonYes");
 		return from;
@@ -55,6 +55,17 @@ public class GachaTests
 		Assert.True(run.RunUntil(() => run.Saw("m_pageText: 1/1") && BookCardIds().Length >= 3, 15));
 		Assert.Contains(run.Server.Requests, r => r.StartsWith("POST /gacha/gachaboxlist 200") && r.Contains("refGachaId=1"));
 		Assert.Equal(new[] { 301, 302, 303 }, BookCardIds());
+	}
+
+	[Fact]
+	public void DrawResultShowsTheCardsHpAndAtkFromTheAnswer()
+	{
+		using var run = new GameRun(true);
+		ToGachaMenu(run);
+		int from = PressDraw(run, "GachaList_crystal(Clone)");
+		SkipAnimation(run, "GachaEventCrystal(Clone)", "GachaResult(Clone)");
+		Assert.True(run.RunUntil(() => run.Log.Skip(from).Contains("text_hp: GACHA_HP 1400"), 3));
+		Assert.Contains("text_atk: GACHA_ATK 750", run.Log.Skip(from));
 	}
 
 	[Fact]
@@ -95,7 +106,7 @@ public class GachaTests
 		// The menu takes taps again.
 		int again = run.Log.Count;
 		run.Type("press GachaList_crystal(Clone) OnPressed m_gacha_button");
-		Assert.True(run.RunUntil(() => run.Log.Skip(again).Contains("Text: GACHA_CONF_CRYSTAL"), 5));
+		Assert.True(run.RunUntil(() => run.Log.Skip(again).Any(l => l.StartsWith("Text: GACHA_CONF_CRYSTAL ")), 5));
 	}
 
 	[Fact]
