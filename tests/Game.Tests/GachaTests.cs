@@ -48,6 +48,9 @@ public class GachaTests
 		Assert.Contains(run.Server.Requests, r => r.StartsWith("POST /gacha/exe 200") && r.Contains("gachaid=2"));
 		Assert.True(run.RunUntil(() => run.Log.Skip(from).Contains("text_name: Stone Sentinel"), 3));
 		Assert.Contains("breedText: Golem", run.Log.Skip(from));
+		// The card's HP and ATK from the server's answer, in their texts.
+		Assert.Contains("text_hp: GACHA_HP 1400", run.Log.Skip(from));
+		Assert.Contains("text_atk: GACHA_ATK 750", run.Log.Skip(from));
 
 		run.Type("press GachaResult(Clone) OnBackButton back");
 		Assert.True(run.RunUntil(() => GameObject.Find("GachaList_box(Clone)") != null, 10));
@@ -55,17 +58,6 @@ public class GachaTests
 		Assert.True(run.RunUntil(() => run.Saw("m_pageText: 1/1") && BookCardIds().Length >= 3, 15));
 		Assert.Contains(run.Server.Requests, r => r.StartsWith("POST /gacha/gachaboxlist 200") && r.Contains("refGachaId=1"));
 		Assert.Equal(new[] { 301, 302, 303 }, BookCardIds());
-	}
-
-	[Fact]
-	public void DrawResultShowsTheCardsHpAndAtkFromTheAnswer()
-	{
-		using var run = new GameRun(true);
-		ToGachaMenu(run);
-		int from = PressDraw(run, "GachaList_crystal(Clone)");
-		SkipAnimation(run, "GachaEventCrystal(Clone)", "GachaResult(Clone)");
-		Assert.True(run.RunUntil(() => run.Log.Skip(from).Contains("text_hp: GACHA_HP 1400"), 3));
-		Assert.Contains("text_atk: GACHA_ATK 750", run.Log.Skip(from));
 	}
 
 	[Fact]
