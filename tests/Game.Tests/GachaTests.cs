@@ -19,7 +19,7 @@ public class GachaTests
 	{
 		int from = run.Log.Count;
 		run.Type("press " + row + " OnPressed m_gacha_button");
-		Assert.True(run.RunUntil(() => run.Log.Skip(from).Contains("Text: GACHA_CONF_CRYSTAL"), 5));
+		Assert.True(run.RunUntil(() => run.Log.Skip(from).Any(l => l.StartsWith("Text: GACHA_CONF_CRYSTAL ")), 5));
 		run.RunUntil(() => false, 1);
 		run.Type("press Dialog(Clone) OnYesButtonPressed buttonYes");
 		return from;
@@ -48,6 +48,9 @@ public class GachaTests
 		Assert.Contains(run.Server.Requests, r => r.StartsWith("POST /gacha/exe 200") && r.Contains("gachaid=2"));
 		Assert.True(run.RunUntil(() => run.Log.Skip(from).Contains("text_name: Stone Sentinel"), 3));
 		Assert.Contains("breedText: Golem", run.Log.Skip(from));
+		// The card's HP and ATK from the server's answer, in their texts.
+		Assert.Contains("text_hp: GACHA_HP 1400", run.Log.Skip(from));
+		Assert.Contains("text_atk: GACHA_ATK 750", run.Log.Skip(from));
 
 		run.Type("press GachaResult(Clone) OnBackButton back");
 		Assert.True(run.RunUntil(() => GameObject.Find("GachaList_box(Clone)") != null, 10));
@@ -95,7 +98,7 @@ public class GachaTests
 		// The menu takes taps again.
 		int again = run.Log.Count;
 		run.Type("press GachaList_crystal(Clone) OnPressed m_gacha_button");
-		Assert.True(run.RunUntil(() => run.Log.Skip(again).Contains("Text: GACHA_CONF_CRYSTAL"), 5));
+		Assert.True(run.RunUntil(() => run.Log.Skip(again).Any(l => l.StartsWith("Text: GACHA_CONF_CRYSTAL ")), 5));
 	}
 
 	[Fact]
