@@ -13,7 +13,9 @@ public class StopperManager : MonoBehaviour
 	{
 		// もどる: 何も送らない (ConfigManagerが毎フレームボタンを描き直す)
 		if (result < 0) { return; }
+		// 年齢が受け付けられたときだけストッパーをONにする (断られるとSetAgeは-1を渡す)
 		Game.User.Info.SetAge(year, month, (r) => {
+			if (r < 0) { return; }
 			NetworkRequestManager.GetInstance().requestSetStopperFlag(1, OnSetStopperFlag);
 		});
 	}

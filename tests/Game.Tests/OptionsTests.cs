@@ -101,4 +101,33 @@ public class OptionsTests
 		Assert.True(Sent(run, "stopperFlag=1"));
 		Assert.Equal(0, Status.GetConfigStatus_STOPPER());
 	}
+
+	[Fact]
+	public void AnAgeTheServerRefusesLeavesTheStopperOff()
+	{
+		using var run = ToOptions("age-refused");
+		run.Tap("Config(Clone)", "OnButton_STOPPERON", "ButtonON_4");
+		Enter(run, "StopperManager(Clone)", "OnPressedYear", "button_year", "1990");
+		Enter(run, "StopperManager(Clone)", "OnPressedMonth", "button_month", "5");
+		run.Tap("StopperManager(Clone)", "OnPressedOK", "button_ok");
+		Assert.True(run.RunUntil(() => run.Saw("Text_no_header: TUTORIAL_AGE_ERROR"), 5));
+		run.Tap("Dialog(Clone)", "OnOKButtonPressed", "buttonOK_no_header");
+		run.Type("wait 1");
+		Assert.False(Sent(run, "/parentalpassword/setstopperflag"));
+		Assert.Equal(0, Status.GetConfigStatus_STOPPER());
+	}
+
+	[Fact]
+	public void AParentalPasswordSetTurnsParentModeOn()
+	{
+		using var run = ToOptions();
+		Assert.False(Status.UserParentStatus);
+		run.Tap("Config(Clone)", "OnButton_ANSHINON", "ButtonON_5");
+		run.Tap("Dialog(Clone)", "OnOKButtonPressed", "buttonOK");
+		Assert.True(run.RunUntil(() => GameObject.Find("Keyboard(Clone)") != null, 2));
+		run.Type("send Keyboard(Clone) OnSubmit pass12");
+		Assert.True(run.RunUntil(() => Status.UserParentStatus, 5));
+		Assert.True(Sent(run, "POST /parentalpassword/setpassword 200 password=pass12"));
+		Assert.True(Sent(run, "POST /parentalpassword/setparentalpassflag 200 parentPassFlag=1"));
+	}
 }

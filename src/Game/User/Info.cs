@@ -48,7 +48,7 @@ namespace Game.User
                     UnityEngine.Object.Instantiate(UnityEngine.Resources.Load("Prefabs/System/Dialog"));
                     EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(1, null, GameString.GetString("SYS_AGE_SET_AFTER"));
                     EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate ((int buttonCode)=>{
-                        onComplete(-1);
+                        onComplete(r);
                     });
                 }
             });
