@@ -124,6 +124,8 @@ public partial class CardManager : EL_Singleton<CardManager>
 	private TextureLocalCache m_mixBaseTexture = null;
 	private TextureLocalCache m_evolBaseTexture = null;
 	private LocalTexture[] m_newDeckImage = new LocalTexture[DECK_CARD_LIMIT];
+	//* 一覧でNEWを見せたカードのユニークID (画面を閉じる時に/card/newupdateで送る) */
+	public System.Collections.Generic.List<int> m_shownNewCardIds = new System.Collections.Generic.List<int>();
 
 	//* 進化退化ソートモードボタン (trueならソートする) */
 	private bool IsSortStart = false;
@@ -806,6 +808,10 @@ public partial class CardManager : EL_Singleton<CardManager>
 		}
 		m_mixBaseTexture = null;
 		m_evolBaseTexture = null;
+		if (m_shownNewCardIds.Count > 0)
+		{
+			NetworkRequestManager.GetInstance().requestCardNewTagUpdate(m_shownNewCardIds, null);
+		}
 	}
 	/// <summary>
 	/// デッキに入っているカード以外のTextureを全て解放する

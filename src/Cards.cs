@@ -18,6 +18,11 @@ public class Cards : MonoBehaviour
 	//カードデータから分かった画像名ごとのサイズ種別 (CardData.IMAGE_*)
 	private static Dictionary<string, int> imageSizes = new Dictionary<string, int>();
 
+	public exSprite     CardBody;
+	public GameObject   CardChara;
+	public exSpriteFont exText_lv;
+	public GameObject   CardIconNew;
+
 	//表示中のカード番号 (CardManagerのカード情報の番号。0は空き)
 	private int index;
 
@@ -56,11 +61,27 @@ public class Cards : MonoBehaviour
 		index = 0;
 	}
 
-	//カード部品と同じく、オブジェクト名は表示中のカード番号
+	//カード部品と同じく、オブジェクト名は表示中のカード番号。0は空き枠 (絵・枠・レベルなし)
 	public void setup(int index)
 	{
 		this.index = index;
 		gameObject.name = index.ToString();
+		CardManager manager = EL_Singleton<CardManager>.GetInstance();
+		CardChara.SetActive(index != 0);
+		CardBody.gameObject.SetActive(index != 0);
+		CardIconNew.SetActive(manager.getCardsNEWs(index) == 1);
+		exText_lv.text = (index != 0) ? manager.getCardsLVs(index).ToString() : string.Empty;
+		exText_lv.Commit();
+		if (index == 0) {
+			return;
+		}
+		CardChara.renderer.material.mainTexture = manager.GetTexture2D(index, 0);
+		ReplaceFrame(CardBody, manager.GetCardsTypes(index), manager.GetCardsRaritys(index));
+		//NEWを見せたカードは画面を閉じる時にサーバへ送る
+		int id = manager.GetCardsUniqueID(index);
+		if (manager.getCardsNEWs(index) == 1 && !manager.m_shownNewCardIds.Contains(id)) {
+			manager.m_shownNewCardIds.Add(id);
+		}
 	}
 
 	//タップ: いまのモードのドロップボックスへ落としたのと同じ (デッキは空いている最初の枠 NOSET_n へ)

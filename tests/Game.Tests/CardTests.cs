@@ -98,6 +98,20 @@ public class CardTests
 	}
 
 	[Fact]
+	public void ACardTheServerMarksNewShowsItsMarkAndIsReportedWhenTheScreenCloses()
+	{
+		using var run = new GameRun(true, "card-new");
+		run.ToWorld();
+		OpenMode(run, "Deck");
+		// Newest first: card 1 is Wind Fairy, the one the server's list marks new.
+		Assert.NotNull(GameObject.Find(List + "1/CardIconNew"));
+		Assert.Null(GameObject.Find(List + "2/CardIconNew"));
+		run.Type("press BottomMenu(Clone) OnMenuPressed Quest");
+		Assert.True(run.RunUntil(() => Sent(run, "POST /card/newupdate"), 15));
+		Assert.Single(run.Server.Requests, r => r.StartsWith("POST /card/newupdate 200 usercardid=5008"));
+	}
+
+	[Fact]
 	public void AFailedCardListShowsTheNetworkErrorAndRetries()
 	{
 		using var run = new GameRun(true, "card-list-error");
