@@ -23,11 +23,20 @@ public class SafetyCheckManager : MonoBehaviour
 			Destroy(gameObject);
 			return;
 		}
+		SendPassword(password);
+	}
+
+	// 安心モードOFF: パスワードを確かめる (ONのSafetyManagerは設定する)
+	protected virtual void SendPassword(string password)
+	{
 		NetworkRequestManager.GetInstance().requestCheckParentPassword(password, OnCheckPassword);
 	}
 
+	// 受け付けられたあとの安心モード
+	protected virtual bool parentMode { get { return false; } }
+
 	// 合わないパスワードはサーバーが負の結果で断る: 安心モードはそのまま
-	private void OnCheckPassword(int result, UserStatusData userStatusData)
+	protected void OnCheckPassword(int result, UserStatusData userStatusData)
 	{
 		if (result < 0)
 		{
@@ -35,7 +44,7 @@ public class SafetyCheckManager : MonoBehaviour
 			DialogManager.GetInstance().InvokeNetworkErrorDialog(DialogManager.CommonDialog.OK, result, (r) => { Destroy(gameObject); });
 			return;
 		}
-		NetworkRequestManager.GetInstance().requestSetParentalPassFlag(0, OnSetParentalPassFlag);
+		NetworkRequestManager.GetInstance().requestSetParentalPassFlag(parentMode ? 1 : 0, OnSetParentalPassFlag);
 	}
 
 	private void OnSetParentalPassFlag(int result)
@@ -46,7 +55,7 @@ public class SafetyCheckManager : MonoBehaviour
 			DialogManager.GetInstance().InvokeNetworkErrorDialog(DialogManager.CommonDialog.OK, result, (r) => { Destroy(gameObject); });
 			return;
 		}
-		PlayersStatus.GetInstance().UserParentStatus = false;
+		PlayersStatus.GetInstance().UserParentStatus = parentMode;
 		Destroy(gameObject);
 	}
 }

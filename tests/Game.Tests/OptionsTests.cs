@@ -34,10 +34,16 @@ public class OptionsTests
 		}
 	}
 
-	static void Enter(GameRun run, string root, string method, string button, string text)
+	// Stopper ON: the year and the month of birth typed on the age picker, then OK.
+	static void StopperOn(GameRun run, string year, string month)
 	{
-		run.Tap(root, method, button);
-		run.Type("send Keyboard(Clone) OnSubmit " + text, "wait 0.2");
+		run.Tap("Config(Clone)", "OnButton_STOPPERON", "ButtonON_4");
+		foreach (var (method, button, text) in new[] { ("OnPressedYear", "button_year", year), ("OnPressedMonth", "button_month", month) })
+		{
+			run.Tap("StopperManager(Clone)", method, button);
+			run.Type("send Keyboard(Clone) OnSubmit " + text, "wait 0.2");
+		}
+		run.Tap("StopperManager(Clone)", "OnPressedOK", "button_ok");
 	}
 
 	[Fact]
@@ -48,10 +54,7 @@ public class OptionsTests
 		Assert.Equal(1, Status.GetConfigStatus_BGM());
 
 		// Stopper ON: the age picker, the age sent, then the stopper flag the server accepts.
-		run.Tap("Config(Clone)", "OnButton_STOPPERON", "ButtonON_4");
-		Enter(run, "StopperManager(Clone)", "OnPressedYear", "button_year", "1990");
-		Enter(run, "StopperManager(Clone)", "OnPressedMonth", "button_month", "5");
-		run.Tap("StopperManager(Clone)", "OnPressedOK", "button_ok");
+		StopperOn(run, "1990", "5");
 		Assert.True(run.RunUntil(() => run.Saw("Text_no_header: SYS_AGE_SET_AFTER"), 5));
 		Assert.True(Sent(run, "POST /user/setuserage 200 y=1990&m=5"));
 		run.Tap("Dialog(Clone)", "OnOKButtonPressed", "buttonOK_no_header");
@@ -92,10 +95,7 @@ public class OptionsTests
 	public void AStopperTheServerRefusesStaysOff()
 	{
 		using var run = ToOptions("stopper-refused");
-		run.Tap("Config(Clone)", "OnButton_STOPPERON", "ButtonON_4");
-		Enter(run, "StopperManager(Clone)", "OnPressedYear", "button_year", "2012");
-		Enter(run, "StopperManager(Clone)", "OnPressedMonth", "button_month", "3");
-		run.Tap("StopperManager(Clone)", "OnPressedOK", "button_ok");
+		StopperOn(run, "2012", "3");
 		run.Tap("Dialog(Clone)", "OnOKButtonPressed", "buttonOK_no_header");
 		Assert.True(run.RunUntil(() => run.Saw("Header: NETWORK_ERROR_H"), 5));
 		Assert.True(Sent(run, "stopperFlag=1"));
@@ -106,10 +106,7 @@ public class OptionsTests
 	public void AnAgeTheServerRefusesLeavesTheStopperOff()
 	{
 		using var run = ToOptions("age-refused");
-		run.Tap("Config(Clone)", "OnButton_STOPPERON", "ButtonON_4");
-		Enter(run, "StopperManager(Clone)", "OnPressedYear", "button_year", "1990");
-		Enter(run, "StopperManager(Clone)", "OnPressedMonth", "button_month", "5");
-		run.Tap("StopperManager(Clone)", "OnPressedOK", "button_ok");
+		StopperOn(run, "1990", "5");
 		Assert.True(run.RunUntil(() => run.Saw("Text_no_header: TUTORIAL_AGE_ERROR"), 5));
 		run.Tap("Dialog(Clone)", "OnOKButtonPressed", "buttonOK_no_header");
 		run.Type("wait 1");
