@@ -21,7 +21,11 @@ public sealed class GameRun : IDisposable
 	// answers: folders under tests/Game.Tests/data whose files the server answers before its own data/.
 	public GameRun(bool serverUp = true, params string[] answers)
 		: this(Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N")),
-			serverUp ? StubServer.Start(FreePort(), answers.Select(a => Path.Combine(TestData, a)).Append(StubServer.DefaultDataDir()).ToArray()) : null) { }
+			serverUp ? StartServer(answers) : null) { }
+
+	// A server stand-in on a free port, answering from the given folders under tests/Game.Tests/data, then its own data.
+	internal static StubServer StartServer(params string[] answers) =>
+		StubServer.Start(FreePort(), answers.Select(a => Path.Combine(TestData, a)).Append(StubServer.DefaultDataDir()).ToArray());
 
 	GameRun(string home, StubServer server)
 	{

@@ -22,7 +22,7 @@ public class RaidTests
 
 		public OtherPhone(params string[] answers)
 		{
-			Server = StubServer.Start(GameRun.FreePort(), answers.Select(a => Path.Combine(GameRun.TestData, a)).Append(StubServer.DefaultDataDir()).ToArray());
+			Server = GameRun.StartServer(answers);
 			var start = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true, UseShellExecute = false };
 			foreach (string arg in new[] { typeof(Player).Assembly.Location, "--server", Server.Url, "--home", home }) start.ArgumentList.Add(arg);
 			player = Process.Start(start);
