@@ -69,7 +69,8 @@ public class Cards : MonoBehaviour
 		CardManager manager = EL_Singleton<CardManager>.GetInstance();
 		CardChara.SetActive(index != 0);
 		CardBody.gameObject.SetActive(index != 0);
-		CardIconNew.SetActive(manager.getCardsNEWs(index) == 1);
+		bool isNew = manager.getCardsNEWs(index) == 1;
+		CardIconNew.SetActive(isNew);
 		exText_lv.text = (index != 0) ? manager.getCardsLVs(index).ToString() : string.Empty;
 		exText_lv.Commit();
 		if (index == 0) {
@@ -79,7 +80,7 @@ public class Cards : MonoBehaviour
 		ReplaceFrame(CardBody, manager.GetCardsTypes(index), manager.GetCardsRaritys(index));
 		//NEWを見せたカードは画面を閉じる時にサーバへ送る
 		int id = manager.GetCardsUniqueID(index);
-		if (manager.getCardsNEWs(index) == 1 && !manager.m_shownNewCardIds.Contains(id)) {
+		if (isNew && !manager.m_shownNewCardIds.Contains(id)) {
 			manager.m_shownNewCardIds.Add(id);
 		}
 	}

@@ -136,13 +136,23 @@ public static class Player
         }
     }
 
-    // "NAME#N": the N-th active object named NAME (list items share a name); else GameObject.Find.
-    static GameObject FindNth(string name)
+    // "NAME#N": NAME and N (the N-th of that name, as list items share their names); a name without "#N" is whole.
+    static bool SplitNth(string text, out string name, out int n)
     {
-        int hash = name.LastIndexOf('#');
-        if (hash <= 0 || !int.TryParse(name.Substring(hash + 1), out int n)) return GameObject.Find(name);
+        int hash = text.LastIndexOf('#');
+        n = 0;
+        name = text;
+        if (hash <= 0 || !int.TryParse(text.Substring(hash + 1), out n)) return false;
+        name = text.Substring(0, hash);
+        return true;
+    }
+
+    // "NAME#N": the N-th active object named NAME; else GameObject.Find.
+    static GameObject FindNth(string text)
+    {
+        if (!SplitNth(text, out string name, out int n)) return GameObject.Find(text);
         foreach (Transform t in (Transform[])UnityEngine.Object.FindSceneObjectsOfType(typeof(Transform)))
-            if (t.name == name.Substring(0, hash) && --n == 0) return t.gameObject;
+            if (t.name == name && --n == 0) return t.gameObject;
         return null;
     }
 
@@ -152,12 +162,9 @@ public static class Player
         GameObject target = FindNth(objectName);
         if (target == null) { UnityEngine.Debug.LogError("press: no object " + objectName); return; }
         Transform found = null;
-        // "BUTTON#N": the N-th button of that name under OBJECT (the rows of a list share their buttons' names).
-        int hash = buttonName.LastIndexOf('#');
-        int n = hash > 0 && int.TryParse(buttonName.Substring(hash + 1), out int k) ? k : 0;
-        bool nth = n > 0;
-        if (nth) buttonName = buttonName.Substring(0, hash);
-        foreach (Transform t in target.GetComponentsInChildren<Transform>(true)) if (t.name == buttonName && --n <= 0) { found = t; break; }
+        // "BUTTON#N": the N-th button of that name under OBJECT.
+        bool nth = SplitNth(buttonName, out buttonName, out int n);
+        foreach (Transform t in target.GetComponentsInChildren<Transform>(true)) if (t.name == buttonName && (!nth || --n == 0)) { found = t; break; }
         if (!nth) found ??= target.transform.FindChild(buttonName);
         if (found == null) { UnityEngine.Debug.LogError("press: no button " + buttonName + " under " + objectName); return; }
         Type buttonType = game.GetType("EX2D_Button");

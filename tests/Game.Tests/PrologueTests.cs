@@ -66,15 +66,16 @@ public class PrologueTests
 		Assert.Equal("POST /user/updatetutorial 200 t=12", Sent(run, "/user/updatetutorial")[1]);
 		for (int i = 0; i < 120 && !run.Saw("->RESULT"); i++)
 		{
+			QuizManager.State? state = QuizManager.GetInstance()?.state;
 			GameObject answers = GameObject.Find("Quiz_Answers4(Clone)");
 			Transform genre = GameObject.Find("BattleUI(Clone)")?.GetComponentsInChildren<EX2D_Button>().FirstOrDefault(b => b.name.StartsWith("m_genrePanel") && b.ButtonEnable)?.transform;
-			if (answers != null && QuizManager.GetInstance().state == QuizManager.State.Quiz)
+			if (answers != null && state == QuizManager.State.Quiz)
 				run.Type("press Quiz_Answers4(Clone) OnAnswerPressed Answer" + (answers.GetComponent<Quiz.Answers4>().correctNumber + 1));
-			else if (genre != null && QuizManager.GetInstance().state == QuizManager.State.GenreSelect)
+			else if (genre != null && state == QuizManager.State.GenreSelect)
 				run.Type("press BattleUI(Clone) OnGenrePressed " + genre.name);
-			else if (QuizManager.GetInstance()?.state == QuizManager.State.SpecialSkillDialog)
+			else if (state == QuizManager.State.SpecialSkillDialog)
 				run.Type("press Dialog(Clone) OnYesButtonPressed buttonYes");
-			else if (QuizManager.GetInstance()?.state == QuizManager.State.GenreSelect)	// the boss: the finger on the first card's skill
+			else if (state == QuizManager.State.GenreSelect)	// the boss: the finger on the first card's skill
 				run.Type("press Card1 OnPushCard CardBody");
 			else
 				run.Type("tap");
