@@ -1065,7 +1065,7 @@ public class AreaManager : EL_Singleton<AreaManager> {
 	
 	/// <summary>
 	/// HELPER_SELECT and BATTLE_1 share a range check from NEWPLAYER_OPEN up to FRIEND_OPEN,
-	/// excluding DUMMY_13. FRIEND_OPEN, CARD_EVOL_OPEN and the boss ids only fire in area 1 and
+	/// excluding DUMMY_13 and CARD_OPEN. FRIEND_OPEN, CARD_EVOL_OPEN and the boss ids only fire in area 1 and
 	/// index m_StageData[1] or [2].
 	/// </summary>
 	public bool isTutorialTrriger(Consts.TUTORIAL_ID id)
@@ -1076,7 +1076,7 @@ public class AreaManager : EL_Singleton<AreaManager> {
 		{
 			case Consts.TUTORIAL_ID.AREA				: return _id == id;
 			case Consts.TUTORIAL_ID.HELPER_SELECT		:
-			case Consts.TUTORIAL_ID.BATTLE_1			: return _id >= Consts.TUTORIAL_ID.NEWPLAYER_OPEN && _id < Consts.TUTORIAL_ID.FRIEND_OPEN && _id != Consts.TUTORIAL_ID.DUMMY_13;
+			case Consts.TUTORIAL_ID.BATTLE_1			: return _id >= Consts.TUTORIAL_ID.NEWPLAYER_OPEN && _id < Consts.TUTORIAL_ID.FRIEND_OPEN && _id != Consts.TUTORIAL_ID.DUMMY_13 && _id != Consts.TUTORIAL_ID.CARD_OPEN;
 			case Consts.TUTORIAL_ID.DUMMY_13			: 
 				Debug.Log("1111111111111111111111111111111111111111111111111111111111DUMMY_13");
 				return _id == id;

@@ -100,6 +100,13 @@ public class CardTutorial : EL_Singleton<CardTutorial>
 	void OnTalkEnd()
 	{
 		IsChangeScene = false;
+		// A talk may move the step on (card_2 to CARD_DECK), and the menu sets its buttons only as it
+		// starts: it is made again, so that its buttons follow the new step.
+		CardMenu menu = (CardMenu)FindObjectOfType( typeof( CardMenu ) );
+		if( menu == null ) return;
+		GameObject again = (GameObject)Instantiate( EL_Singleton<CardManager>.GetInstance().CardMenuList, menu.transform.position, menu.transform.rotation );
+		again.transform.parent = menu.transform.parent;
+		Destroy( menu.gameObject );
 	}
 
 	// The simple card tutorial explains each mode once, in a dialog.

@@ -3,6 +3,13 @@ using UnityEngine;
 //フレンドメニュー (Prefabs/Friend/FriendMenu): フォロー・フォロワー・メッセージは一覧を読んでから、検索はそのまま各画面へ
 public class FriendMenu : MonoBehaviour
 {
+	//フレンドチュートリアル: メニューを開いたら検索の段へ
+	private void Start()
+	{
+		if (PlayersStatus.GetInstance().GetTutorialId() == Consts.TUTORIAL_ID.FRIEND && PlayersStatus.GetInstance().GetTutorialIdSub() == 0)
+			PlayersStatus.GetInstance().SetTutorialProgress(Consts.TUTORIAL_ID.FRIEND, 1);
+	}
+
 	private void OnPressedFollowing(EX2D_Button button)
 	{
 		if (!IsReady()) return;

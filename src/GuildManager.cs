@@ -84,6 +84,11 @@ public class GuildManager : EL_Singleton<GuildManager>
 			m_eventBanner.renderer.material.mainTexture = banner;
 		}
 		ChangeScene(SCENE.MAIN, true);
+		//チュートリアル: トーナメントクリア後に試練の部屋を見たら、ガチャの段へ
+		if (EL_Singleton<PlayersStatus>.GetInstance().GetTutorialId() == Consts.TUTORIAL_ID.TOURNAMENT_CLEAR && EL_Singleton<PlayersStatus>.GetInstance().GetTutorialIdSub() == 0)
+		{
+			EL_Singleton<PlayersStatus>.GetInstance().SetTutorialProgress(Consts.TUTORIAL_ID.TOURNAMENT_CLEAR, 1);
+		}
 
 		if (!string.IsNullOrEmpty(master.guildMasterImg))
 		{

@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Text;
 
 namespace UnityEngine
@@ -85,10 +86,14 @@ namespace UnityEngine
             if (Prefabs().TryGetValue(path, out string[] names))
                 foreach (string n in names)
                 {
-                    // "Field[N]" after a component: the prefab's array holds N elements (blank ones are made 10 long).
+                    // "Field[N]" after a component: the prefab's array holds N elements (blank ones are made 10 long);
+                    // "Field[A,B,...]": its elements are named A, B, ... in order.
                     int b = n.IndexOf('[');
-                    if (b > 0 && int.TryParse(n.Substring(b + 1).TrimEnd(']'), out int len))
+                    string[] elementNames = b > 0 ? n.Substring(b + 1).TrimEnd(']').Split(',') : null;
+                    if (elementNames != null)
                     {
+                        bool counted = int.TryParse(elementNames[0], out int len);
+                        if (!counted) len = elementNames.Length;
                         Component owner = go.GetComponents<Component>()[^1];
                         System.Reflection.FieldInfo f = null;
                         for (Type ot = owner.GetType(); f == null && ot != null; ot = ot.BaseType)
@@ -101,6 +106,8 @@ namespace UnityEngine
                                 if (arr.GetValue(i) is GameObject eg) eg.transform.parent = null; else if (arr.GetValue(i) is Component ec) ec.transform.parent = null;
                             f.SetValue(owner, cut);
                         }
+                        if (!counted && f?.GetValue(owner) is Array named)
+                            for (int i = 0; i < len; i++) (named.GetValue(i) is Component ec ? ec.gameObject : (Object)named.GetValue(i)).SetName(elementNames[i]);
                         continue;
                     }
                     Type t = Engine.FindType(n);
@@ -122,7 +129,7 @@ namespace UnityEngine
                 string line = raw.Split('#')[0].Trim();
                 int colon = line.IndexOf(':');
                 if (colon <= 0) continue;
-                prefabs[line.Substring(0, colon).Trim()] = line.Substring(colon + 1).Split(new[] { ',', ' ' }, StringSplitOptions.RemoveEmptyEntries);
+                prefabs[line.Substring(0, colon).Trim()] = System.Text.RegularExpressions.Regex.Matches(line.Substring(colon + 1), @"[^\s,\[]+(\[[^\]]*\])?").Select(m => m.Value).ToArray();
             }
             return prefabs;
         }
