@@ -10,12 +10,13 @@ public class TutorialTests
 
 	static Consts.TUTORIAL_ID Step => PlayersStatus.GetInstance().GetTutorialId();
 
-	// Opens a friend screen from the friend menu; its tutorial talk moves the sub step on; back to the menu.
-	static void FriendScreen(GameRun run, string button, string screen, int sub)
+	// Opens a friend screen from the friend menu and types what the screen needs there; its tutorial talk moves the
+	// sub step on; back to the menu.
+	static void FriendScreen(GameRun run, string button, string screen, int sub, params string[] there)
 	{
 		run.Type("press FriendMenu(Clone) OnPressed" + button + " " + button);
 		Assert.True(run.RunUntil(() => GameObject.Find(screen) != null, 10));
-		if (screen == "FriendSearch(Clone)") run.Type("wait 2", "press FriendSearch(Clone) OnPressedSearchByLevel obj_search_level_button");
+		run.Type(there);
 		Assert.True(run.RunUntil(() => PlayersStatus.GetInstance().GetTutorialIdSub() == sub, 10), screen);
 		run.Type("press " + screen + " OnBackButton obj_back_button");
 		Assert.True(run.RunUntil(() => GameObject.Find(screen) == null, 5));
@@ -33,7 +34,7 @@ public class TutorialTests
 		run.Tap("Dialog(Clone)", "OnYesButtonPressed", "buttonYes");
 		Assert.True(run.RunUntil(() => GameObject.Find("FriendMenu(Clone)") != null && PlayersStatus.GetInstance().GetTutorialIdSub() == 1, 10));
 		Assert.Equal(new[] { "t=22", "t=23" }, Stored(run));
-		FriendScreen(run, "Search", "FriendSearch(Clone)", 2);
+		FriendScreen(run, "Search", "FriendSearch(Clone)", 2, "wait 2", "press FriendSearch(Clone) OnPressedSearchByLevel obj_search_level_button");
 		FriendScreen(run, "Following", "FriendFollowing(Clone)", 3);
 		run.Type("press FriendMenu(Clone) OnPressedFollower Follower");
 		Assert.True(run.RunUntil(() => Step == Consts.TUTORIAL_ID.CARD_EVOL_OPEN, 10));
