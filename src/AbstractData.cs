@@ -965,7 +965,8 @@ public class SerialData : AbstractData
 		this.presentMsg = AbstractData.convertJSONUnicode2UTF8WithoutEncoding(base.getJsonStrField(jsonObject, "presentMsg"));
 		this.endDate = AbstractData.convertJSONUnicode2UTF8WithoutEncoding(base.getJsonStrField(jsonObject, "endDate"));
 		this.cardId = base.getJsonIntField(jsonObject, "cardId");
-		this.money = base.getJsonIntField(jsonObject, "crystal");
+		this.money = base.getJsonIntField(jsonObject, "money");
+		this.crystal = base.getJsonIntField(jsonObject, "crystal");
 		this.friendPoint = base.getJsonIntField(jsonObject, "friendPoint");
 		
 	}
