@@ -76,9 +76,8 @@ public class BAN : MonoBehaviour {
 		string body			= string.Empty;
 		string app_version_m = string.Empty;
 		
-		// Only the user agent is escaped; the subject, body and version text go into the mailto
-		// link as they are.
-		user_agent	= Uri.EscapeDataString(user_agent);
+		// The subject and the whole body text, user agent and version included, are escaped when
+		// they go into the mailto link.
 		body = string.Format(	GameString.GetString("SYS_BAN_MAIL_BODY"),
 								player_status.UserName,
 								player_status.Level,
@@ -91,10 +90,10 @@ public class BAN : MonoBehaviour {
 		
 		// Two line breaks come before the body, leaving space at the top for the user to write.
 		Application.OpenURL("mailto:" + mailto
-							+ "?subject=" + subject
-							+ "&body=" + GameString.GetStringNoTrim("SYS_RETURN") + GameString.GetStringNoTrim("SYS_RETURN")
+							+ "?subject=" + Uri.EscapeDataString(subject)
+							+ "&body=" + Uri.EscapeDataString(GameString.GetStringNoTrim("SYS_RETURN") + GameString.GetStringNoTrim("SYS_RETURN")
 							 + body + GameString.GetStringNoTrim("SYS_RETURN")
-							+ app_version_m);
+							+ app_version_m));
 		
 	}
 }

@@ -229,7 +229,7 @@ public class NotificationManager : EL_Singleton<NotificationManager>, IPurchase
 			mail_message = this.getMailParCode(3) + str_param[2].Replace("%0D%0A",GameString.GetStringNoTrim("SYS_RETURN")) + this.getMailParCode(1) + osversion_name;
 			mail_message += this.getMailParCode(1) + GameString.GetString("SYS_APP_VERSION") + enginversion_name;
 			// The player id is appended to the subject so each mail can be matched to an account.
-			Application.OpenURL("mailto:"+str_param[0]+"?subject="+mail_title+user_id+"&body="+mail_message);
+			Application.OpenURL("mailto:"+str_param[0]+"?subject="+System.Uri.EscapeDataString(mail_title+user_id)+"&body="+System.Uri.EscapeDataString(mail_message));
 
 			break;
 		case "billing@mail.example":
@@ -249,7 +249,7 @@ public class NotificationManager : EL_Singleton<NotificationManager>, IPurchase
 			mail_message = message3 + str_param[3].Replace("%0D%0A",GameString.GetStringNoTrim("SYS_RETURN")) + this.getMailParCode(2) + str_param[4].Replace("%0D%0A",GameString.GetStringNoTrim("SYS_RETURN")) + this.getMailParCode(2) + str_param[5].Replace("%0D%0A",GameString.GetStringNoTrim("SYS_RETURN")) + this.getMailParCode(2) + str_param[6].Replace("%0D%0A",GameString.GetStringNoTrim("SYS_RETURN")) + this.getMailParCode(2) + str_param[7].Replace("%0D%0A",GameString.GetStringNoTrim("SYS_RETURN")) + this.getMailParCode(2);
 			mail_message += message1;
 			mail_message += this.getMailParCode(1) + message2;
-			Application.OpenURL("mailto:"+str_param[0]+"?subject="+mail_title+user_id+"&body="+mail_message);
+			Application.OpenURL("mailto:"+str_param[0]+"?subject="+System.Uri.EscapeDataString(mail_title+user_id)+"&body="+System.Uri.EscapeDataString(mail_message));
 
 			break;
 		case "goto_browser":

@@ -48,6 +48,11 @@ public class TitleTests
 		using var run = new GameRun(true, "banned");
 		PressStart(run);
 		Assert.True(run.RunUntil(() => GameObject.Find("BAN(Clone)") != null, 15));
+		// The mail to the support team goes out as one link, its subject and body escaped.
+		run.Type("press BAN(Clone) OnPressedMail button_mail");
+		string link = Assert.Single(run.Lines("OpenURL: mailto:")).Substring("OpenURL: ".Length);
+		Assert.Contains("?subject=SYS_BAN_MAIL_SUBJECT%201001&body=", link);
+		Assert.DoesNotContain(" ", link);
 		// Closing the window checks the user again, and the server still says banned.
 		run.Type("press BAN(Clone) OnPressedClose obj_window");
 		Assert.True(run.RunUntil(() => run.Lines("SetUserStatusData").Length == 2 && GameObject.Find("BAN(Clone)") != null, 10));
