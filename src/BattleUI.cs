@@ -51,7 +51,7 @@ public class BattleUI : MonoBehaviour
 	{
         // Reacts only when the quest's combo count changes; the display is capped at 99 because
         // only two digit sprites exist.
-        if (currentCombo != EL_Singleton< QuestManager >.GetInstance().comboNum) {
+        if (currentCombo != Mathf.Min(EL_Singleton< QuestManager >.GetInstance().comboNum, 99)) {
             currentCombo = EL_Singleton< QuestManager >.GetInstance().comboNum;
             if (currentCombo > 99) {
                 currentCombo = 99;
