@@ -155,16 +155,33 @@ public class CameraCtrlBase : MonoBehaviour
         // 一番最初のデータを再生
         CtrlData anim = m_stackAnimList[0];
 
+        // 上書きなら直前の再生と再生リストを先に破棄
+        if (isOverwrite)
+        {
+            iTween.Stop(gameObject);
+            m_curPlayList.Clear();
+            m_state = State.Idle;
+        }
+
+        // 再生中なら一番最初のデータを先に再生リストへ詰める
+        bool isPlaying = m_state != State.Idle;
+        if (isPlaying)
+        {
+            Play(anim, _type);
+        }
+
         // ２つ目以降のデータを再生リストへ詰める
         for (int i = 1; i < m_stackAnimList.Count; i++)
         {
-            // These go after anything already queued; the first item is passed to Play.
+            // These go after anything already queued, following the first item.
             m_curPlayList.Add(m_stackAnimList[i]);
         }
 
-        // If a move is already playing and overwrite is false, the first item is appended after
-        // the rest, so the order is lost.
-        Play(anim, _type,isOverwrite);
+        // When idle, the first item starts after the rest are queued, so the order is kept.
+        if (!isPlaying)
+        {
+            Play(anim, _type);
+        }
         m_stackAnimList.Clear();
     }
 
@@ -212,6 +229,11 @@ public class CameraCtrlBase : MonoBehaviour
 
                 return;
             }
+
+            // 即時設定の前に初期値を取得
+            bool isGlobal = (m_playData.param & (int)CtrlData.CtrlBit.isGlobal) != 0;
+            m_basePos = isGlobal ? gameObject.transform.position : gameObject.transform.localPosition;
+            m_baseRot = isGlobal ? gameObject.transform.eulerAngles : gameObject.transform.localEulerAngles;
 
             // 一つ目の数値を即時設定
             CtrlData.CtrlDataTag data = _data.dataList[0];
@@ -461,8 +483,9 @@ public class CameraCtrlBase : MonoBehaviour
         {
             // PlayData replaces m_playData here, so nothing below may read the finished move's
             // data.
-            PlayData(m_curPlayList[0]);
-            m_curPlayList.Remove(m_curPlayList[0]);
+            CtrlData next = m_curPlayList[0];
+            m_curPlayList.Remove(next);
+            PlayData(next);
         }
         else
         {
