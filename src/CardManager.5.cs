@@ -396,6 +396,7 @@ public partial class CardManager : EL_Singleton<CardManager>
 	{
 		// デッキを作る処理
 		ArrayList sendDeck = new ArrayList();
+		ArrayList sendListNo = new ArrayList();
 
 		int j = 0;
 		for (int i = 0; i < DECK_CARD_LIMIT; i ++)
@@ -404,6 +405,7 @@ public partial class CardManager : EL_Singleton<CardManager>
 			if (m_deckSet[m_curDeckNo , i].cardID != 0)
 			{
 				sendDeck.Add(m_deckSet[m_curDeckNo , i].cardID);
+				sendListNo.Add(m_deckSet[m_curDeckNo , i].listNo);
 
 				// 次のデッキ画像用の表示データを作る
 				m_newDeckImage[j].id =  m_cardInfoList[m_deckSet[m_curDeckNo , i].listNo].id;
@@ -414,7 +416,7 @@ public partial class CardManager : EL_Singleton<CardManager>
 			}
 
 			// 前ページのデッキデータを初期化
-			m_cardInfoList[m_deckSet[m_curDeckNo , i].listNo].setDeckOrder(m_curDeckNo , m_curDeckNo);
+			m_cardInfoList[m_deckSet[m_curDeckNo , i].listNo].setDeckOrder(0 , m_curDeckNo);
 			m_deckSet[m_curDeckNo , i].listNo = 0;
 			m_deckSet[m_curDeckNo , i].cardID = 0;
 		}
@@ -424,9 +426,8 @@ public partial class CardManager : EL_Singleton<CardManager>
 		for (int i = 0; i < sendDeck.Count; i ++)
 		{
 			newDeck[i] = (int)sendDeck[i];
-			// After this loop listNo holds the packed position plus one, not the index into
-			// m_cardInfoList that other code reads it as.
-			m_deckSet[m_curDeckNo , i].listNo = i + 1;
+			// After this loop the slots are packed and listNo still indexes m_cardInfoList.
+			m_deckSet[m_curDeckNo , i].listNo = (int)sendListNo[i];
 			m_deckSet[m_curDeckNo , i].cardID = newDeck[i];
 		}
 
