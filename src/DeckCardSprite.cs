@@ -44,8 +44,9 @@ public class DeckCardSprite : MonoBehaviour {
 		sprite.SetSprite(sprite.atlas, index);
 		sprite.Commit();
 		
-		// A fresh rarity icon is instantiated under the frame on every call, and the field keeps
-		// only the newest one.
+		// A fresh rarity icon is instantiated under the frame on every call, and the previous one
+		// is destroyed.
+		if(raritytex != null) Object.Destroy(raritytex);
 		raritytex = (GameObject)Object.Instantiate(Resources.Load("Prefabs/Common/icon"));
 		raritytex.transform.parent = sprite.transform;
 		raritytex.transform.localPosition = new Vector3(15, -15, -5);
