@@ -332,9 +332,12 @@ public class DefenceCharaCtrl : DefenceHitCollider
 				thunder.transform.localScale = new Vector3( 0.05f, 0.05f ,0.05f );
 				thunder.layer = LayerMask.NameToLayer( "MyChara" );
 
-				m_isIdleAttack = false;
-				m_state = State.IDLE;
-				m_isPlayAnim = true;
+				if ( m_state == State.IDLE_ATTACK )
+				{
+					m_isIdleAttack = false;
+					m_state = State.IDLE;
+					m_isPlayAnim = true;
+				}
 			} );
 		}
 	}
