@@ -234,7 +234,7 @@ public class DefenceEnemyManager {
 		foreach( var enemy in m_enemyCtrlList ) {
 			bool isHitEnemy = true;
 			foreach( var enemyInfo in list ) {
-				if( ( enemy.m_enemyID == enemyInfo.enemyID ) && ( enemy.m_roomID == EL_Singleton<DefenceManager>.GetInstance().GetRoomInfo().roomID ) ) {
+				if( ( enemy.m_enemyID == enemyInfo.enemyID ) && ( enemy.m_roomID == enemyInfo.roomID ) ) {
 					isHitEnemy = false;
 					break;
 				}
