@@ -119,9 +119,9 @@ public class DefenceHistory : IDefenceScene {
 
 	private void SetPage() {
 
-		// A last page of 0 also covers exactly one page of data, and that case shows the no-data
-		// text.
-		if( m_maxPage == 0 ) {
+		// A last page of 0 also covers exactly one page of data, so the no-data text depends on
+		// the entry count.
+		if( m_info == null || m_info.entryCount <= 0 ) {
 			m_noDataText.gameObject.SetActive( true );
 			m_pageText.gameObject.SetActive( false );
 		} else {
