@@ -70,9 +70,13 @@ public class DefenceLogCtrl : MonoBehaviour {
 
 	private void LogAppear() {
 		// Refills the queue from the list when it runs dry, so the ticker loops; an empty list
-		// would make the Dequeue fail.
+		// returns the ticker to idle.
 		if( m_logQueue.Count <= 0 ) {
 			SetLogQueue();
+		}
+		if( m_logQueue.Count <= 0 ) {
+			m_state = State.IDLE;
+			return;
 		}
 		m_text.Text = m_logQueue.Dequeue().m_logText;
 
