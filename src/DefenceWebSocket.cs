@@ -49,7 +49,7 @@ public class DefenceWebSocket : MonoBehaviour {
 			}
 			else {
 				
-				if( retryCount <= 0 ) {
+				if( retryCount <= 0 && timer <= 0f ) {
 					break;
 				}
 				
