@@ -1382,7 +1382,7 @@ public class Enemy : Character
         {
             contractDamage = 0;
         }
-        if (param.currentHp < 0)
+        if (param.currentHp <= 0)
         {
             param.currentHp = 0;
             // In quest state 17 the enemy cannot be reduced below 1 HP. That state is also checked
@@ -2727,6 +2727,7 @@ public class Enemy : Character
         }
 
         targetCardIndex[targetCardIndex.Length - 1] = -1;
+        targetCard[targetCard.Length - 1] = null;
 
         for (int i = 0; i < targetCard.Length; i++)
         {
@@ -4201,6 +4202,7 @@ public class Enemy : Character
         }
         if (targets.Count <= 0)
         {
+            SkillFinish();
             yield break;
         }
 
