@@ -35,8 +35,8 @@ public class Finger : MonoBehaviour {
 			obj_finger.scale = scale;
 			
 			Quaternion rotation = obj_finger.gameObject.transform.localRotation;
-			// These write the z component of the quaternion directly rather than an Euler angle,
-			// so 0 resets the z part while RIGHT and LEFT assign -90 and 90 to it.
+			// UP and DOWN write the z component of the quaternion directly, so 0 resets the z part;
+			// RIGHT and LEFT set a -90 and 90 degree Euler angle.
 			rotation.z = 0;	// まわしてあれば元に戻す
 			obj_finger.gameObject.transform.localRotation = rotation;
 			break;
@@ -59,7 +59,7 @@ public class Finger : MonoBehaviour {
 			obj_finger.scale = scale;
 			
 			Quaternion rotation = obj_finger.gameObject.transform.localRotation;
-			rotation.z = -90;
+			rotation = Quaternion.Euler(rotation.eulerAngles.x, rotation.eulerAngles.y, -90);
 			obj_finger.gameObject.transform.localRotation = rotation;
 			break;
 		}
@@ -70,7 +70,7 @@ public class Finger : MonoBehaviour {
 			obj_finger.scale = scale;
 			
 			Quaternion rotation = obj_finger.gameObject.transform.localRotation;
-			rotation.z = 90;
+			rotation = Quaternion.Euler(rotation.eulerAngles.x, rotation.eulerAngles.y, 90);
 			obj_finger.gameObject.transform.localRotation = rotation;
 			break;
 		}
