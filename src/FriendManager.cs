@@ -865,6 +865,13 @@ public class FriendManager : EL_Singleton<FriendManager>
 			Instantiate(Resources.Load("Prefabs/System/Dialog") );
 			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(1, null, sendMsg);
 			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
+			EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(
+				delegate(int _result)
+				{
+					state = STATE.NONE;
+					if (onProfileFollowOffDelegate != null)
+						onProfileFollowOffDelegate(result, userStatusData, friendTotalNumData);
+				} );
 		}else if (result < 0)
 		{
 			Debug.Log("result < 0result < 0result < 0result < 0result < 0result < 0result < 0");
