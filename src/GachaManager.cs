@@ -200,13 +200,16 @@ public class GachaManager : EL_Singleton<GachaManager> {
 	/// Entry point for a draw. Every exit path ends in OnPlayComplete, which clears the state and
 	/// calls the handler once: 1 after the images load, 0 if the draw is cancelled, refused or
 	/// rejected.
+	/// A call made while another runs gets 0 at once and changes nothing.
 	/// </summary>
 	public void Play(Consts.GACHA_ID id, string token, bool _isFree, bool _isTutorial, OnPlayCompleteDelegate handler)
 	{
 		// A draw or scene change is already running, so this request is answered at once with 0.
 		// The running one keeps its handler.
 		if (state != STATE.NONE) {
-			OnPlayComplete (0);
+			if (handler != null) {
+				handler(0);
+			}
 			return;
 		}
 
