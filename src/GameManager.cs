@@ -1986,6 +1986,9 @@ public class GameManager : EL_Singleton<GameManager>
 					case "Friend":
 						ChangeScene(SceneState.FRIEND_MAIN);
 						break;
+					default:
+						ChangeScene(SceneState.TITLE_MAIN);
+						break;
 				}
 				return;
 			}
@@ -4969,6 +4972,10 @@ public class GameManager : EL_Singleton<GameManager>
 		if ( result < Definitions.SERVER_RESPONSE_STATUS_OK || textureArray == null || textureArray.Length <= 0)
 		{
 			Debug.LogError("OnUserDeckTextureComplete:" + result);
+			if( textureArray == null)
+			{
+				textureArray = new Texture2D[0];
+			}
 		}
 
 		var dataToSet = EL_Singleton<GameManager>.GetInstance().GetUserMultiDeckData();
