@@ -36,10 +36,10 @@ public class GetWeiboAssociateDataByDeviceIdAction : AbstractNetworkAction
          }
       }
 
-      // The user array is read whatever the status, so a reply lacking it throws even on "ok".
-      jo = jo.GetField(POSTDATA_ENCRIPTDATA).GetField("user");
+      // jo[0] is read only when the user array holds at least one entry.
+      jo = jo.HasField(POSTDATA_ENCRIPTDATA) ? jo.GetField(POSTDATA_ENCRIPTDATA).GetField("user") : null;
       // Without both ids, the request's own device id is returned with an empty Weibo id.
-      if (jo[0].HasField("quiz_devId") && jo[0].HasField("sns_user"))  {
+      if (jo != null && jo.Count > 0 && jo[0] != null && jo[0].HasField("quiz_devId") && jo[0].HasField("sns_user"))  {
          this.deviceId = jo[0].GetField("quiz_devId").str;
          this.weiboId = jo[0].GetField("sns_user").str;
       }

@@ -37,11 +37,11 @@ public class GetWeiboAssociateDataByWeiboIdAction : AbstractNetworkAction
          }
       }
       
-	  // Indexing jo[0] assumes the user array holds at least one entry.
-	  jo = jo.GetField(POSTDATA_ENCRIPTDATA).GetField("user");
+	  // jo[0] is read only when the user array holds at least one entry.
+	  jo = jo.HasField(POSTDATA_ENCRIPTDATA) ? jo.GetField(POSTDATA_ENCRIPTDATA).GetField("user") : null;
       // If either id is missing, the Weibo id from the request and an empty device id are
       // returned.
-      if (jo[0].HasField("quiz_devId") && jo[0].HasField("sns_user"))  {
+      if (jo != null && jo.Count > 0 && jo[0] != null && jo[0].HasField("quiz_devId") && jo[0].HasField("sns_user"))  {
          this.deviceId = jo[0].GetField("quiz_devId").str;
          this.weiboId = jo[0].GetField("sns_user").str;
          Debug.LogError(" this.deviceId = " + this.deviceId + " / this.weiboId = " + this.weiboId);

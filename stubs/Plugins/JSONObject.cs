@@ -166,6 +166,8 @@ public class JSONObject
 
 	public JSONObject this[string name] { get { return GetField(name); } }
 
+	public int Count { get { return list.Count; } }
+
 	public JSONObject this[int index] { get { return index < list.Count ? (JSONObject)list[index] : null; } }
 
 	public int GetInt(string name) { return GetInt(name, 0); }
