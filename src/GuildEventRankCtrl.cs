@@ -56,7 +56,7 @@ public class GuildEventRankCtrl : MonoBehaviour
                 obj.transform.parent = transform;
                 // Only newly added sprites are placed. Existing sprites keep positions computed
                 // for the old digit count, so call ReplacePos after a length change when using
-                // centre alignment.
+                // centre or left alignment.
                 obj.transform.localPosition = new Vector3(getPosition(align, i, valueDigit, scale), 0.0f, 0.0f);
                 obj.transform.localScale = new Vector3(scale, scale, 1.0f);
                 m_valueList.Add(obj);
@@ -155,7 +155,7 @@ public class GuildEventRankCtrl : MonoBehaviour
                 position = pos * -80.0f * scale + (digit - 1) * 40 * scale;
                 break;
             case Align.ALIGN_LEFT:
-                position = pos * 80.0f * scale;
+                position = (digit - 1 - pos) * 80.0f * scale;
                 break;
         }
 
