@@ -241,7 +241,7 @@ public class GuildEventRankHistory : MonoBehaviour
     {
         m_delegateObjMoveComplete = _delegate;
         // An empty page calls the completion directly, since no tween would ever fire it.
-        if (m_historyData.Count <= 0)
+        if (count <= 0)
         {
             objectMoveComplete();
             return;
@@ -492,9 +492,9 @@ public class GuildEventRankHistory : MonoBehaviour
             historyList = null;
         }
 
-        // 20 records give 3 pages rather than 2, so an exact multiple of ten adds an empty last
+        // 20 records give 2 pages, so an exact multiple of ten adds no empty last
         // page. No records still gives one page.
-        m_maxPage = (totalRecords / OBJ_MAX) + 1;
+        m_maxPage = ((totalRecords - 1) / OBJ_MAX) + 1;
 
         // エラー表示
         m_errorText.gameObject.SetActive(!isEnable);
