@@ -98,10 +98,11 @@ public class Lift : MonoBehaviour
 		m_normalSpeed = m_speed + m_startAdd * MOVE_START_TIME;
 		m_endAdd = GetAddForce( m_normalSpeed, endDist, MOVE_END_TIME );
 		
-		// m_startTime is the cruise duration; it comes from x or y only, so a rail that changes
-		// only in z gives zero cruise time.
+		// m_startTime is the cruise duration; it comes from whichever of x, y or z gives the
+		// longest time.
 		m_startTime = Mathf.Max( m_normalSpeed.x == 0f ? 0f : normalDist.x / m_normalSpeed.x,
-		                         m_normalSpeed.y == 0f ? 0f : normalDist.y / m_normalSpeed.y );
+		                         m_normalSpeed.y == 0f ? 0f : normalDist.y / m_normalSpeed.y,
+		                         m_normalSpeed.z == 0f ? 0f : normalDist.z / m_normalSpeed.z );
 	}
 	
 	void Update () 
