@@ -118,15 +118,16 @@ public class LoginQuizWizController : MonoBehaviour {
 	private System.Action m_onCompleteTrans;
 
 	/// <summary>
-	/// The callback is cleared after it runs so it fires at most once per move.
+	/// The callback is cleared before it runs so it fires at most once per move.
 	/// </summary>
 	void OnCompleteTrans()
 	{
-		if( m_onCompleteTrans != null )
-		{
-			m_onCompleteTrans();
-		}
+		System.Action onComplete = m_onCompleteTrans;
 		m_onCompleteTrans = null;
+		if( onComplete != null )
+		{
+			onComplete();
+		}
 	}
 
 }
