@@ -620,14 +620,13 @@ public partial class NetworkRequestManager {
             bool cannotRetrieveImages = (retrievedCount != totalImgCount || exception != 0);
 
             // Only a timeout triggers an automatic retry of the whole batch. Any other failure, or
-            // a short count with no error, falls through to report status 2 to the delegate and
-            // returns 0, so no dialog is shown for it.
-            if (cannotRetrieveImages && exception == NetworkRequestManager.NETWORKREQUESTSTATUS_TIMEOUT) {
+            // a short count with no error, returns its code at once so the caller shows a dialog.
+            if (cannotRetrieveImages) {
                 Debug.Log("requestImageData*****************************************************************reqRetryCnt: " + reqRetryCnt);
                 // reqRetryCnt is a ref to the caller's captured parameter, so the increment
                 // travels into the retry call. Attempts run with counts 0, 1 and 2, three in all,
                 // before a code is returned.
-                if (reqRetryCnt < 2) {
+                if (reqRetryCnt < 2 && exception == NetworkRequestManager.NETWORKREQUESTSTATUS_TIMEOUT) {
                     reqRetryCnt++;
                     onRetry();
                 } else {

@@ -957,8 +957,8 @@ public partial class NetworkRequestManager
 		}
 		successiveImageAction = null;
 		successiveImageCoroutine = null;
-		// As in requestImagesByPath, only a timeout fails the batch; a missing image keeps the dummy texture.
-		requestImageStatus = (exception == NETWORKREQUESTSTATUS_TIMEOUT) ? exception : NETWORKREQUESTSTATUS_RESPONSED;
+		// As in requestImagesByPath, any failure but a cache write fails the batch; a missing image keeps the dummy texture.
+		requestImageStatus = (exception != 0 && exception != (int)Game.Error.Code.IMAGE_CACHE_FAILED) ? exception : NETWORKREQUESTSTATUS_RESPONSED;
 		recievedAllTextures(requestImageStatus, textures);
 	}
 
