@@ -108,8 +108,10 @@ public class PagerButtonContainer : MonoBehaviour {
             // frame.
             sortButtonEx2dButton.ButtonEnable = true;
 
+            sortText.enabled = true;
             sortText.color = Color.white;
             sortText.Commit();
+            sortButton.enabled = true;
             sortButton.color = Color.white;
             sortButton.Commit();
 
