@@ -1285,7 +1285,7 @@ public class PlayersStatus : EL_Singleton<PlayersStatus>
 			}
 		}
 		GameManager.GetInstance().currentHelpUserStatusJSONObject = new JSONObject(Game.SaveData.GetString("HELPER_USER_STATUS", string.Empty));
-		if (GameManager.GetInstance().currentHelpUserStatusData != null)
+		if (GameManager.GetInstance().currentHelpUserStatusJSONObject)
 		{
 			UserStatusData userStatusData = new UserStatusData();
 			userStatusData.json2User(GameManager.GetInstance().currentHelpUserStatusJSONObject);
