@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 
@@ -45,6 +46,10 @@ public class Plugin
             if (args[i] is bool)
             {
                 str.Add((bool)args[i] ? "true" : "false");
+            }
+            else if (args[i] is IFormattable)
+            {
+                str.Add(((IFormattable)args[i]).ToString(null, CultureInfo.InvariantCulture));
             }
             else
             {
