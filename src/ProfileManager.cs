@@ -159,6 +159,10 @@ public class ProfileManager : EL_Singleton<ProfileManager>
 	public void Open(OpenParam param, OnCheerDelegate handle_cheer, OnFollowOnDelegate handle_follow_on, OnFollowOffDelegate handle_follow_off, OnCloseCompleteDelegate handle_close = null)
 	{
 		
+		if (isEnable())
+		{
+			return;
+		}
 		// Marks which friend source later requests read: m_friendParam here, friend_data in the
 		// other friend overload.
 		this.isUseOpenParam			= true;
@@ -226,6 +230,10 @@ public class ProfileManager : EL_Singleton<ProfileManager>
 		UserBattleRecordData userBattleRecordData, int friendFollowingNum, bool isFollowing, bool isFollower, ArrayList pvnRecordDataList, bool messagePossibility, int bestGenreId, OnCheerDelegate handle_cheer,
 		OnFollowOnDelegate handle_follow_on, OnFollowOffDelegate handle_follow_off, OnCloseCompleteDelegate handle_close = null)
 	{
+		if (isEnable())
+		{
+			return;
+		}
 		
 		this.isUseOpenParam			= false;
 			
@@ -271,6 +279,10 @@ public class ProfileManager : EL_Singleton<ProfileManager>
     public void Open(PlayersStatus player_status, UserDeckData leader_user_deck_data, UserData userData, UserStatusData userStatusData, ArrayList userQuizRecordDataList,
                      UserBattleRecordData userBattleRecordData, int friendFollowingNum, bool isFollowing, bool isFollower, ArrayList pvnRecordDataList, bool messagePossibility, int bestGenreId, OnCloseCompleteDelegate handle = null)
     {
+		if (isEnable())
+		{
+			return;
+		}
         EXP_DATA exp_data = new EXP_DATA();
 
 		this.isUseOpenParam			= false;
