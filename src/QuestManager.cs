@@ -373,7 +373,7 @@ public class QuestManager : EL_Singleton<QuestManager>
             int questState = EL_Singleton<PlayersStatus>.GetInstance().GetQuestState();
             if (is_resume && questState == STATE_RESULT)
             {
-                this.state = STATE_RESULT;
+                this.state = STATE_DESTROY;
                 EL_Singleton<GameManager>.GetInstance().RequestResult(DelegateRequestResult);
             }
         }
