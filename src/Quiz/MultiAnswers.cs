@@ -13,8 +13,8 @@ namespace Quiz
 		private GameObject[] answers = new GameObject[kAnswerNum];
 		private Vector3[] defaultPositions = new Vector3[kAnswerNum];
 		/// <summary>
-		/// Filled by Setup with slot indices 0 to 3, so a full correct answer always takes four
-		/// picks.
+		/// Filled by Setup with the four slot indices that hold correct answers, so a full correct
+		/// answer always takes four picks.
 		/// </summary>
 		private List<int> _correctNumberList = new List<int>();
 		private string[] answerTexts = new string[kAnswerNum];
@@ -65,7 +65,7 @@ namespace Quiz
 			}
 
 			// Five passes of random adjacent swaps over all eight text slots. The correct list of
-			// indices 0 to 3 is not changed by these swaps.
+			// indices follows each swap so it keeps naming the slots that hold correct answers.
 			for(int i=0; i<5; i++)
 			{
 				for(int j=0; j<kAnswerNum-1; j++)
@@ -77,6 +77,13 @@ namespace Quiz
 						
 						answerTexts[j] = answerTexts[j+1];
 						answerTexts[j+1] = tmp;
+
+						bool correct_j = this._correctNumberList.Contains(j);
+						if ( correct_j != this._correctNumberList.Contains(j+1) )
+						{
+							this._correctNumberList.Remove(correct_j ? j : j+1);
+							this._correctNumberList.Add(correct_j ? j+1 : j);
+						}
 					}
 				}
 
