@@ -416,8 +416,13 @@ public class QuizManager : EL_Singleton<QuizManager>
 	}
 	
 	private void ShuffleSingleColorStack() {
-		System.Array.Sort( singleColorStack, ( int a, int b ) => UnityEngine.Random.Range( -1, 2 ) );
-		System.Array.Sort( singleColorStack, ( int a, int b ) => UnityEngine.Random.Range( -1, 2 ) );
+		for( int i = singleColorStack.Length - 1; i > 0; i-- )
+		{
+			int j = UnityEngine.Random.Range( 0, i + 1 );
+			int tmp = singleColorStack[ i ];
+			singleColorStack[ i ] = singleColorStack[ j ];
+			singleColorStack[ j ] = tmp;
+		}
 	}
 	
 	// QuizManagerの初期設定
@@ -4498,8 +4503,8 @@ public class QuizManager : EL_Singleton<QuizManager>
 
                     RaidBattleQueue.CommandDataLogin loginData = (RaidBattleQueue.CommandDataLogin)asyncData;
                     // AddUser's return value decides whether the login is consumed or retried
-                    // later. The finish and answer lists are still added to either way, and
-                    // Dictionary.Add throws if the member ID is already a key.
+                    // later. The finish and answer lists get an entry only for a member ID that
+                    // is not yet a key, so a repeated login keeps what was recorded.
                     isLatencyPenalty = m_partyManager.AddUser(loginData.memberID, loginData.loginTime, m_webSocket.GetMemberList().MemberList.Count, (damage) =>
                     {
                         Enemy.Damage d = new Enemy.Damage();
@@ -4531,8 +4536,11 @@ public class QuizManager : EL_Singleton<QuizManager>
                     }
                     );
                     
-                    m_raidFinishList.Add(asyncData.memberID, false);
-                    m_raidAnswerList.Add(asyncData.memberID.ToString(), new RaidAnswerData());
+                    if (!m_raidFinishList.ContainsKey(asyncData.memberID))
+                    {
+                        m_raidFinishList.Add(asyncData.memberID, false);
+                        m_raidAnswerList.Add(asyncData.memberID.ToString(), new RaidAnswerData());
+                    }
                     
                     break;
                 case RaidBattleQueue.Command.Logout:
@@ -5090,7 +5098,10 @@ public class QuizManager : EL_Singleton<QuizManager>
         foreach (RaidBattleParty.MemberInfo m in memberList)
         {
             if (m.loginTime < master)
+            {
+                master = m.loginTime;
                 leaderID = m.memberID;
+            }
         }
         return leaderID;
     }
