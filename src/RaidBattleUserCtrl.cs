@@ -572,7 +572,7 @@ public class RaidBattleUserCtrl : MonoBehaviour{
 			switch (m_state)
 			{
 			case State.IDLE:
-				// PlayAnimation skips the call if IDLE is already the previous animation, and also
+				// PlayAnimation skips the call if IDLE is already the current animation, and also
 				// while CONTINUE is playing. Calling it every frame here therefore doesn't restart
 				// the wait loop.
 				PlayAnimation( AnimType.IDLE );
@@ -798,9 +798,9 @@ public class RaidBattleUserCtrl : MonoBehaviour{
 	/// <param name="type">Type.</param>
 	private void PlayAnimation( AnimType type )
 	{
-		// The new type is compared with the previous animation, not the current one, so
-		// re-requesting the current type can still replay it.
-		if (type == m_preAnim)
+		// The new type is compared with the current animation, so re-requesting the current
+		// type does nothing.
+		if (type == m_curAnim)
 		{
 			return;
 		}
