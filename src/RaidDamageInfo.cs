@@ -159,9 +159,6 @@ public class RaidDamageSimulator
                 {
                     if (target == 1)
                     {
-                        // This call changes the live party as well as the simulated values.
-                        DeckManager.GetInstance().AttackUpParty(target, attackRate, attackUpValue);
-
                         for (int j = 0; j < cards.Count; ++j)
                         {
                             var c2 = cards[j];
