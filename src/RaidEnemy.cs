@@ -500,6 +500,8 @@ public class RaidEnemy : MonoBehaviour
 			"oncompleteparams",
 			ball
 		}));
+		yield return new WaitForSeconds(2.5f);
+		UnityEngine.Object.Destroy(charge);
 		yield break;
 	}
 
@@ -509,6 +511,7 @@ public class RaidEnemy : MonoBehaviour
         Utils.InitTransform(gameObject.transform);
 		gameObject.transform.position = ball.transform.position;
 		UnityEngine.Object.Destroy(ball);
+		UnityEngine.Object.Destroy(gameObject, 2.5f);
 		if (this.attackDamageTimingCallback != null)
 		{
 			this.attackDamageTimingCallback();
