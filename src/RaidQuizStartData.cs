@@ -19,10 +19,10 @@ public class RaidQuizStartData : ReceiveDataBase
 		if (jsonObj.HasField(WebSocketBase.PKT_K_RAID_QUIZ_MEMBER_LIST))
 		{
 			ArrayList list = jsonObj.GetField(WebSocketBase.PKT_K_RAID_QUIZ_MEMBER_LIST).list;
-			// Each entry must be a numeric string; long.Parse throws otherwise.
-			foreach (string val in list)
+			// Each entry must hold a number, bare or quoted; long.Parse throws otherwise.
+			foreach (object val in list)
 			{
-				memberList.Add(long.Parse(val));
+				memberList.Add(long.Parse(val.ToString().Trim('"')));
 			}
 		}
 	}
