@@ -15,10 +15,10 @@ public class RaidQuizStartModel : RaidModelBase
 
 		obj.AddField(PKT_K_RAID_QUIZ_NO, data.raidQuizID);
 		JSONObject memberObj = new JSONObject();
-		// Each long member is cast to int here, so IDs above int range throw.
-		foreach (int i in data.memberList)
+		// Each member id is written whole, as a long.
+		foreach (long member in data.memberList)
 		{
-			memberObj.AddField(i);
+			memberObj.Add(member);
 		}
 		obj.AddField(PKT_K_RAID_QUIZ_MEMBER_LIST, memberObj);
 

@@ -25,10 +25,10 @@ public class RaidSyncQuizModel : RaidModelBase
 			obj.AddField(PKT_K_RAID_QUIZ_COLLECT_NUM, data.answerNum);
 
 			JSONObject memberObj = new JSONObject();
-			// Each long member is cast to int.
-			foreach (int i in data.memberList)
+			// Each member id is written whole, as a long.
+			foreach (long member in data.memberList)
 			{
-				memberObj.AddField(i);
+				memberObj.Add(member);
 			}
 			obj.AddField(PKT_K_RAID_QUIZ_MEMBER_LIST, memberObj);
 		}
