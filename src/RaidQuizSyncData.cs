@@ -29,10 +29,10 @@ public class RaidQuizSyncData : ReceiveDataBase
 			if (jsonObj.HasField(WebSocketBase.PKT_K_RAID_QUIZ_MEMBER_LIST))
 			{
 				ArrayList list = jsonObj.GetField(WebSocketBase.PKT_K_RAID_QUIZ_MEMBER_LIST).list;
-				// Here entries are taken as ints rather than strings, unlike RaidQuizStartData.
-				foreach (int val in list)
+				// Entries are the numbers RaidSyncQuizModel writes.
+				foreach (JSONObject val in list)
 				{
-					memberList.Add(val);
+					memberList.Add(long.Parse(val.ToString()));
 				}
 			}
 		}
