@@ -135,6 +135,12 @@ public class RaidRoomManager : EL_Singleton<RaidRoomManager>
     /// </summary>
     void OnRequestRaidGetRoomInfo(int result, RaidRoomInfoData raidRoomInfoData)
     {
+        if (result < 0 || raidRoomInfoData == null)
+        {
+            Debug.LogError("RaidGetRoomInfo failed: " + result);
+            return;
+        }
+
         List<RaidMemberListItem> newMemberList = new List<RaidMemberListItem>();
 
         List<RaidRoomInfoData.RoomMemberData> memberDataList = raidRoomInfoData.memberList;
