@@ -1,8 +1,8 @@
 public class RaidSkillRecoverModel : RaidSkillModel
 {
 	/// <summary>
-	/// Hides the base data field; the base Serialize writes the skill type from its own data
-	/// instance, not this one.
+	/// Hides the base data field; Serialize points the base data at this instance before
+	/// the base writes the skill type.
 	/// </summary>
 	public RaidSkillRecoverData data = new RaidSkillRecoverData();
 
@@ -20,6 +20,7 @@ public class RaidSkillRecoverModel : RaidSkillModel
 		// The parameter is added, then the base adds the skill type and header.
 		obj.AddField(PKT_K_SS_PARAM_1, data.recoverParam);
 
+		base.data = data;
 		return base.Serialize(obj);
 	}
 }
