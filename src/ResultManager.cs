@@ -492,7 +492,10 @@ public class ResultManager : EL_Singleton<ResultManager>
 
         for (int i = 0; i < card.Length; i++)
         {
-            card[i].SetAnim(i * CARD_RAG);
+            if (card[i] != null)
+            {
+                card[i].SetAnim(i * CARD_RAG);
+            }
         }
         iTween.ValueTo(gameObject, iTween.Hash("from", 0, "to", 1, "time", card.Length * CARD_RAG,
             "onupdate", "dummy", "oncomplete", "OnCardCountComplete"));
@@ -532,7 +535,10 @@ public class ResultManager : EL_Singleton<ResultManager>
 
         for (int i = 0; i < randomPresent.Length; i++)
         {
-            randomPresent[i].SetAnim(i * RANDOM_PRESENT_RAG);
+            if (randomPresent[i] != null)
+            {
+                randomPresent[i].SetAnim(i * RANDOM_PRESENT_RAG);
+            }
         }
         iTween.ValueTo(gameObject, iTween.Hash("from", 0, "to", 1, "time", randomPresent.Length * RANDOM_PRESENT_RAG,
             "onupdate", "dummy", "oncomplete", "OnPresentCountComplete"));
@@ -606,7 +612,10 @@ public class ResultManager : EL_Singleton<ResultManager>
             case STATE_COUNT_CARD:
                 for (int i = 0; i < card.Length; i++)
                 {
-                    card[i].SetFix();
+                    if (card[i] != null)
+                    {
+                        card[i].SetFix();
+                    }
                 }
                 iTween.Stop(gameObject);
                 OnCardCountComplete();
@@ -628,7 +637,10 @@ public class ResultManager : EL_Singleton<ResultManager>
             case STATE_COUNT_PRESENT:
                 for (int i = 0; i < randomPresent.Length; i++)
                 {
-                    randomPresent[i].SetFix();
+                    if (randomPresent[i] != null)
+                    {
+                        randomPresent[i].SetFix();
+                    }
                 }
                 iTween.Stop(gameObject);
                 OnPresentCountComplete();
