@@ -74,7 +74,7 @@ public class Runtime {
 
     protected static float SelfGetFloat(string str, float def) {
         float result;
-		if (!string.IsNullOrEmpty(str) && float.TryParse(str, out result)) {
+		if (!string.IsNullOrEmpty(str) && float.TryParse(str, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out result)) {
 			return result;
 		}
 		return def;
