@@ -465,9 +465,9 @@ public class SoundManager : EL_Singleton<SoundManager> {
 		//停止
 		if (currentJingle != null)
 		{
-			// A voice shares the jingle slot, but it does not lower the BGM or set a completion
-			// handler.
-			isBGMVolumeResume = true;
+			// A voice does not lower the BGM, so a jingle it cuts off puts the volume back and runs
+			// its callback in its own completion handler.
+			isBGMVolumeResume = false;
 			
 			Destroy(currentJingle);
 			currentJingle = null;
@@ -484,10 +484,20 @@ public class SoundManager : EL_Singleton<SoundManager> {
 		OneShotSE oneShotSE = currentJingle.GetComponent<OneShotSE>();
 		oneShotSE.SE = clip;
 		
+		oneShotSE.SetCompleteDelegate(this.OnCompleteVoice);
+		
 		//Jingleの再生Configの制御
 		SE_Config_Controll(currentJingle);
 		
 		Debug.Log("PlayVoicePlayVoicePlayVoicePlayVoice="+6);
+	}
+
+	/// <summary>
+	/// ボイスの再生が終わった時の処理
+	/// </summary>
+	private void OnCompleteVoice(){
+		currentJingle = null;
+		currentJingleFile = string.Empty;
 	}
     
 	public GameObject getCurrentBGM(){
