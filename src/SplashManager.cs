@@ -44,7 +44,11 @@ public class SplashManager : EL_Singleton<SplashManager>
 	{
 		foreach (var index in indexs) {
 			Debug.LogError("index:" + index);
-			SetSplashImageByIndex(int.Parse(index));
+			int splashIndex;
+			if (!int.TryParse(index, out splashIndex)) {
+				continue;
+			}
+			SetSplashImageByIndex(splashIndex);
 		}
 	}
 
@@ -71,12 +75,15 @@ public class SplashManager : EL_Singleton<SplashManager>
 			else
 			{
 				// The reply is comma-separated splash indexes, each shown for 2 seconds in order.
-				// A non-numeric entry makes int.Parse throw, which ends the coroutine before Main
-				// loads.
+				// A non-numeric or empty entry is skipped.
 				string[] indexs = www.text.Split(',');
 				foreach (var index in indexs) {
 					Debug.Log("index:" + index);
-					SetSplashImageByIndex(int.Parse(index));
+					int splashIndex;
+					if (!int.TryParse(index, out splashIndex)) {
+						continue;
+					}
+					SetSplashImageByIndex(splashIndex);
 					yield return new WaitForSeconds(2);
 				}
 			}

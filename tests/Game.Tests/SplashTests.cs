@@ -15,6 +15,15 @@ public class SplashTests
 		Assert.True(run.RunUntil(() => GameObject.Find("GameManager") != null, 1));
 	}
 
+	// A trailing comma in the server's list leaves an empty entry, which is skipped.
+	[Fact]
+	public void SkipsAnEmptyEntryInTheServersList()
+	{
+		using var run = new GameRun(true, "splash-trailing-comma");
+		Assert.True(run.RunUntil(() => run.Saw("LoadLevel: Main"), 15));
+		Assert.Equal(new[] { "index:0", "index:1", "index:" }, run.Lines("index:"));
+	}
+
 	[Fact]
 	public void FallsBackToSplashZeroWhenTheServerIsDown()
 	{
