@@ -529,6 +529,7 @@ public class StageManager : EL_Singleton<StageManager> {
 		if(EL_Singleton<GameManager>.GetInstance().IsDefender()) {
 			ButtonYes.GetComponent<EX2D_Button>().ButtonEnable = false;
 			ButtonNo.GetComponent<EX2D_Button>().ButtonEnable = false;
+			state = STATE.MAIN;
 			OnBackButton(null);
 		}
 		else {
