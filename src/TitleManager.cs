@@ -332,6 +332,7 @@ public class TitleManager : EL_Singleton<TitleManager> {
                 }
                 NetworkRequestManager.GetInstance().checkRegister(new NetworkRequestManager.CheckRegisteredDelegate(OnCheckRegisterComplete));
             });
+            return;
         }
 
         if (status < 0)

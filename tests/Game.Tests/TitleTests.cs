@@ -61,6 +61,17 @@ public class TitleTests
 		Assert.False(run.Saw("ChangeState(State.LOGINBONUS)"));
 	}
 
+	// The sign-in answer says a newer version is out: only the upgrade question shows, with no network error over it.
+	[Fact]
+	public void ANewVersionAsksOnlyForTheUpgrade()
+	{
+		using var run = new GameRun(true, "auth-new-version");
+		PressStart(run);
+		Assert.True(run.RunUntil(() => run.Saw("SYS_NEW_VERSION"), 10));
+		run.RunUntil(() => false, 2);
+		Assert.False(run.Saw("NETWORK_ERROR_H"));
+	}
+
 	[Fact]
 	public void AServerUnderMaintenanceRefusesStart()
 	{
