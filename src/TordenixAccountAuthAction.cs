@@ -37,7 +37,7 @@ public class TordenixAccountAuthAction : AbstractNetworkAction
         int result = (int)jsonObject.GetField(RESULTDATA).n;
         // downUrl is read before the result check, so the app URL is updated even when
         // authentication fails.
-        String downUrl = jsonObject.GetField("downUrl").str;
+        String downUrl = jsonObject.HasField("downUrl") ? jsonObject.GetField("downUrl").str : null;
         
         if(downUrl != null)
         {

@@ -72,6 +72,16 @@ public class TitleTests
 		Assert.False(run.Saw("NETWORK_ERROR_H"));
 	}
 
+	// A sign-in answer without the download link still signs in.
+	[Fact]
+	public void ASignInAnswerWithoutTheDownloadLinkSignsIn()
+	{
+		using var run = new GameRun(true, "auth-no-downurl");
+		PressStart(run);
+		Assert.True(run.RunUntil(() => run.Saw("OnCheckRegisterComplete:0,1001"), 15));
+		Assert.False(run.Saw("NETWORK_ERROR_H"));
+	}
+
 	[Fact]
 	public void AServerUnderMaintenanceRefusesStart()
 	{
