@@ -75,7 +75,6 @@ public partial class CardManager :EL_Singleton<CardManager> {
 		public void resetDeckOrder(){
 			deckParam = new int[SELL_CARD_LIMIT];
 		}
-		//#070 mod start
 		public void clearParam(){
 			id = 0;
 			cardID = 0;
@@ -123,7 +122,6 @@ public partial class CardManager :EL_Singleton<CardManager> {
 			sellParam = 0;
 			race = 0;
 		}
-		//#070 mod end
 	};
 
 	/// <summary>
@@ -144,7 +142,6 @@ public partial class CardManager :EL_Singleton<CardManager> {
 		return (int)AfterMixCardData[6];
 	}
 	
-	//#214 add start
 	private void MixMovInit()
 	{
 		Debug.Log("MixParam HP : " + BeforeMixCardData [0].ToString() + " ===> " + AfterMixCardData [0].ToString() + "   ||||");
@@ -165,7 +162,6 @@ public partial class CardManager :EL_Singleton<CardManager> {
 		GameManager.GetInstance().UICamera.enabled = false;	
 		FaderManager.GetInstance().FadeIn_Master( null);
 	}
-	//#214 add end
 
 	#region "Mix"
 	// ベースカードの数値＋タネカードの数値で合成可能か判定
@@ -175,7 +171,7 @@ public partial class CardManager :EL_Singleton<CardManager> {
 			UserMoney > 0 &&
 			MixBase_CardID != 0 &&
 			MixSetCardID[0] != 0 &&
-			m_cardInfoList[MixSet[0]].nowLv < m_cardInfoList[MixSet[0]].maxLv//#299 add
+			m_cardInfoList[MixSet[0]].nowLv < m_cardInfoList[MixSet[0]].maxLv
 			)
 		{
 			return true;
@@ -249,9 +245,7 @@ public partial class CardManager :EL_Singleton<CardManager> {
 					DropBoxMixInitSmallCard();
 					IS_CARDSTATUSVIEW = false;
 					IsListMove = true;
-					//#252 add start
 					this.CardManager_SEPlay(4);
-					//#252 add end
 					Debug.Log("CardTutorial.GetInstance().getCardTutorialMode()" + CardTutorial.GetInstance().getCardTutorialMode());
 					if(CardTutorial.GetInstance().getCardTutorialMode()==2003){
 						CardTutorial.GetInstance().CardManagerTalkSubs(2003);
@@ -276,7 +270,6 @@ public partial class CardManager :EL_Singleton<CardManager> {
 			}
 			else
 			{
-				//#299 add start
 				if(getCardsLVs(in_id_num) >= getCardsMaxLVs(in_id_num))
 				{
 					string dtitle = GameString.GetString("CARD_MIX_DIALOG_TITLE");
@@ -289,7 +282,6 @@ public partial class CardManager :EL_Singleton<CardManager> {
 				}
 				else
 				{
-					//#299 add end
 					
 					before_set_num = MixSet[0];
 
@@ -318,9 +310,7 @@ public partial class CardManager :EL_Singleton<CardManager> {
 		MixParamSet();
 		DropBoxMixInit();
 		CardList_Init(false);
-		//#252 add start
 		this.CardManager_SEPlay(4);
-		//#252 add end
 		Debug.Log("CardTutorial.GetInstance().getCardTutorialMode()" + CardTutorial.GetInstance().getCardTutorialMode());
 		if(CardTutorial.GetInstance().getCardTutorialMode()==2001){
 			CardTutorial.GetInstance().CardManagerTalkSubs(2001);
@@ -418,9 +408,7 @@ public partial class CardManager :EL_Singleton<CardManager> {
 					}
 					else if(m==dropbox_remove_pos)
 					{
-						//#170 mod start
 						int nowIdx = getCardsIndexFromInfoListNo(MixSet[m]);
-						//#170 mod end
 						if (nowIdx < 0) {
 							//※通常はここに来ない
 							IsMakeAllRemoveExist = false;
@@ -473,9 +461,7 @@ public partial class CardManager :EL_Singleton<CardManager> {
 						}
 						else if(m < dropbox_remove_pos)
 						{
-							//#200 mod start
 							AfterIDList.Add(MixSetCardID[m]);
-							//#200 mod end
 						}
 						else if(m>dropbox_remove_pos)
 						{
@@ -526,21 +512,16 @@ public partial class CardManager :EL_Singleton<CardManager> {
 							CardManager_iTweenDropBoxCardReMove_2(DropBoxcards[m],dropbox_pos_after[m].y,dropbox_pos_after[m].x,0.3f,"CardMixCardRemove_CompleteHandler",remove_num);
 						}
 					}
-				//#171 mod start
 				}
 				else
 				{
 					StartCoroutine("cardMixMoveSkip", 0.3f);
 				}
-				//#171 mod end
-				//#252 add start
 				this.CardManager_SEPlay(5);
-				//#252 add end
 				MixParamSet();
 			}
 			else if(list_card_num>10000 && list_card_num<=20000)
 			{
-				//#071 mod start
 				int m_base = 0;
 				// Removing the base card clears slot 0 and redraws at once, with no animation.
 				m_base = MixSet[0];
@@ -551,10 +532,7 @@ public partial class CardManager :EL_Singleton<CardManager> {
 				DropBoxMixInit();
 				CardList_Init(false);
 				mixcheck();
-				//#252 add start
 				this.CardManager_SEPlay(5);
-				//#252 add end
-				//#071 mod end
 			}
 			else
 			{
@@ -562,12 +540,10 @@ public partial class CardManager :EL_Singleton<CardManager> {
 			}
 		}
 	}
-	//#171 add start
 	private IEnumerator cardMixMoveSkip(float time){
 		yield return new WaitForSeconds(time);
 		this.CardMixCardRemove_CompleteHandler(0);
 	}
-	//#171 add end
 	
 	/* カードを合成ドロップボックスからリストに戻す
 	 * 1. 合成ドロップボックスに戻すカードがタッチ判定に入っているかチェック
@@ -605,13 +581,11 @@ public partial class CardManager :EL_Singleton<CardManager> {
 		int cm_check = 0;
 		if(IsMixAction == false)
 		{
-			//#299 add start
 			if(m_cardInfoList[MixSet[0]].nowLv >= m_cardInfoList[MixSet[0]].maxLv)
 			{
 				Debug.Log("err 0");
 				cm_check++;
 			}
-			//#299 add end
 			
 			if(mix_base_cost > 0)
 			{
@@ -893,9 +867,7 @@ public partial class CardManager :EL_Singleton<CardManager> {
 				SellParamSet();
 				DropBoxSellInit();
 				CardList_Init(false);
-				//#252 add start
 				this.CardManager_SEPlay(4);
-				//#252 add end
 			}
 		}
 		else{}
@@ -964,9 +936,7 @@ public partial class CardManager :EL_Singleton<CardManager> {
 				}
 				else if(m==dropbox_remove_pos)
 				{
-					//#170 mod start
 					int nowIdx = getCardsIndexFromInfoListNo(SellSet[m]);
-					//#170 mod end
 					if (nowIdx < 0) {
 						// ※通常はここに来ない
 						IsMakeAllRemoveExist = false;
@@ -1066,17 +1036,13 @@ public partial class CardManager :EL_Singleton<CardManager> {
 				StartCoroutine("cardSellMoveSkip", 0.3f);
 			}
 			Debug.Log("remove pos:" + dropbox_remove_pos);
-			//#252 add start
 			this.CardManager_SEPlay(5);
-			//#252 add end
 		}
 	}
-	//#174 add start
 	private IEnumerator cardSellMoveSkip(float time){
 		yield return new WaitForSeconds(time);
 		this.CardSellCardRemove_CompleteHandler(0);
 	}
-	//#174 add end
 	
 	/* カードを売却ドロップボックスから削除
 	 * 完了ハンドラ

@@ -8,7 +8,7 @@ using UnityEngine;
 
 public static class Player
 {
-    // The objects resident in each scene (jobs.md §1.1); each holds the game component of its name.
+    // The objects resident in each scene; each holds the game component of its name.
     static readonly string[] SplashScene = { "SplashManager" };
     static readonly string[] MainScene =
     {

@@ -7,7 +7,7 @@ using System.Text.Json;
 using UnityEngine;
 using Xunit;
 
-// Issue 8: QUEST → BATTLE with typed answers → the battle log sent encrypted → RESULT with the server's rewards.
+// QUEST → BATTLE with typed answers → the battle log sent encrypted → RESULT with the server's rewards.
 [Collection("Engine")]
 public class BattleTests
 {

@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Card management (issue 9): the card screen of CARD_MAIN lists, sorts, changes the deck, composes, evolves and
+// Card management: the card screen of CARD_MAIN lists, sorts, changes the deck, composes, evolves and
 // sells; from the Player's start. List cards are tapped by their number in the shown order (newest first).
 [Collection("Engine")]
 public class CardTests

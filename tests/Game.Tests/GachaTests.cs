@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Gacha (issue 10): draws from the gacha menu, their result screens, the box book; from the Player's start.
+// Gacha: draws from the gacha menu, their result screens, the box book; from the Player's start.
 [Collection("Engine")]
 public class GachaTests
 {

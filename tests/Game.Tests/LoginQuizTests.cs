@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Issue 14: the world's login quiz (/loginquiz/get, the answer to /loginquiz/result) and its reward list from the top menu.
+// The world's login quiz (/loginquiz/get, the answer to /loginquiz/result) and its reward list from the top menu.
 [Collection("Engine")]
 public class LoginQuizTests
 {

@@ -122,7 +122,7 @@ public class RaidTests
 		Assert.False(run.Saw("WebSocket connect"));
 	}
 
-	// Nothing in the game changes to EVENT_DEFENCE (the issue adds no route), so the test enters the state itself.
+	// Nothing in the game changes to EVENT_DEFENCE (no route leads there), so the test enters the state itself.
 	[Fact]
 	public void TheDefenceEventLoadsAndShowsItsData()
 	{

@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Issue 15: the tournament (GUILD_MAIN → matching → PvN step deck → QUEST_MODE.PVN battle → PvN result), the event ranking.
+// The tournament (GUILD_MAIN → matching → PvN step deck → QUEST_MODE.PVN battle → PvN result), the event ranking.
 [Collection("Engine")]
 public class TournamentTests
 {

@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Issue 7: world map → area and stage map → quest list → helper choice → the quest's step deck → QUEST; stamina recovery.
+// The world map → area and stage map → quest list → helper choice → the quest's step deck → QUEST; stamina recovery.
 [Collection("Engine")]
 public class WorldQuestTests
 {
