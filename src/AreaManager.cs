@@ -370,10 +370,10 @@ public class AreaManager : EL_Singleton<AreaManager> {
 		// The quest return id is consumed here, so a later ChangeState in the same scene cannot
 		// reopen the stage.
 		EL_Singleton<PlayersStatus>.GetInstance().SetStageId(-1);
-		// Reopening the last stage only happens when nothing else is pending. Ids 998, 999 and the
-		// event defence stage are excluded.
+		// Reopening the last stage only happens when nothing else is pending. The event, PvN and
+		// event defence stages are excluded.
 		if (m_State == STATE.INIT &&
-			stage_id != 998 && stage_id != 999 &&
+			stage_id != Consts.STAGE_ID_EVENT && stage_id != Consts.STAGE_ID_PVN &&
 			stage_id != Consts.STAGE_ID_EVENT_DEFENCE) {
 			immediateOpenStageId = stage_id;
 		}

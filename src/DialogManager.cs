@@ -148,15 +148,15 @@ public class DialogManager : EL_Singleton<DialogManager>
 	private string GetNetworkErrorMessage(int type, int errorCode)
 	{
 		// This code picks the timeout message, worded for yes/no or OK.
-		if (errorCode == -100000)
+		if (errorCode == (int)Game.Error.Code.NETWORKREQUESTSTATUS_TIMEOUT)
 		{
 			return (GameString.GetString(type == TYPE_YESNO ? "NETWORK_ERROR_TIMEOUT_YESNO" : "NETWORK_ERROR_TIMEOUT_OK"));
 		}
-		if ( errorCode == -1121) {
+		if ( errorCode == (int)Game.Error.Code.IMAGE_CACHE_FAILED) {
 			return GameString.GetString ( "SYS_CACHE_WARNING" );
 		}
-		if (errorCode == -80000 ||
-			errorCode == -50000)
+		if (errorCode == (int)Game.Error.Code.NETWORKREQUESTSTATUS_DECRYPTIONERROR ||
+			errorCode == (int)Game.Error.Code.NETWORKREQUESTSTATUS_SYSTEMERROR)
 		{
 			// These two codes are shown divided by 10000, so -80000 shows as -8 and -50000 as -5.
 			errorCode = errorCode / 10000;

@@ -385,7 +385,7 @@ public class FriendMessageView : MonoBehaviour {
 		open_info.default_text = text_message;
 		// Messages allow up to 512 characters over several lines. The current text is given as the
 		// starting value so it can be edited.
-		open_info.text_length_max = 512;
+		open_info.text_length_max = Consts.FRIEND_MESSAGE_LENGTH_MAX;
 		open_info.multiline = true;
 		obj_keyboard.GetComponent<Keyboard>().Open( open_info , delegate( Keyboard.RESULT result , string _text ) {
 			// The callback does not check the keyboard result, so whatever text comes back

@@ -60,14 +60,14 @@ public class GachaManager : EL_Singleton<GachaManager> {
 	private Texture2D[] m_oldResultTexture = null;
 
 	private int m_gachaBoxRefId = 1;
-	private int m_gachaNormalMate = 200;
-	private int m_gachaRareCrystal	= 5;
-	private int m_gacha10LenCrystal	= 50;
-	private int m_gachaEventCrystal	= 5;
-	private int m_gachaEvent10LenCrystal = 50;
+	private int m_gachaNormalMate = Consts.GACHA_EXEC_COST_MATE;
+	private int m_gachaRareCrystal	= Consts.GACHA_EXEC_COST_CRYSTAL;
+	private int m_gacha10LenCrystal	= Consts.GACHA_EXEC_COST_CARD_10;
+	private int m_gachaEventCrystal	= Consts.GACHA_EXEC_COST_EVENT;
+	private int m_gachaEvent10LenCrystal = Consts.GACHA_EXEC_COST_EVENT_10LEN;
 	private int m_gacha10LenJuanCost = 1;
-	private int m_gachaBoxPoint = 100;
-	private int m_gachaPremiumFriendCost = 2000;
+	private int m_gachaBoxPoint = Consts.GACHA_EXEC_COST_BOX_POINT;
+	private int m_gachaPremiumFriendCost = Consts.GACHA_EXEC_COST_PREMIUM_FRIEND;
 	private bool isTutorial = false;
 	private bool isTutorialResult = false;
 

@@ -3523,7 +3523,7 @@ public class GameManager : EL_Singleton<GameManager>
 		{
 			// 戻り先はクエスト種類による
 			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(
-				DialogManager.NETWORK_ERROR_TYPE_NO_RETRY, -1112,
+				DialogManager.NETWORK_ERROR_TYPE_NO_RETRY, (int)Game.Error.Code.INVALID_REWARD_DATA,
 				(result_dialog)=> {
 					switch( GetQuestMode())
 					{

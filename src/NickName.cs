@@ -187,7 +187,7 @@ public class NickName : MonoBehaviour {
 		Keyboard.OpenInfo info = new Keyboard.OpenInfo();
 		info.default_text = text_field_name;
 		// The keyboard limits nicknames to 10 characters and invite codes to 8 ASCII characters.
-		info.text_length_max = 10;
+		info.text_length_max = Consts.USER_NAME_LENGTH_MAX;
 		obj_keyboard.GetComponent<Keyboard>().Open(info, (Keyboard.RESULT result, string _text)=>{
 			// The keyboard result is ignored: whatever text comes back is stored, and the buttons
 			// are re-enabled.
@@ -209,7 +209,7 @@ public class NickName : MonoBehaviour {
 		obj_keyboard.transform.localPosition = Vector3.zero;
 		Keyboard.OpenInfo info = new Keyboard.OpenInfo();
 		info.default_text = text_field_invite;
-		info.text_length_max = 8;
+		info.text_length_max = Consts.INVITE_COSE_LENGTH_MAX;
 		info.type = TouchScreenKeyboardType.ASCIICapable;
 		obj_keyboard.GetComponent<Keyboard>().Open(info, (Keyboard.RESULT result, string _text)=>{
 			text_field_invite = _text;

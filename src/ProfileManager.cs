@@ -929,7 +929,7 @@ public class ProfileManager : EL_Singleton<ProfileManager>
         obj_keyboard.transform.localPosition = Vector3.zero;
 
         // Own comments are limited to 40 characters and friend messages to 512.
-        int max_length = type == TYPE.MYSELF ? 40 : 512;
+        int max_length = type == TYPE.MYSELF ? Consts.PROFILE_COMMENT_LENGTH_MAX : Consts.FRIEND_MESSAGE_LENGTH_MAX;
 
         // キーボード開く
         var info = new Keyboard.OpenInfo()

@@ -4002,7 +4002,7 @@ public class QuizManager : EL_Singleton<QuizManager>
         state = State.Shuffle;
         DialogManager.GetInstance().InvokeNetworkErrorDialog(
             DialogManager.Type.YESNO, 
-            -1117, 
+            (int)Game.Error.Code.INVALID_OPERATION_SHUFFLEMENU, 
             OnClosedShuffleDialog
         );
         if (EL_Singleton<GameManager>.GetInstance().IsDefender())

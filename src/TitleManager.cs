@@ -198,7 +198,7 @@ public class TitleManager : EL_Singleton<TitleManager> {
             waitTime += Time.deltaTime;
             if( waitTime > 10.0f ) {
                 waitTime = 0;
-                OnGetServerListError(-100000);
+                OnGetServerListError((int)Game.Error.Code.NETWORKREQUESTSTATUS_TIMEOUT);
             }
             break;
         case State.WAIT:
@@ -321,7 +321,7 @@ public class TitleManager : EL_Singleton<TitleManager> {
             return;
         }
 
-        if (status == -60000) {
+        if (status == (int)Game.Error.Code.NETWORKREQUESTSTATUS_VERSIONERROR) {
             GameObject _prefab = (GameObject)Resources.Load("Prefabs/System/Dialog");
             Instantiate(_prefab);
             EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(2, null, GameString.GetString("SYS_NEW_VERSION"));
@@ -369,7 +369,7 @@ public class TitleManager : EL_Singleton<TitleManager> {
             m_NextScene = GameManager.SceneState.PROLOGUE;
             m_IsRegisterUser = false;
             ChangeState(State.EXIT);
-        } else if (status == -60000) {
+        } else if (status == (int)Game.Error.Code.NETWORKREQUESTSTATUS_VERSIONERROR) {
             GameObject _prefab = (GameObject)Resources.Load("Prefabs/System/Dialog");
             Instantiate(_prefab);
             EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(1, null, GameString.GetString("NETWORK_ERROR_VERSION"));
