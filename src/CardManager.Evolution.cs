@@ -712,22 +712,22 @@ public partial class CardManager : EL_Singleton<CardManager>
 	//配列の２番目以降をカウント
 	public int GetEvolSubCount()
 	{
-		int isIn=0;
+		int count=0;
 		for (int j=1;j<9;j++)
 		{
 			if( EvolSet[j] != 0)
 			{
-				isIn++;
+				count++;
 			}
 		}
-		return isIn;
+		return count;
 	}
 	
 	//必要とされている素材の種類数を求める
 	//配列の２番目以降をカウント
 	private int GetEvolSubCount_Full()
 	{
-		int isIn=0;
+		int count=0;
 		
 		// The count is cached while nonzero and is not tied to EvolSet[0]; it is reused until
 		// evol_subcount_full_dump goes back to 0. A base needing no materials is recounted on
@@ -738,17 +738,17 @@ public partial class CardManager : EL_Singleton<CardManager>
 			{
 				if( m_cardInfoList[EvolSet[0]].evolSozai[(j-1)] > 0)
 				{
-					isIn++;
+					count++;
 				}
 			}
-			evol_subcount_full_dump=isIn;
+			evol_subcount_full_dump=count;
 		}
 		else
 		{
-			isIn=evol_subcount_full_dump;
+			count=evol_subcount_full_dump;
 		}
 		
-		return isIn;
+		return count;
 	}
 	
  

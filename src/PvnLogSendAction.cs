@@ -114,14 +114,14 @@ public class PvnLogSendAction : BattleLogSendAction
 			}
 			int aResultLength = aResult.Length;
 			for(int sIndex = 0; sIndex < aResultLength; ++sIndex){
-				double hoge = 0.0;
+				double parsed = 0.0;
 				// A bad result becomes "0", except in the last slot of a group, where it becomes
 				// "1".
-				if((aResult[sIndex] != "0" && aResult[sIndex] != "1") || !double.TryParse( aResult[sIndex], out hoge )){
+				if((aResult[sIndex] != "0" && aResult[sIndex] != "1") || !double.TryParse( aResult[sIndex], out parsed )){
 					aResult[sIndex] = (sIndex < aResultLength - 1) ? "0" : "1";
 				}
 				// Padding left by Resize is null, which fails TryParse and becomes "0.00".
-				if(!double.TryParse( aTime[sIndex], out hoge )){
+				if(!double.TryParse( aTime[sIndex], out parsed )){
 					aTime[sIndex] = "0.00";
 				}
 				result += aResult[sIndex];
