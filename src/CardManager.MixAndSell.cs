@@ -874,9 +874,7 @@ public partial class CardManager :EL_Singleton<CardManager> {
 	}
 	private int getCardsSellPrice(int in_id)
 	{
-		int price = 0;
-		price = m_cardInfoList[in_id].price;
-		return price;
+		return m_cardInfoList[in_id].price;
 	}
 	
 	// どのカードかを判別

@@ -598,16 +598,12 @@ public partial class CardManager : EL_Singleton<CardManager> {
 	
 	public string SetPagerText_CardsCount()
 	{
-		string ReturnString = string.Empty;
-		ReturnString = this.getCardsCount() + " / " + CardsLimit;
-		return ReturnString;
+		return this.getCardsCount() + " / " + CardsLimit;
 	}
 	public string SetPagerText_PagerCount()
 	{
-		string ReturnString = string.Empty;
 		// Both values are shown 1-based: page 0 of limit 2 reads "1 / 3".
-		ReturnString = (this.ListPage+1).ToString() + " / " + (GetPagerLimit()+1).ToString();
-		return ReturnString;
+		return (this.ListPage+1).ToString() + " / " + (GetPagerLimit()+1).ToString();
 	}
 	
 	// ドロップボックスを破棄.

@@ -84,7 +84,7 @@ public class FriendFollower : MonoBehaviour {
 		obj_page.SetActive((info.data_list.Count > 0));
 		text_page.Text = info.page_now + "/" + info.page_max;
 		// Arrows show only when a neighbour page exists; page_now starts at 1.
-		Utils.DeactivateChildren( obj_arrow_l, (info.page_now > (int)1) );
+		Utils.DeactivateChildren( obj_arrow_l, (info.page_now > 1) );
 		Utils.DeactivateChildren( obj_arrow_r, (info.page_now < info.page_max) );
 		
 		obj_list = new GameObject[ info.data_list.Count ];

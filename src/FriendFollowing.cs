@@ -87,7 +87,7 @@ public class FriendFollowing : MonoBehaviour {
 		obj_collective_cheer.SetActive((info.data_list.Count > 0));
 		obj_page.SetActive((info.data_list.Count > 0));
 		text_page.Text = info.page_now + "/" + info.page_max;
-		obj_arrow_l.SetActive((info.page_now > (int)1));
+		obj_arrow_l.SetActive((info.page_now > 1));
 		obj_arrow_r.SetActive((info.page_now < info.page_max));
 		
 		// 表示

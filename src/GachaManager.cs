@@ -293,7 +293,7 @@ public class GachaManager : EL_Singleton<GachaManager> {
 			text = string.Format (GameString.GetString ("GACHA_CONF_FP"), m_gachaPremiumFriendCost, EL_Singleton<PlayersStatus>.GetInstance ().FriendPoint.ToString ("#,0"));
 		} else {
 			// A free friend draw shows a fixed text with no cost or balance.
-			text = _isFree ? GameString.GetString ("GACHA_CONF_FREE").ToString () : string.Format (GameString.GetString ("GACHA_CONF_FP"), m_gachaNormalMate, EL_Singleton<PlayersStatus>.GetInstance ().FriendPoint.ToString ("#,0"));
+			text = _isFree ? GameString.GetString ("GACHA_CONF_FREE") : string.Format (GameString.GetString ("GACHA_CONF_FP"), m_gachaNormalMate, EL_Singleton<PlayersStatus>.GetInstance ().FriendPoint.ToString ("#,0"));
 		}
 			
 		GameObject confObj = (GameObject)Instantiate (Resources.Load ("Prefabs/System/Dialog"));

@@ -113,37 +113,27 @@ public class Plugin
 
     public static string CallFunctionReturnString(string function, params object[] args)
     {
-        string result = string.Empty;
-        result = U3dNdCall<string>("CallFunctionReturnString", function, getStringsByObjects(args));
-        return result;
+        return U3dNdCall<string>("CallFunctionReturnString", function, getStringsByObjects(args));
     }
 
     public static bool CallFunctionReturnBool(string function, params object[] args)
     {
-        bool result = false;
-        result = U3dNdCall<bool>("CallFunctionReturnBool", function, getStringsByObjects(args));
-        return result;
+        return U3dNdCall<bool>("CallFunctionReturnBool", function, getStringsByObjects(args));
     }
 
     public static int CallFunctionReturnInt(string function, params object[] args)
     {
-        int result = 0;
-        result = U3dNdCall<int>("CallFunctionReturnInt", function, getStringsByObjects(args));
-        return result;
+        return U3dNdCall<int>("CallFunctionReturnInt", function, getStringsByObjects(args));
     }
 
     public static float CallFunctionReturnFloat(string function, params object[] args)
     {
-        float result = 0;
-        result = U3dNdCall<float>("CallFunctionReturnFloat", function, getStringsByObjects(args));
-        return result;
+        return U3dNdCall<float>("CallFunctionReturnFloat", function, getStringsByObjects(args));
     }
 
     public static long CallFunctionReturnLong(string function, params object[] args)
     {
-        long result = 0;
-        result = U3dNdCall<long>("CallFunctionReturnLong", function, getStringsByObjects(args));
-        return result;
+        return U3dNdCall<long>("CallFunctionReturnLong", function, getStringsByObjects(args));
     }
 
 }

@@ -397,11 +397,11 @@ public class ProfileManager : EL_Singleton<ProfileManager>
             m_objExpIcon.transform.localPosition = new Vector3(m_textExp.transform.localPosition.x - m_textExp.Text.Length / 2f * 16f - 40f, m_objExpIcon.transform.localPosition.y, m_objExpIcon.transform.localPosition.z);
         }
 
-        for (int i = 0; i < (int)radarchart_score.Length; i++)
+        for (int i = 0; i < radarchart_score.Length; i++)
         {
             radarchart_score[i] = 0;
         }
-        for (int i = 0; i < (int)userQuizRecordDataList.Count; i++)
+        for (int i = 0; i < userQuizRecordDataList.Count; i++)
         {
             UserQuizRecordData data = (UserQuizRecordData)userQuizRecordDataList[i];
             // Accuracy is correct / asked, clamped to 0..1. Zero questions gives 0 instead of
@@ -462,14 +462,14 @@ public class ProfileManager : EL_Singleton<ProfileManager>
     private void OnOpenAnimComplete()
     {
         SetState(STATE.EXEC);
-        for (int i = 0; i < (int)radarchart_score.Length; i++)
+        for (int i = 0; i < radarchart_score.Length; i++)
         {
             // Each axis is 60 degrees apart, clockwise from straight up: sin gives x and cos gives
             // y. The radius runs from length_min at score 0 to length_max at score 1. Example with
             // 20 and 70 and a score of 0.5: radius 45, so axis 1 (60 degrees) ends near (38.97,
             // 22.5).
-            float x = DEGSIN(60 * i) * ( ( (float)radarchart_length_max - (float)radarchart_length_min )* radarchart_score[i] + (float)radarchart_length_min);
-            float y = DEGCOS(60 * i) * ( ( (float)radarchart_length_max - (float)radarchart_length_min )* radarchart_score[i] + (float)radarchart_length_min);
+            float x = DEGSIN(60 * i) * ( ( radarchart_length_max - radarchart_length_min )* radarchart_score[i] + radarchart_length_min);
+            float y = DEGCOS(60 * i) * ( ( radarchart_length_max - radarchart_length_min )* radarchart_score[i] + radarchart_length_min);
             // Each icon snaps back to the centre first, so it grows out from the middle every time
             // the window opens.
             radarchart_icon[i].gameObject.transform.localPosition = new Vector3(0, 0, radarchart_icon[i].gameObject.transform.localPosition.z);

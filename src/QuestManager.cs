@@ -1562,9 +1562,9 @@ public class QuestManager : EL_Singleton<QuestManager>
                 gameObject,
                 iTween.Hash(
                     "from",         (float)0,
-                    "to",           (float)rot,
-                    "time"     ,    (float)1.5f,
-                    "delay"    ,    (float)delay,
+                    "to",           rot,
+                    "time"     ,    1.5f,
+                    "delay"    ,    delay,
                     "onupdate" ,    method,
                     "oncomplete" ,  complete,
                     "easetype" ,    easeType
@@ -1895,7 +1895,7 @@ public class QuestManager : EL_Singleton<QuestManager>
         (
             EL_Singleton<GameManager>.GetInstance().gameObject,
             iTween.Hash(
-                "y",            (int)0,
+                "y",            0,
                 "time",         (float)0.25f,
                 "easetype",     iTween.EaseType.linear,
                 "oncomplete",   "OnJumpComplete",

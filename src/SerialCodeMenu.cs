@@ -47,7 +47,7 @@ public class SerialCodeMenu : MonoBehaviour
 			mSerialCodeList.Add(list);
 
 			total_height += (float)list.GetHeight();
-			total_height += (float)list_line_height;
+			total_height += list_line_height;
 		}
 
 		// The "not found" text shows only when there are no campaigns.
