@@ -17,7 +17,7 @@ public partial class CardManager : EL_Singleton<CardManager>
 		DropBoxContainerObj = Instantiate(DropBoxContainer)as GameObject;
 		DropBoxContainerObj.transform.transform.position = new Vector3(this.gameObject.transform.position.x , this.gameObject.transform.position.y + 170.0f, this.gameObject.transform.position.z);
 		DropBoxContainerObj.transform.parent = DropBoxObj.transform;
-				if(m_cardMode == 1){
+				if(m_cardMode == CARD_MODE_SETDECK){
 					DropBoxArrowL = Instantiate(Resources.Load("Prefabs/Card/_Parts/ArrowL"))as GameObject;
 					DropBoxArrowL.transform.parent = DropBoxObj.transform;
 					DropBoxArrowL.transform.position = new Vector3(-225.0f , DropBoxContainerObj.transform.position.y + LAYER_2, LAYER_4);
@@ -197,7 +197,7 @@ public partial class CardManager : EL_Singleton<CardManager>
 			      	m_touchLock = true;
 			      	setListPage(ListPage - 1);//set
 			  		IsListMove = true;//on start listmove
-			  		if(m_cardMode == 2){
+			  		if(m_cardMode == CARD_MODE_MIX){
 			  			if(EL_Singleton<CardTutorial>.GetInstance().getCardTutorialMode() == 2001 || EL_Singleton<CardTutorial>.GetInstance().getCardTutorialMode() == 2003){
 			  				if(ListPage != 0){
 			  					EL_Singleton<CardTutorial>.GetInstance().setActiveFinger(false);
@@ -216,7 +216,7 @@ public partial class CardManager : EL_Singleton<CardManager>
 					setListPage(ListPage + 1);//set
 					IsListMove = true;//on start listmove
 					movePageNext(0);
-					if(m_cardMode == 2){
+					if(m_cardMode == CARD_MODE_MIX){
 						if(EL_Singleton<CardTutorial>.GetInstance().getCardTutorialMode() == 2001 ||  EL_Singleton<CardTutorial>.GetInstance().getCardTutorialMode() == 2003){
 								EL_Singleton<CardTutorial>.GetInstance().setActiveFinger(false);
 						}
@@ -453,7 +453,7 @@ public partial class CardManager : EL_Singleton<CardManager>
 	public void cardStatusViewInit(int in_id){
 		
 		// CARD_MODE 0 has no detail view.
-		if(m_cardMode == 0){//other modescan't run this program
+		if(m_cardMode == CARD_MODE_MENULIST){//other modescan't run this program
 			return;
 		}
 		//

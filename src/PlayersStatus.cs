@@ -2671,7 +2671,7 @@ public class PlayersStatus : EL_Singleton<PlayersStatus>
 	/// </summary>
 	public bool IsActiveLoginQuiz {
 		get {
-			return (int)GetTutorialId() >= 32;
+			return GetTutorialId() >= Consts.TUTORIAL_ID.EVENT_WIZ_CAT;
 		}
 	}
 

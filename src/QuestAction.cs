@@ -10,7 +10,7 @@ public class QuestAction : AbstractNetworkAction
 		// stageId must be set before this call; it goes into the query as is.
 		url = HOST + "/quest/list?stageid=" + stageId;
 		// 初回のみ
-		if( (int)PlayersStatus.GetInstance().GetTutorialId() <= 12 ){
+		if( PlayersStatus.GetInstance().GetTutorialId() <= Consts.TUTORIAL_ID.BATTLE_1 ){
 			url += "&reqtutorialhelplist=1";
 		}
 		// 初回取得する場合

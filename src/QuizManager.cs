@@ -2288,7 +2288,7 @@ public class QuizManager : EL_Singleton<QuizManager>
 			state = State.Wait;
 		    return;
 		}
-		else if(12 <= (int)EL_Singleton<PlayersStatus>.GetInstance().GetTutorialId() && (int)EL_Singleton<PlayersStatus>.GetInstance().GetTutorialId() < 16){
+		else if(Consts.TUTORIAL_ID.BATTLE_1 <= EL_Singleton<PlayersStatus>.GetInstance().GetTutorialId() && EL_Singleton<PlayersStatus>.GetInstance().GetTutorialId() < Consts.TUTORIAL_ID.CARD_OPEN){
 			state = State.Tutorial;
 			GenTalkObject();
 			EL_Singleton<TalkManager>.GetInstance().Open("quest",gameObject,SetResurrectionAll,true);

@@ -179,7 +179,7 @@ public class StageManager : EL_Singleton<StageManager> {
 		
 		// 2013/06/04
 		// チュートリアル中はデッキタップ操作を封じる
-		if( (int)EL_Singleton<PlayersStatus>.GetInstance().TutorialId < 16 ){
+		if( EL_Singleton<PlayersStatus>.GetInstance().TutorialId < Consts.TUTORIAL_ID.CARD_OPEN ){
 			Deck.lockDeck = true;
 			DeckCai.lockDeck = true;
 		}
@@ -356,7 +356,7 @@ public class StageManager : EL_Singleton<StageManager> {
 
         // A TutorialId of 11 or lower shows the helper talk first, and touch input starts only in
         // its callback. At 12 only the guide finger is added. Above 12 there is no tutorial.
-        if ((int)EL_Singleton<PlayersStatus>.GetInstance().TutorialId <= 11)
+        if (EL_Singleton<PlayersStatus>.GetInstance().TutorialId <= Consts.TUTORIAL_ID.HELPER_SELECT)
         {
 			OpenHelperSelectTutorial(() => {
 				if (selectHelperFinger != null) {
@@ -372,7 +372,7 @@ public class StageManager : EL_Singleton<StageManager> {
 			});
 		}
 		else {
-			if ((int)EL_Singleton<PlayersStatus>.GetInstance().TutorialId <= 12)
+			if (EL_Singleton<PlayersStatus>.GetInstance().TutorialId <= Consts.TUTORIAL_ID.BATTLE_1)
 			{
 				if (selectHelperFinger != null) {
 					Destroy(selectHelperFinger);

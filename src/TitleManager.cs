@@ -425,7 +425,7 @@ public class TitleManager : EL_Singleton<TitleManager> {
         } else {
             m_NextScene = GameManager.SceneState.WORLD;
             m_IsRegisterUser = true;
-            if( (int)_plStatus.TutorialId >= 33 ) {
+            if( _plStatus.TutorialId >= Consts.TUTORIAL_ID.EX_1_07_OPEN ) {
                 EL_Singleton<AchievementManager>.GetInstance().UnlockTutorialClearAchievement();
             }
             NetworkRequestManager.GetInstance().requestUserMultiDeckData(AbstractNetworkAction.userId, new NetworkRequestManager.UserMultiDeckDataListDelegate(OnUserMultiDeckDataComplete));
@@ -688,7 +688,7 @@ public class TitleManager : EL_Singleton<TitleManager> {
 
     // おしらせ
     private void OnNotification() {
-        if ( (int)EL_Singleton<PlayersStatus>.GetInstance().GetTutorialId() != 0 )
+        if ( EL_Singleton<PlayersStatus>.GetInstance().GetTutorialId() != Consts.TUTORIAL_ID.NONE )
         {
             int wk = m_StateSub;
 

@@ -29,7 +29,7 @@ namespace Game.World
 
             public override bool check()
             {
-                return (int)EL_Singleton<PlayersStatus>.GetInstance().GetTutorialId() >= 16;
+                return EL_Singleton<PlayersStatus>.GetInstance().GetTutorialId() >= Consts.TUTORIAL_ID.CARD_OPEN;
             }
 
             public override void exec(UnityEngine.GameObject parent)
