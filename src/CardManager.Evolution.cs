@@ -36,9 +36,9 @@ public partial class CardManager : EL_Singleton<CardManager>
 		}
 		else
 		{
-			int result=IsGoEvol();
+			int result=GetEvolSubmitError();
 			//fail_check
-			Debug.Log("IsGoEvol status:"+IsGoEvol());
+			Debug.Log("GetEvolSubmitError status:"+GetEvolSubmitError());
 						
 			string dialog_title=GameString.GetString("CARD_EVOL_DIALOG_TITLE");
 			string dialog_body=string.Empty;
@@ -539,7 +539,7 @@ public partial class CardManager : EL_Singleton<CardManager>
 						EvolSetCardParam[j].uniqueID = m_cardInfoList[hand_evols].id;
 						
 						// Set once any material is placed, so a partial set still counts here;
-						// IsGoEvol code 4 is what rejects it.
+						// GetEvolSubmitError code 4 is what rejects it.
 						IS_EVOL_SUBMIT_OK = true;
 					}
 					
@@ -560,7 +560,7 @@ public partial class CardManager : EL_Singleton<CardManager>
 	}
 	
 	/// <summary>
-	/// True only when IS_EVOL_SUBMIT_OK is set, IsGoEvol returns 0 and UserMoney covers the total
+	/// True only when IS_EVOL_SUBMIT_OK is set, GetEvolSubmitError returns 0 and UserMoney covers the total
 	/// evolution cost.
 	/// </summary>
 	bool IsEvolSubmitOK()
@@ -569,7 +569,7 @@ public partial class CardManager : EL_Singleton<CardManager>
 		bool result = IS_EVOL_SUBMIT_OK;
 		
 		//進化OKの条件をチェック
-		if( IsGoEvol() != 0)
+		if( GetEvolSubmitError() != 0)
 		{
 			result = false;
 		}
@@ -759,11 +759,11 @@ public partial class CardManager : EL_Singleton<CardManager>
 	/// itself, 8 a material is in the deck. Within the slot loop a later match overwrites an
 	/// earlier one, so 8 wins over 7.
 	/// </summary>
-	int IsGoEvol()
+	int GetEvolSubmitError()
 	{
 		int ret_int=0;
 		
-		Debug.Log("IsGoEvol()================================>>");
+		Debug.Log("GetEvolSubmitError()================================>>");
 		
 		//1.ベースカードが進化先IDがありかつレベルマックスか
 		if(EvolSet[0] != 0)		//ベースカードが存在する
@@ -826,7 +826,7 @@ public partial class CardManager : EL_Singleton<CardManager>
 			ret_int=1;//エラー処理番号	ベースカードがない
 		}
 		
-		Debug.Log("IsGoEvol ret : "+ret_int);
+		Debug.Log("GetEvolSubmitError ret : "+ret_int);
 		return ret_int;
 	}
 		

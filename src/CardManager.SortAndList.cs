@@ -596,11 +596,11 @@ public partial class CardManager : EL_Singleton<CardManager> {
 		return (-1);
 	}
 	
-	public string SetPagerText_CardsCount()
+	public string GetPagerText_CardsCount()
 	{
 		return this.getCardsCount() + " / " + CardsLimit;
 	}
-	public string SetPagerText_PagerCount()
+	public string GetPagerText_PagerCount()
 	{
 		// Both values are shown 1-based: page 0 of limit 2 reads "1 / 3".
 		return (this.ListPage+1).ToString() + " / " + (GetPagerLimit()+1).ToString();

@@ -45,7 +45,7 @@ public class DataRequestAction : AbstractNetworkAction
 		JSONObject jsonObject = decrypt2JSON(rawDecryptedData);
 		// This is a status, not a gate. Each retrieve method still runs and is given the negative
 		// code when the server reports an error.
-		int result = isResultOK(jsonObject); // check whether to parse data
+		int result = getResultCode(jsonObject); // check whether to parse data
 		
 		// A table is handled if the response carries it or if it was requested. A requested table
 		// with no data still gets a callback, with a null or empty list.
@@ -207,7 +207,7 @@ public class DataRequestAction : AbstractNetworkAction
 	///////////////////
 	// UTIL METHODS
 	///////////////////
-	private int isResultOK(JSONObject jsonObject)
+	private int getResultCode(JSONObject jsonObject)
 	{
 		if (jsonObject.HasField(RESULTDATA)) {
 			int result = (int)jsonObject.GetField(RESULTDATA).n;

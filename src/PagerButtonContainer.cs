@@ -76,11 +76,11 @@ public class PagerButtonContainer : MonoBehaviour {
         // 紐部品のセット部分
         // ////////////////////////
         // カード数
-        cardCount.text = EL_Singleton<CardManager>.GetInstance().SetPagerText_CardsCount();
+        cardCount.text = EL_Singleton<CardManager>.GetInstance().GetPagerText_CardsCount();
         cardCount.Commit();
 
         // pager数
-        pagerCount.text = EL_Singleton<CardManager>.GetInstance().SetPagerText_PagerCount();
+        pagerCount.text = EL_Singleton<CardManager>.GetInstance().GetPagerText_PagerCount();
         pagerCount.Commit();
 
         sortButtonEx2dButton = sortButton.GetComponent<EX2D_Button>();
@@ -138,11 +138,11 @@ public class PagerButtonContainer : MonoBehaviour {
         {
             EL_Singleton<CardManager>.GetInstance().ListPageUpdate_false();
             // カード数
-            cardCount.text = EL_Singleton<CardManager>.GetInstance().SetPagerText_CardsCount();
+            cardCount.text = EL_Singleton<CardManager>.GetInstance().GetPagerText_CardsCount();
             cardCount.Commit();
 
             // pager数
-            pagerCount.text = EL_Singleton<CardManager>.GetInstance().SetPagerText_PagerCount();
+            pagerCount.text = EL_Singleton<CardManager>.GetInstance().GetPagerText_PagerCount();
             pagerCount.Commit();
         }
     }

@@ -109,8 +109,8 @@ public sealed class StubServer : IDisposable
     // Tries "<path>/<query with & as _>.json", then "<path>.json", then "<path>" as is.
     string FindFile(string path, string query)
     {
-        string query2 = Uri.UnescapeDataString(query.TrimStart('?')).Replace('&', '_');
-        string[] tries = { query2.Length > 0 ? path + "/" + query2 + ".json" : null, path + ".json", path };
+        string queryFileName = Uri.UnescapeDataString(query.TrimStart('?')).Replace('&', '_');
+        string[] tries = { queryFileName.Length > 0 ? path + "/" + queryFileName + ".json" : null, path + ".json", path };
         foreach (string dataDir in dataDirs)
             foreach (string t in tries)
             {
