@@ -34,10 +34,7 @@ public class DungeonData : AbstractData
 		title = convertJSONUnicode2UTF8WithoutEncoding(getJsonStrField(jsonObject, "title"));
 		text = convertJSONUnicode2UTF8WithoutEncoding(getJsonStrField(jsonObject, "text"));
 		limitTimeInfo = convertJSONUnicode2UTF8WithoutEncoding(getJsonStrField(jsonObject, "limitTimeInfo"));
-		if (jsonObject.HasField("bannerImg"))
-		{
-			bannerImg = convertJSONUnicode2UTF8WithoutEncoding(getJsonStrField(jsonObject, "bannerImg"));
-		}
+		bannerImg = convertJSONUnicode2UTF8WithoutEncoding(getJsonStrField(jsonObject, "bannerImg"));
 		// talkImg is read only when "talkText" is also present, so an image without text is
 		// ignored and talkImg stays null.
 		if (jsonObject.HasField("talkText"))
