@@ -679,14 +679,13 @@ public class AreaManager : EL_Singleton<AreaManager> {
 		int i = 0;
 		int j = 0;
 		int count = 0;
-		// caiCardDataList is filled by list position, so entries for skipped (state 0) quests are
-		// never inserted. Insert(i) works only while every earlier quest was kept; a skipped quest
-		// ahead of a kept one shifts the index.
+		// caiCardDataList is filled by list position: a skipped (state 0) quest keeps an empty entry,
+		// so index i stays the quest's index in the full list.
 		for(i = 0; i < list.Count; ++i) {
 			QuestData questData = (QuestData)list[i];
+			EL_Singleton<GameManager>.GetInstance().caiCardDataList.Insert(i, new List<CardData>());
 			if(questData.state == 0) continue;
 			Debug.Log("iiiiiiiiiiiiiiiii++++++++++++++++++++++++" + i);
-			EL_Singleton<GameManager>.GetInstance().caiCardDataList.Insert(i, new List<CardData>());
 				// All ten m_CaiInfoList groups are searched. A card is added once for each
 				// matching quest id it lists.
 				for(j = 0; j < 10; ++j) {

@@ -75,6 +75,8 @@ public class StageManager : EL_Singleton<StageManager> {
 	private bool isEnable = true;
 	
 	public int current_quest_index = -1;
+	// The chosen quest's row in stageQuest, which holds no row for a skipped (state 0) quest.
+	private int current_quest_row = -1;
 	private QuestData current_quest_data = null;
 	private OnCloseStageCompleteDelegate onCloseStageCompleteDelegate = null;
 	private int selectedHelperUserId = -1;
@@ -273,6 +275,7 @@ public class StageManager : EL_Singleton<StageManager> {
 		if(state != STATE.MAIN) return;
 		ArrayList quests = EL_Singleton<GameManager>.GetInstance().GetQuestDataList();
 		current_quest_index = _index;
+		current_quest_row = stageQuest.FindIndex(q => q.GetComponent<StageQuest>().index == _index);
         Debug.Log("current_quest_indexcurrent_quest_index=" + current_quest_index);
 		current_quest_data = (QuestData)quests[current_quest_index];
 
@@ -307,7 +310,7 @@ public class StageManager : EL_Singleton<StageManager> {
 		}
 		
 		for(int i=0;i<stageQuest.Count;i++) {
-			if(i == current_quest_index) {
+			if(i == current_quest_row) {
 				iTween.MoveTo(stageQuest[i], iTween.Hash("x", -500, "islocal", true, "time", 0.2f, "delay", i * 0.1f, "easetype", iTween.EaseType.linear, "oncomplete", "OnOpenListComplete","oncompletetarget",gameObject));
 			} else {
 				iTween.MoveTo(stageQuest[i], iTween.Hash("x", 500, "islocal", true, "time", 0.2f, "delay", i * 0.1f, "easetype", iTween.EaseType.linear));
@@ -435,11 +438,11 @@ public class StageManager : EL_Singleton<StageManager> {
 		
 		// Pins the chosen row 20 units below the first row's resting y, so it sits at the top
 		// whatever its index.
-		Vector3 quest_pos = stageQuest[current_quest_index].transform.localPosition;
+		Vector3 quest_pos = stageQuest[current_quest_row].transform.localPosition;
 		quest_pos.y = stageQuest_pos[0].y - 20.0f;
-		stageQuest[current_quest_index].transform.localPosition = quest_pos;
+		stageQuest[current_quest_row].transform.localPosition = quest_pos;
 
-		iTween.MoveTo(stageQuest[current_quest_index].gameObject, iTween.Hash("x", 0.0f, "islocal",true, "time", 0.2f, "easetype", iTween.EaseType.linear));
+		iTween.MoveTo(stageQuest[current_quest_row].gameObject, iTween.Hash("x", 0.0f, "islocal",true, "time", 0.2f, "easetype", iTween.EaseType.linear));
 		
 		iTween.MoveTo(HelperIcon, iTween.Hash("x", 175.0f, "islocal",true, "time", 0.2f, "easetype", iTween.EaseType.linear));
 	}
@@ -453,7 +456,7 @@ public class StageManager : EL_Singleton<StageManager> {
 		Deck.gameObject.SetActive(true);
 		Deck.InitDeck(() => { OnOpenDeckComplete(); });
 		
-		Vector3 quest_pos = stageQuest[current_quest_index].transform.localPosition;
+		Vector3 quest_pos = stageQuest[current_quest_row].transform.localPosition;
 		quest_pos.y = stageQuest_pos[0].y - 20.0f;
 		
 		if(EL_Singleton<GameManager>.GetInstance().isCaiTipOpen)
@@ -465,7 +468,7 @@ public class StageManager : EL_Singleton<StageManager> {
 		// 2013/12/08
 		// ここで位置をずらしてるので、↑ここより上にないといけない。
 		// なければ、デッキ下部のカバー画像がdeckと一緒に移動してしまう。
-		stageQuest[current_quest_index].transform.localPosition = quest_pos;
+		stageQuest[current_quest_row].transform.localPosition = quest_pos;
 		
 		if(btnMode == BTN_MODE.MODE_3_BUTTONS) {
 			ButtonChallenge.transform.localScale = new Vector3(0.0f,1.0f,1.0f);
@@ -737,7 +740,7 @@ public class StageManager : EL_Singleton<StageManager> {
 			Vector3 pos = stageQuest[i].transform.localPosition;
 			pos.y = stageQuest_pos[i].y;
 			stageQuest[i].transform.localPosition = pos;
-			iTween.MoveTo(stageQuest[i].gameObject, iTween.Hash("x", stageQuest_pos[i].x, "islocal",true, "time", 0.2f, "delay", i == current_quest_index ? 0.0f : i * 0.1f, "easetype", iTween.EaseType.linear, "oncomplete", i == stageQuest.Count - 1 ? "OnCloseStageQuestComplete" : "dummy","oncompletetarget",gameObject));
+			iTween.MoveTo(stageQuest[i].gameObject, iTween.Hash("x", stageQuest_pos[i].x, "islocal",true, "time", 0.2f, "delay", i == current_quest_row ? 0.0f : i * 0.1f, "easetype", iTween.EaseType.linear, "oncomplete", i == stageQuest.Count - 1 ? "OnCloseStageQuestComplete" : "dummy","oncompletetarget",gameObject));
 
 			EX2D_Button b = stageQuest[i].GetComponentInChildren<EX2D_Button>();
 			if(b!=null) b.ButtonEnable = true;
@@ -787,7 +790,7 @@ public class StageManager : EL_Singleton<StageManager> {
 		touchCollision.gameObject.SetActive(true);
 		
 		// back stage quest
-		iTween.MoveTo(stageQuest[current_quest_index].gameObject, iTween.Hash("x", -500, "islocal",true, "time", 0.2f, "easetype", iTween.EaseType.linear));
+		iTween.MoveTo(stageQuest[current_quest_row].gameObject, iTween.Hash("x", -500, "islocal",true, "time", 0.2f, "easetype", iTween.EaseType.linear));
 		
 		// During the first battle tutorial, a fresh guide finger replaces any old one.
 		if(EL_Singleton<PlayersStatus>.GetInstance().TutorialId == Consts.TUTORIAL_ID.BATTLE_1)
@@ -1233,13 +1236,13 @@ public class StageManager : EL_Singleton<StageManager> {
 	{
 		scrollViewCamera.enabled = false;
 		
-		stageQuest[current_quest_index].SetActive(false);
+		stageQuest[current_quest_row].SetActive(false);
 	}
 	
 	private void OnShopClosed()
 	{
 		scrollViewCamera.enabled = true;
 
-		stageQuest[current_quest_index].SetActive(true);
+		stageQuest[current_quest_row].SetActive(true);
 	}
 }

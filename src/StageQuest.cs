@@ -12,7 +12,7 @@ public class StageQuest : MonoBehaviour
 	private SysFontText m_eventText;
 
 	//========================================
-	int index;
+	public int index;
 	QuestData quest_data;
 	//========================================
 	void Update()

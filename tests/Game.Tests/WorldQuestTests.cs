@@ -49,6 +49,17 @@ public class WorldQuestTests
 	}
 
 	[Fact]
+	public void ALockedQuestAheadOfAnOpenOneIsSkippedAndTheOpenOneStarts()
+	{
+		using var run = GameRun.AtWorld("quest-locked-first");
+		ToHelperChosen(run);
+		Assert.False(run.Saw("titleText: Pier Patrol"));
+		run.Type("press Stage(Clone) OnPressedYes ButtonYes");
+		Assert.True(run.RunUntil(() => run.Saw("State.CHANGE_SCENE_INVOKE[BEGIN]:AREA->QUEST"), 15));
+		Assert.EndsWith("&qsi=1201", Sent(run, "/quest/getstepdeck").Single());
+	}
+
+	[Fact]
 	public void ShortOfStaminaTheDialogSpendsACrystalAndTheNewStaminaShows()
 	{
 		using var run = GameRun.AtWorld("quest-stamina-short");
