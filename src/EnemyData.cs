@@ -99,13 +99,12 @@ public class EnemyData : CardData
 
 	public void json2Card(JSONObject jsonObject)
 	{
-		// id is read with the current key before any short-name swap. After the swap, later reads,
-		// including the next enemy's id, use the short names.
-		id = getJsonIntField(jsonObject, CardData.ID);
+		// The short-name swap comes before any key is read, the id's included.
 		if (isShortJsonVersion())
 		{
 			changeVariableNameForEnemyData();
 		}
+		id = getJsonIntField(jsonObject, CardData.ID);
 		json2CardData(jsonObject);
 		level = getJsonIntField(jsonObject, LEVEL);
 		hp = getJsonIntField(jsonObject, HP);
