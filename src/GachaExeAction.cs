@@ -18,8 +18,7 @@ public class GachaExeAction : AbstractNetworkAction
         UserStatusData userStatusData = null;
 		GachaBoxData gachaBox = null;
 
-        // A non-negative secondary result skips all card parsing, so the caller gets an empty list
-        // and nulls with that result.
+        // A secondary result, when present, is the result handed on; a negative one ends the draw.
         int result = 1;
         if (jo.HasField(SECONDARY_RESULTDATA))
         {
@@ -39,21 +38,21 @@ public class GachaExeAction : AbstractNetworkAction
                 NetworkRequestManager.GetInstance().recieveGachaExe(operationResult, new ArrayList(), null, null);
                 return;
             }
-            
-            // UserStatus and GachaBoxInfo stay null when absent; callers must handle that.
-            gachaUserCardList = JsonManager.parseJson("GachaUserCard", jo);
-            if (jo.HasField("UserStatus"))
-            {
-                userStatusData = new UserStatusData();
-                userStatusData.json2User(jo.GetField("UserStatus"));
-            }
-
-			if (jo.HasField("GachaBoxInfo"))
-			{
-				gachaBox = new GachaBoxData();
-				gachaBox.json2Gacha(jo.GetField("GachaBoxInfo"));
-			}
         }
+
+        // UserStatus and GachaBoxInfo stay null when absent; callers must handle that.
+        gachaUserCardList = JsonManager.parseJson("GachaUserCard", jo);
+        if (jo.HasField("UserStatus"))
+        {
+            userStatusData = new UserStatusData();
+            userStatusData.json2User(jo.GetField("UserStatus"));
+        }
+
+		if (jo.HasField("GachaBoxInfo"))
+		{
+			gachaBox = new GachaBoxData();
+			gachaBox.json2Gacha(jo.GetField("GachaBoxInfo"));
+		}
 
         NetworkRequestManager.GetInstance().recieveGachaExe(result, gachaUserCardList, userStatusData, gachaBox);
     }

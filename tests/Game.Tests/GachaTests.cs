@@ -84,6 +84,16 @@ public class GachaTests
 	}
 
 	[Fact]
+	public void ADrawWhoseAnswerHasASecondaryResultShowsTheDrawnCard()
+	{
+		using var run = new GameRun(true, "gacha-result2");
+		ToGachaMenu(run);
+		int from = PressDraw(run, "GachaList_crystal(Clone)");
+		SkipAnimation(run, "GachaEventCrystal(Clone)", "GachaResult(Clone)");
+		Assert.True(run.RunUntil(() => run.Log.Skip(from).Contains("text_name: Stone Sentinel"), 3));
+	}
+
+	[Fact]
 	public void DrawRefusedForLackOfCrystalsSaysWhyAndDrawsNothing()
 	{
 		using var run = new GameRun(true, "gacha-refused");
