@@ -258,10 +258,12 @@ public class ShopManager : EL_Singleton<ShopManager> ,IPurchase
 		}
 		else {
 
-			// Texture i goes to icon slot i, so the texture array must be in the same order as the
-			// icon lists; a null texture keeps the default icon.
+			// Texture i is the icon of the i-th item with an icon URL, as Update asked for them, so
+			// items without one are passed over to find its slot; a null texture keeps the default icon.
+			int slot = -1;
 			for (int i = 0; i < textureArray.Length; i++)
 			{
+				do { slot++; } while (string.IsNullOrEmpty(m_purchaseItemList[slot].iconImg));
 				Texture2D texture = textureArray[i];
 				if (texture != null)
 				{
@@ -269,13 +271,13 @@ public class ShopManager : EL_Singleton<ShopManager> ,IPurchase
 					texture.Apply(false);
 
 					// デフォルトのアイコンを非表示
-					purchaseItemIconList[i].gameObject.SetActive(false);
+					purchaseItemIconList[slot].gameObject.SetActive(false);
 
 					// ダウンロードしたアイコンを表示
-					downloadedItemIconList[i].gameObject.SetActive(true);
+					downloadedItemIconList[slot].gameObject.SetActive(true);
 
 					// マテリアルを変更する
-					downloadedItemIconList[i].renderer.material.mainTexture = texture;
+					downloadedItemIconList[slot].renderer.material.mainTexture = texture;
 				}
 			}
 

@@ -131,6 +131,16 @@ public class ShopTests
 	}
 
 	[Fact]
+	public void AnItemWithoutAnIconKeepsTheDefaultAndTheNextItemGetsItsOwn()
+	{
+		using var run = OpenShopList("shop-first-no-icon");
+		Assert.True(run.RunUntil(() => run.Saw("java: RestorePurchasedItem"), 10));
+		Transform[] parts = GameObject.Find("ShopList(Clone)").GetComponentsInChildren<Transform>(true);
+		Assert.True(parts.First(t => t.name == "purchaseItemIconList0").gameObject.activeSelf);
+		Assert.False(parts.First(t => t.name == "purchaseItemIconList1").gameObject.activeSelf);
+	}
+
+	[Fact]
 	public void AnEmptyListShowsNoItemsAndStillRestores()
 	{
 		using var run = OpenShopList("shop-list-empty");
