@@ -701,16 +701,15 @@ public class RaidWebSocket : QuizWebSocketBase
 
 	public void SendRaidQuizStatus( bool answerStatus )
 	{
-		RaidModelBase model			= new RaidModelBase();
+		RaidMemberQuizModel model	= new RaidMemberQuizModel();
 		PacketInit( model );
 		model.PacketDetail			= PACKET_TYPE_DETAIL.MEMBER_RAID_QUIZ;
-		JSONObject json				= new JSONObject( JSONObject.Type.OBJECT );
-		json.AddField( "mq", answerStatus );
+		model.IsAnswer				= answerStatus;
 		foreach( RaidNetworkMember.Info member in m_raidNetworkMember.MemberList )
 		{
 			model.ToID.Clear();
 			model.ToID.Add( member.memberID );
-			base.Send<RaidModelBase>( model, true );
+			base.Send<RaidMemberQuizModel>( model, true );
 		}
 	}
 
